@@ -1,0 +1,15 @@
+using Microsoft.Office.Interop.Excel;
+using ObroVik.AddIns.Common.XL;
+
+namespace ObroVik.AddIns.XLConsolidate.Actions {
+  [System.Runtime.InteropServices.ComVisible(false)]
+  internal class OpenedWorkbookInfo : WorkbookInfo {
+    /// <summary>
+    /// Wraps a workbook that is already open in Excel, taking FullName from the live Book.
+    /// </summary>
+    public OpenedWorkbookInfo(Microsoft.Office.Interop.Excel.Workbook book) : base(false) {
+      Book = book;
+      FullName = Book.FullName;
+    }
+  }
+}

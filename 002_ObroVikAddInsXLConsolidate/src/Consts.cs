@@ -1,0 +1,52 @@
+using System;
+using System.Reflection;
+using ObroVik.AddIns.Common;
+using ObroVik.AddIns.XLConsolidate.Localization;
+
+namespace ObroVik.AddIns.XLConsolidate
+{
+    /// <summary>
+    /// Helper for building the thread-info object that the Add-in Express common UI uses, with this
+    /// add-in's strings, icon and product code.
+    /// </summary>
+    [System.Runtime.InteropServices.ComVisible(false)]
+    internal class Consts
+    {
+        public const string LinkBuyPage = "https://www.vendor.example/go.php?to=cww15ev01&label=";
+        internal const int TRIAL_MIN_DAYS_LEFT = 1;
+
+        /// <summary>
+        /// Does nothing when threadAction is null; otherwise the info object is disposed as soon as
+        /// the callback returns, so the callback must not keep it.
+        /// </summary>
+        public static void GetThreadInfo(Action<AdxThreadInfo> threadAction)
+        {
+            if (threadAction != null)
+            {
+                using (var threadInfo = new AdxThreadInfo(GetThreadInfoProperties()))
+                {
+                    threadAction(threadInfo);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Each call builds a fresh properties object; the loading animation is deliberately passed
+        /// as null.
+        /// </summary>
+        public static AdxThreadInfoProperties GetThreadInfoProperties()
+        {
+            AdxThreadInfoProperties properties = new AdxThreadInfoProperties();
+            properties.Init(
+                cdwThreadClass: typeof(AdxCDWLoader.CDWThreadClass),
+                stringsResource: ObroVik.AddIns.XLConsolidate.Localization.strings.ResourceManager,
+                loadingGifResource: null,
+                a: Assembly.GetExecutingAssembly(),
+                productIcon: AddinImages.combine_by_headers_all_16_64,
+                productCode: AblebitsAddinBuyNowUrlCode.XLConsolidate);
+
+            return properties;
+        }
+
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using ObroVik.AddIns.Common.XL;
+using ObroVik.AddIns.Common;
+using Microsoft.Office.Interop.Excel;
+
+namespace ObroVik.AddIns.Common.XL
+{
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public class XLSFileSheetNamesReader
+    {
+        /// <summary>
+        /// Opens a legacy-format file through the running Excel instance to read its sheet names,
+        /// with screen updating suspended and restored afterwards.
+        /// </summary>
+        public static string[] GetWorksheetNames(string fileName, bool visibleOnly)
+        {
+            string[] ret = null;
+            Workbooks classicWbs = null;
+            Workbook wb = null;
+            bool lastSc = adxExcelUtils.Application.ScreenUpdating;
+            adxExcelUtils.Application.ScreenUpdating = false;
+            try
+            {
+                classicWbs = adxExcelUtils.Application.Workbooks;
+                // Arguments are passed positionally in Workbooks.Open parameter order; the
+                // workbook opened here is released as a COM object but is not closed in this
+                // method.
+                wb = (Workbook)adxExcelUtils.InvokeMethod(classicWbs, "Open", fileName, false, true, System.Type.Missing, System.Type.Missing, System.Type.Missing, true, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, false);
+                ret = WorkbookSheetNamesReader.GetWorksheetNames(wb, visibleOnly);
+            }
+            finally
+            {
+                // Restores the caller's screen-updating setting even when opening the file fails.
+                adxExcelUtils.Application.ScreenUpdating = lastSc;
+                ObroVik.AddIns.Common.adxUtils.ReleaseComObject(wb);
+                ObroVik.AddIns.Common.adxUtils.ReleaseComObject(classicWbs);
+            }
+
+            return ret;
+        }
+    }
+}
