@@ -202,5 +202,17 @@ namespace ObroVik.AddIns.XLConsolidate.Localization {
                 return ResourceManager.GetString("ProductProtKey", resourceCulture);
             }
         }
+
+        internal static string ButtonSelectRangeTooltip {
+            get {
+                return ResourceManager.GetString("ButtonSelectRangeTooltip", resourceCulture);
+            }
+        }
+        
+        internal static string ButtonExpandRangeTooltip {
+            get {
+                return ResourceManager.GetString("ButtonExpandRangeTooltip", resourceCulture);
+            }
+        }
     }
 }
