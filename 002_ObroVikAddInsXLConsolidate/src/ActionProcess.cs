@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using XL = Microsoft.Office.Interop.Excel;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -10,9 +9,13 @@ using System.IO;
 using ObroVik.AddIns.Common;
 using ObroVik.AddIns.Templates;
 using ObroVik.AddIns.XL;
+using ObroVik.AddIns.XLConsolidate.Classes;
+using ObroVik.AddIns.XLConsolidate.UI;
 
 namespace ObroVik.AddIns.XLConsolidate
 {
+	using XL = Microsoft.Office.Interop.Excel;
+
 	[ComVisible(false)]
 	public sealed class ActionProcess
     {
@@ -70,9 +73,9 @@ namespace ObroVik.AddIns.XLConsolidate
 			}
 		    finally
 		    {
-				if (books != null) Marshal.ReleaseComObject(books);
+				if (books != null) adxUtils.ReleaseComObject(books);
 				books = null;
-				if (workbook != null) Marshal.ReleaseComObject(workbook);
+				if (workbook != null) adxUtils.ReleaseComObject(workbook);
 				workbook = null;
 			}
 	    }
@@ -250,7 +253,7 @@ namespace ObroVik.AddIns.XLConsolidate
 					this.ActiveSheet.ActivateWorksheet();
 					adxRangeUtils.RangeSelect(rng);
 				}
-				Marshal.ReleaseComObject(rng);
+				adxUtils.ReleaseComObject(rng);
 			}
 		}
 
@@ -272,7 +275,7 @@ namespace ObroVik.AddIns.XLConsolidate
 					if (books != null)
 					{
 						workbook = books.Add();
-						Marshal.ReleaseComObject(books);
+						adxUtils.ReleaseComObject(books);
 					}
 					ExcelHelper.DeleteAllWorkSheet(adxExcelUtils.Application.excelApp, workbook); 
 					break;
@@ -284,9 +287,9 @@ namespace ObroVik.AddIns.XLConsolidate
 						if (workSheet != null)
 						{
 							workbook = workSheet.Parent as XL.Workbook;
-							Marshal.ReleaseComObject(workSheet);
+							adxUtils.ReleaseComObject(workSheet);
 						}
-						Marshal.ReleaseComObject(range);
+						adxUtils.ReleaseComObject(range);
 					}
 					break;
 			}
@@ -314,18 +317,17 @@ namespace ObroVik.AddIns.XLConsolidate
 						if (sheets != null)
 						{
 							destWorkSheet = sheets[1] as XL.Worksheet;
-							Marshal.ReleaseComObject(sheets);
+							adxUtils.ReleaseComObject(sheets);
 						}
-						Marshal.ReleaseComObject(books);
+						adxUtils.ReleaseComObject(books);
 					}
 					break;
 				case CopyDestination.coExistingWorksheet:
-                    string address = ExcelHelper.GetRangeAddressLocal(this.Options.CustomDestinationTopLeftCellFullAddress);
-                    XL.Range range = adxExcelUtils.Application.Range[address];
+                    XL.Range range = adxRangeUtils.RangeByAddressLocal(this.Options.CustomDestinationTopLeftCellFullAddress);
 					if (range != null)
 					{
 						destWorkSheet = range.Worksheet as XL.Worksheet;
-						Marshal.ReleaseComObject(range);
+						adxUtils.ReleaseComObject(range);
 					}
 					break;
 			}
@@ -340,7 +342,7 @@ namespace ObroVik.AddIns.XLConsolidate
 			}
 			if (workbook != null)
 			{
-				Marshal.ReleaseComObject(workbook);
+				adxUtils.ReleaseComObject(workbook);
 				workbook = null;
 			}
 			return destWorkSheet;
@@ -367,7 +369,7 @@ namespace ObroVik.AddIns.XLConsolidate
 					{
 						// Close(false) discards the new workbook without asking to save it.
 						workbook.Close(false);
-						Marshal.ReleaseComObject(workbook);
+						adxUtils.ReleaseComObject(workbook);
 					}
 					break;
 			}
@@ -387,7 +389,7 @@ namespace ObroVik.AddIns.XLConsolidate
 				if (sheet != null)
 				{
 					activeSheetName = (string)sheet.GetType().InvokeMember("Name", BindingFlags.GetProperty, null, sheet, null);
-					Marshal.ReleaseComObject(sheet);
+					adxUtils.ReleaseComObject(sheet);
 				}
 			});
 			WorkbookInfo activeWorkbookInfo = null;
@@ -403,7 +405,7 @@ namespace ObroVik.AddIns.XLConsolidate
                     if (wnd != null)
                     {
                         wnd.Visible = false;
-                        Marshal.ReleaseComObject(wnd);
+                        adxUtils.ReleaseComObject(wnd);
                     }
                 }
             }
@@ -446,7 +448,7 @@ namespace ObroVik.AddIns.XLConsolidate
                         XL._Worksheet activeWrkSheet = activeSheetObj as XL._Worksheet;
                         if (activeWrkSheet != null)
                             activeWrkSheet.Activate();
-                        Marshal.ReleaseComObject(activeSheetObj);
+                        adxUtils.ReleaseComObject(activeSheetObj);
                     }
 
                     if (book.CanClose)
@@ -482,7 +484,7 @@ namespace ObroVik.AddIns.XLConsolidate
                     {
                         AddinManager.Logger.AddException("CloseSourceWorkbooks()", ex);
                     }
-					Marshal.ReleaseComObject(window);
+					adxUtils.ReleaseComObject(window);
 				}
 			}
 
@@ -504,7 +506,7 @@ namespace ObroVik.AddIns.XLConsolidate
 				destSheet = this.GetOrCreateDestinationWorksheet();
                 adxWorksheetUtils.Activate(destSheet);
 				if (this.Options.DestinationPlace == CopyDestination.coExistingWorksheet)
-					range = ExcelHelper.GetRangeLocal(this.Options.CustomDestinationTopLeftCellFullAddress);
+					range = adxRangeUtils.RangeByAddressLocal(this.Options.CustomDestinationTopLeftCellFullAddress);
 				else 
 					range = adxWorksheetUtils.RangeByAddressLocal(destSheet, this.Options.DestinationTopLeftCellShortAddress);
 
@@ -541,7 +543,7 @@ namespace ObroVik.AddIns.XLConsolidate
                         // Addresses are built as full R1C1 references that include the book and
                         // sheet, because Consolidate takes its sources as external reference
                         // strings.
-                        string rangeAddress = ExcelHelper.GetAddressR1C1Local(sheetRange, true, true, true);
+                        string rangeAddress = adxRangeUtils.AddressR1C1(sheetRange, true, true, true);
                         ranges.Add(rangeAddress);
 						e.UpdatePosition();
 						// Returning here skips Consolidate, but the finally block still releases
@@ -583,12 +585,12 @@ namespace ObroVik.AddIns.XLConsolidate
                         if (destRangeFirstCat != null)
                         {
                             destRangeFirstCat.set_Value(Type.Missing, CellValue.GetValue(rngFirstCat));
-                            Marshal.ReleaseComObject(destRangeFirstCat);
+                            adxUtils.ReleaseComObject(destRangeFirstCat);
                         }
-                        Marshal.ReleaseComObject(rngFirstCat);
+                        adxUtils.ReleaseComObject(rngFirstCat);
                     }
 
-                    ExcelHelper.RangeSelectLocal(destRange);
+                    ExcelHelper.RangeSelect(destRange);
                     this.ActionResult.DestinationRange = destRange;
                 }
                 else

@@ -29,7 +29,7 @@ namespace ObroVik.AddIns.XLConsolidate
                 // The setter releases the previous COM range whenever a new value, including null,
                 // is assigned.
                 if (destinationRange != null)
-                    Marshal.ReleaseComObject(destinationRange);
+                    ObroVik.AddIns.Common.adxUtils.ReleaseComObject(destinationRange);
                 destinationRange = value;
             }
         } 

@@ -1,6 +1,7 @@
 using ObroVik.AddIns.Common;
 using ObroVik.MSO;
 using ObroVik.AddIns.XLConsolidate.Localization;
+using ObroVik.AddIns.XLConsolidate.UI;
 using ObroVik.AddIns.XL;
 using Microsoft.Office.Interop.Excel;
 using System;
@@ -248,9 +249,9 @@ namespace ObroVik.AddIns.XLConsolidate {
 			wizard.SelectionManager.ShowRangeDialog += delegate () {
 				try {
 					// Type 8 asks Excel's InputBox for a Range reference; when the user cancels,
-					// Excel returns a Boolean, which the IsCOMObject test filters out.
+					// Excel returns a Boolean, which the test below filters out.
 					object selection = ExcelApp.InputBox("Select range", Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, 8);
-					if (selection != null && selection.GetType().IsCOMObject) {
+					if (selection != null && !(selection is Boolean)) {
 						var range = selection as Range;
 						if (range != null) {
 							if (wizard != null) {
@@ -337,6 +338,7 @@ namespace ObroVik.AddIns.XLConsolidate {
  					Messages.ShowMessage(AddinImages.consolidate_worksheets_all_16_64, adxOfficeUtils.GetNotSupportedVersionMessage(CurrentMessageCaption, assemblyProductVersion), strings.ProductNameShort );          
 				}
 			}
+			this.ShowHelpAbout();
 		}
 
 		#region Support for the Reload ribbon button

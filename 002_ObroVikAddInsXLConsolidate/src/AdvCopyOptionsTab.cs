@@ -2,6 +2,8 @@ using ObroVik.AddIns;
 using ObroVik.AddIns.AdxControls;
 using ObroVik.AddIns.Common;
 using ObroVik.AddIns.Templates.CustomControls;
+using ObroVik.AddIns.XLConsolidate.Classes;
+using ObroVik.AddIns.XLConsolidate.UI;
 namespace ObroVik.AddIns.XLConsolidate {
     [System.Runtime.InteropServices.ComVisible(false)]
     /// <summary>
@@ -44,7 +46,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 			// Initialize is posted to the async dispatcher rather than called here, so it runs
 			// after construction has finished. Until then the paste-mode radios keep their
 			// designer default, Paste all.
-			this.owner.AsyncDispatcher.PostCallback(new AdxHelper.AsyncHandler((param)=>{
+			this.owner.AsyncDispatcher.PostCallback(new AsyncHandler((param)=>{
                 this.Initialize();
 				return;
 			}), null, 50);

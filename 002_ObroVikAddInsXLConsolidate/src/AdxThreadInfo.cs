@@ -3,8 +3,8 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Reflection;
 using ObroVik.AddIns.Templates;
-using ObroVik.AddIns.Common.XL;
-using ObroVik.AddIns.Common.Windows;
+using ObroVik.AddIns.XL;
+using ObroVik.NativeMethods;
 using Excel = Microsoft.Office.Interop.Excel;
 using Office = Microsoft.Office.Core;
 
@@ -57,11 +57,11 @@ namespace ObroVik.AddIns.XLConsolidate
         /// appObject stays null. The Activated, Registered and TrialDays properties then report
         /// false, false and 0.
         /// </summary>
-        internal AdxThreadInfo()
+        internal AdxThreadInfo(Common.AdxThreadInfoProperties properties)
         {
             try
             {
-                appObject = new IxneNex.CDWThreadClass();
+                appObject = (IxneNex.CDWThreadClass)Activator.CreateInstance(properties.CdwThreadClass);
                 if (appObject != null)
                 {
                     appObject.Method1(@"Add-in Express\Consolidate Worksheets Wizard for Excel", "ECNW2");

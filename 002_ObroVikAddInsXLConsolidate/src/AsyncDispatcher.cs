@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using ObroVik.AddIns.Common.Windows;
+using ObroVik.NativeMethods;
 
 namespace ObroVik.AddIns.XLConsolidate
 {
@@ -35,7 +35,7 @@ namespace ObroVik.AddIns.XLConsolidate
         private int procID = 1;
         internal AsyncDispatcher()
         {
-            CreateParams cp = new CreateParams();
+            CreateParams cp = new CreateParams { Caption = string.Empty };
             CreateHandle(cp);
             thisHandle = this.Handle;
             asyncCallBacks = new List<AsyncProc>();
@@ -44,7 +44,8 @@ namespace ObroVik.AddIns.XLConsolidate
         }
         internal void Dispose()
         {
-            DestroyHandle();
+            // Released before it is destroyed: Mono's DestroyHandle takes any handle for a control's.
+            System.IntPtr handle = Handle; ReleaseHandle(); WinAPI.DestroyWindow(handle);
         }
         private void ExecuteCallback(int id)
         {
@@ -69,6 +70,7 @@ namespace ObroVik.AddIns.XLConsolidate
         /// The callback is stored first, then a worker thread waits `delay` ms and posts its ID.
         /// The callback itself runs on the window's thread.
         /// </summary>
+        internal void PostCallback(AsyncHandler callback, object param, int delay) { PostCallback(string.Empty, callback, param, delay); }
         internal void PostCallback(string name, AsyncHandler callback, object param, int delay)
         {
             asyncCallBacks.Add(new AsyncProc(name, callback, param, procID));

@@ -3,7 +3,9 @@ using System.Windows.Forms;
 using ObroVik.AddIns.Common;
 using ObroVik.AddIns.XL;
 using ObroVik.AddIns.XLConsolidate.Localization;
-using ObroVik.AddIns.Templates.Localization;
+using messages = ObroVik.AddIns.Templates.Localization.messages;
+using ObroVik.AddIns.XLConsolidate.Classes;
+using ObroVik.AddIns.XLConsolidate.UI;
 
 namespace ObroVik.AddIns.XLConsolidate
 {

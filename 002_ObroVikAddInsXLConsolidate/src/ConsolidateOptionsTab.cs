@@ -5,6 +5,7 @@ namespace ObroVik.AddIns.XLConsolidate
   using ObroVik.AddIns.AdxControls;
   using ObroVik.AddIns.Templates;
   using ObroVik.AddIns.XLConsolidate.Classes;
+  using ObroVik.AddIns.XLConsolidate.UI;
 
   [System.Runtime.InteropServices.ComVisible(false)]
   public class ConsolidateOptionsTab : CustomTab

@@ -3,9 +3,10 @@ using System.Windows.Forms;
 using ObroVik.AddIns.Common;
 using ObroVik.AddIns.XL;
 using ObroVik.AddIns.XLConsolidate.Localization;
-using ObroVik.AddIns.XLConsolidate.Tabs;
-using ObroVik.AddIns.Templates.Localization;
+using messages = ObroVik.AddIns.Templates.Localization.messages;
 using Microsoft.Office.Interop.Excel;
+using ObroVik.AddIns.XLConsolidate.Classes;
+using ObroVik.AddIns.XLConsolidate.UI;
 
 namespace ObroVik.AddIns.XLConsolidate
 {

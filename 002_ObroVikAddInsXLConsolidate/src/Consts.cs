@@ -14,6 +14,13 @@ namespace ObroVik.AddIns.XLConsolidate
     {
         public const string LinkBuyPage = "https://www.vendor.example/go.php?to=cww15ev01&label=";
         internal const int TRIAL_MIN_DAYS_LEFT = 1;
+        internal const string msgAdxThreadError = "The licensing component of the add-in could not be loaded.";
+        internal const string AppBranding = "", AppBranding2 = "";
+        internal enum PRODUCT_OWNER { IxneNex, Partner }
+        internal const PRODUCT_OWNER ProductOwner = PRODUCT_OWNER.IxneNex;
+        internal static readonly Version ProductVersion = Assembly.GetExecutingAssembly().GetName().Version;
+        internal static readonly System.Collections.Generic.Dictionary<bool, string> RegSuffixes = new System.Collections.Generic.Dictionary<bool, string> { { true, string.Empty }, { false, " trial" } };
+        internal static string ProductHelpFilePath { get { return strings.ProductHelpLink; } }
 
         /// <summary>
         /// Does nothing when threadAction is null; otherwise the info object is disposed as soon as

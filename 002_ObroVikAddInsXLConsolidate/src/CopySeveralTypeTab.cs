@@ -3,10 +3,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Ablebits.Common.Win32.DPIAware;
 using ObroVik.AddIns.Templates.CustomControls;
-using ObroVik.MSO;
-using ObroVik.XL;
+using ObroVik.AddIns.XLConsolidate.Classes;
+using ObroVik.AddIns.XLConsolidate.UI;
 
 namespace ObroVik.AddIns.XLConsolidate
 {
@@ -44,7 +43,7 @@ namespace ObroVik.AddIns.XLConsolidate
             // ParentChanged hookup and the first radio sync run only after the constructor has
             // returned.
             owner.AsyncDispatcher.PostCallback(
-                new AdxHelper.AsyncHandler(param =>
+                new AsyncHandler(param =>
                 {
                     this.Initialize();
                 }), null, 50);

@@ -4,9 +4,8 @@ using ObroVik.AddIns.Common;
 using ObroVik.AddIns.Templates;
 using ObroVik.AddIns.XL;
 using ObroVik.AddIns.XLConsolidate.Localization;
-using ObroVik.MSO;
 using Microsoft.Office.Interop.Excel;
-using Ixnenex.Helper;
+using ObroVik.AddIns.XLConsolidate.Classes;
 using System.Runtime.InteropServices;
 
 
@@ -51,9 +50,9 @@ namespace ObroVik.AddIns.XLConsolidate
         public void Dispose()
         {
             if (topLeftCell != null)
-                Marshal.ReleaseComObject(topLeftCell);
+                adxUtils.ReleaseComObject(topLeftCell);
             if (baseTopLeftCell != null)
-                Marshal.ReleaseComObject(baseTopLeftCell);
+                adxUtils.ReleaseComObject(baseTopLeftCell);
         }
 
         /// <summary>
@@ -74,7 +73,7 @@ namespace ObroVik.AddIns.XLConsolidate
             if (rng != null)
             {
                 ExcelHelper.RangeSelect(rng);
-                Marshal.ReleaseComObject(rng);
+                adxUtils.ReleaseComObject(rng);
                 rng = null;
             }
         }
@@ -107,7 +106,7 @@ namespace ObroVik.AddIns.XLConsolidate
                             // limit being exceeded.
                             Range rsRange = baseTopLeftCell.Resize[visibleRowsCount, visibleColumnsCount];
                             rangeTo = rsRange.RangeOffset(offsetRows, offsetColumns);
-                            Marshal.ReleaseComObject(rsRange);
+                            adxUtils.ReleaseComObject(rsRange);
                         }
                         catch (Exception e)
                         {
@@ -202,8 +201,8 @@ namespace ObroVik.AddIns.XLConsolidate
                         if ((oldValue ?? String.Empty) == String.Empty || oldValue != colName)
                             ExcelHelper.CopyRange(rangeFrom, rangeTo, copyOption);
 
-                        Marshal.ReleaseComObject(rangeFrom);
-                        Marshal.ReleaseComObject(rangeTo);
+                        adxUtils.ReleaseComObject(rangeFrom);
+                        adxUtils.ReleaseComObject(rangeTo);
 
                         Range rngData = ExcelHelper.GetDataRange(column, headerRows);
                         if (rngData != null)
@@ -224,7 +223,7 @@ namespace ObroVik.AddIns.XLConsolidate
                                     rangeTo = ExcelHelper.GetNestedRange(destSheet.Cells, startRow + 1, column_name_index, endRow, column_name_index);
                                     ExcelHelper.CopyRange(visibleRange, rangeTo, copyOption);
                                     rangeTo.ColumnWidth = column.ColumnWidth;
-                                    Marshal.ReleaseComObject(rangeTo);
+                                    adxUtils.ReleaseComObject(rangeTo);
                                     
                                     // Columns can differ in visible length, so the row count grows
                                     // by the longest one rather than by the sum.
@@ -235,10 +234,10 @@ namespace ObroVik.AddIns.XLConsolidate
                                     adxExcelUtils.Application.excelApp.CutCopyMode = 0;
                                 }
                             });
-                            Marshal.ReleaseComObject(rngData);
+                            adxUtils.ReleaseComObject(rngData);
                         }
                         if (destSheet != null)
-                            Marshal.ReleaseComObject(destSheet);
+                            adxUtils.ReleaseComObject(destSheet);
                         
                         adxExcelUtils.Application.excelApp.CutCopyMode = 0;
                     }
@@ -272,7 +271,7 @@ namespace ObroVik.AddIns.XLConsolidate
             }
             finally
             {
-                Marshal.ReleaseComObject(rows);
+                adxUtils.ReleaseComObject(rows);
             }
             return res;
         }
@@ -293,7 +292,7 @@ namespace ObroVik.AddIns.XLConsolidate
             }
             finally
             {
-                Marshal.ReleaseComObject(columns);
+                adxUtils.ReleaseComObject(columns);
             }
             return res;
         }

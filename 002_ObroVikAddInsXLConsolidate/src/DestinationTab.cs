@@ -7,6 +7,8 @@ using ObroVik.AddIns.Templates.CustomControls;
 using ObroVik.AddIns.XLConsolidate.Localization;
 using ObroVik.AddIns.Templates;
 using Excel = Microsoft.Office.Interop.Excel;
+using ObroVik.AddIns.XLConsolidate.Classes;
+using ObroVik.AddIns.XLConsolidate.UI;
 
 namespace ObroVik.AddIns.XLConsolidate
 {

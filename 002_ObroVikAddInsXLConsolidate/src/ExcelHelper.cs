@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Microsoft.Office.Interop.Excel;
 using ObroVik.AddIns.XL;
 using ObroVik.AddIns.Common;
+using ObroVik.AddIns.XLConsolidate.Classes;
 
 namespace ObroVik.AddIns.XLConsolidate {
 
@@ -56,7 +57,7 @@ namespace ObroVik.AddIns.XLConsolidate {
           if (value != null) {
             result = value.ToString();
           }
-          Marshal.ReleaseComObject(item);
+          adxUtils.ReleaseComObject(item);
         }
       }
       catch (Exception) {
@@ -118,7 +119,7 @@ namespace ObroVik.AddIns.XLConsolidate {
         Sheets sheets = wb.Sheets;
         if (sheets != null) {
           result = (Worksheet)sheets.Add(Type.Missing, Type.Missing, 1, XlSheetType.xlWorksheet);
-          Marshal.ReleaseComObject(sheets);
+          adxUtils.ReleaseComObject(sheets);
         }
       }
       return result;
@@ -148,7 +149,7 @@ namespace ObroVik.AddIns.XLConsolidate {
             }
           }
         }
-        Marshal.ReleaseComObject(workbooks);
+        adxUtils.ReleaseComObject(workbooks);
       }
     }
 
@@ -170,13 +171,13 @@ namespace ObroVik.AddIns.XLConsolidate {
                   freeItem = callback(sheet);
                 }
                 if (freeItem) {
-                  Marshal.ReleaseComObject(item);
+                  adxUtils.ReleaseComObject(item);
                 }
               }
             }
           }
         }
-        Marshal.ReleaseComObject(sheets);
+        adxUtils.ReleaseComObject(sheets);
       }
     }
 
@@ -186,7 +187,7 @@ namespace ObroVik.AddIns.XLConsolidate {
         if (getWorkbooks != null) {
           getWorkbooks(wbooks);
         }
-        Marshal.ReleaseComObject(wbooks);
+        adxUtils.ReleaseComObject(wbooks);
       }
     }
 
@@ -200,7 +201,7 @@ namespace ObroVik.AddIns.XLConsolidate {
           callback(sheet);
           return true;
         });
-        Marshal.ReleaseComObject(wb);
+        adxUtils.ReleaseComObject(wb);
       }
     }
 
@@ -229,13 +230,13 @@ namespace ObroVik.AddIns.XLConsolidate {
             if (wnd.Visible) {
               result = true;
             }
-            Marshal.ReleaseComObject(wnd);
+            adxUtils.ReleaseComObject(wnd);
             if (result) {
               break;
             }
           }
         }
-        Marshal.ReleaseComObject(wind);
+        adxUtils.ReleaseComObject(wind);
       }
       return result;
     }
@@ -252,10 +253,10 @@ namespace ObroVik.AddIns.XLConsolidate {
             Worksheet sheet = sheets[2] as Worksheet;
             if (sheet != null) {
               sheet.Delete();
-              Marshal.ReleaseComObject(sheet);
+              adxUtils.ReleaseComObject(sheet);
             }
           }
-          Marshal.ReleaseComObject(sheets);
+          adxUtils.ReleaseComObject(sheets);
         }
       }
       finally {
@@ -281,7 +282,7 @@ namespace ObroVik.AddIns.XLConsolidate {
           if (rangeRows.Count <= top) {
             dy = rangeRows.Count - 1;
           }
-          Marshal.ReleaseComObject(rangeRows);
+          adxUtils.ReleaseComObject(rangeRows);
         }
       }
       if (left != 0) {
@@ -291,14 +292,14 @@ namespace ObroVik.AddIns.XLConsolidate {
           if (rangeCols.Count <= dx) {
             dx = rangeCols.Count - 1;
           }
-          Marshal.ReleaseComObject(rangeCols);
+          adxUtils.ReleaseComObject(rangeCols);
         }
       }
       // A zero delta passes Type.Missing, which leaves that dimension unchanged.
       Range resRange = range.Resize[dy != 0 ? (object)dy : Type.Missing, dx != 0 ? (object)dx : Type.Missing];
       if (resRange != null) {
         resizeRange = resRange.Offset[top != 0 ? (object)top : Type.Missing, left != 0 ? (object)left : Type.Missing];
-        Marshal.ReleaseComObject(resRange);
+        adxUtils.ReleaseComObject(resRange);
       }
       return resizeRange;
     }
@@ -315,9 +316,9 @@ namespace ObroVik.AddIns.XLConsolidate {
             if (callback != null) {
               callback(workbook, wSheet);
             }
-            Marshal.ReleaseComObject(workbook);
+            adxUtils.ReleaseComObject(workbook);
           }
-          Marshal.ReleaseComObject(wSheet);
+          adxUtils.ReleaseComObject(wSheet);
         }
       }
     }
@@ -327,7 +328,7 @@ namespace ObroVik.AddIns.XLConsolidate {
       Workbooks workbooks = xlApp.Workbooks;
       if (workbooks != null) {
         result = workbooks.Add();
-        Marshal.ReleaseComObject(workbooks);
+        adxUtils.ReleaseComObject(workbooks);
       }
       return result;
     }
@@ -337,8 +338,8 @@ namespace ObroVik.AddIns.XLConsolidate {
         Range cols = range.Columns;
         Range rows = range.Rows;
         callback(range.Row, range.Column, rows.Count, cols.Count);
-        Marshal.ReleaseComObject(rows);
-        Marshal.ReleaseComObject(cols);
+        adxUtils.ReleaseComObject(rows);
+        adxUtils.ReleaseComObject(cols);
       }
     }
 
@@ -456,15 +457,15 @@ namespace ObroVik.AddIns.XLConsolidate {
                     v_columns[1, c] = flag;
                   }
                 });
-                Marshal.ReleaseComObject(area);
+                adxUtils.ReleaseComObject(area);
               }
             }
-            Marshal.ReleaseComObject(areas);
+            adxUtils.ReleaseComObject(areas);
           }
           if (action != null) {
             action(rowsm, new RangeMask(v_rows, v_columns), rowsCount, columnsCount);
           }
-          Marshal.ReleaseComObject(rowsm);
+          adxUtils.ReleaseComObject(rowsm);
         }
       }
     }
@@ -475,7 +476,7 @@ namespace ObroVik.AddIns.XLConsolidate {
         Range rows = range.Cells;
         if (rows != null) {
           result = (rows.Count <= 1);
-          Marshal.ReleaseComObject(rows);
+          adxUtils.ReleaseComObject(rows);
         }
       }
       return result;
@@ -487,7 +488,7 @@ namespace ObroVik.AddIns.XLConsolidate {
         Worksheet sheet = range.Worksheet;
         if (sheet != null) {
           result = sheet.ProtectContents;
-          Marshal.ReleaseComObject(sheet);
+          adxUtils.ReleaseComObject(sheet);
         }
       }
       return result;
@@ -517,10 +518,10 @@ namespace ObroVik.AddIns.XLConsolidate {
             Range resRange = range.Resize[1, Type.Missing];
             if (resRange != null) {
               rangeFirst = resRange.Offset[headerRows, Type.Missing];
-              Marshal.ReleaseComObject(resRange);
+              adxUtils.ReleaseComObject(resRange);
             }
           }
-          Marshal.ReleaseComObject(rangeTmp);
+          adxUtils.ReleaseComObject(rangeTmp);
         }
       }
       return rangeFirst;
@@ -536,10 +537,10 @@ namespace ObroVik.AddIns.XLConsolidate {
             Range resRange = range.Resize[rangeTmp.Count - headerRows, Type.Missing];
             if (resRange != null) {
               dataRange = resRange.Offset[headerRows, Type.Missing];
-              Marshal.ReleaseComObject(resRange);
+              adxUtils.ReleaseComObject(resRange);
             }
           }
-          Marshal.ReleaseComObject(rangeTmp);
+          adxUtils.ReleaseComObject(rangeTmp);
         }
       }
       return dataRange;
@@ -554,7 +555,7 @@ namespace ObroVik.AddIns.XLConsolidate {
           if (row <= rangeRows.Count) {
             rangeRow = range.Rows[row, Type.Missing] as Range;
           }
-          Marshal.ReleaseComObject(rangeRows);
+          adxUtils.ReleaseComObject(rangeRows);
         }
       }
       return rangeRow;
@@ -571,10 +572,10 @@ namespace ObroVik.AddIns.XLConsolidate {
         newRange = range.Range[rangeFirst, rangeLast];
       }
       if (rangeFirst != null) {
-        Marshal.ReleaseComObject(rangeFirst);
+        adxUtils.ReleaseComObject(rangeFirst);
       }
       if (rangeLast != null) {
-        Marshal.ReleaseComObject(rangeLast);
+        adxUtils.ReleaseComObject(rangeLast);
       }
       return newRange;
     }
@@ -589,7 +590,7 @@ namespace ObroVik.AddIns.XLConsolidate {
             }
           }
           finally {
-            Marshal.ReleaseComObject(wSheet);
+            adxUtils.ReleaseComObject(wSheet);
           }
         }
       }
@@ -605,7 +606,7 @@ namespace ObroVik.AddIns.XLConsolidate {
             }
           }
           finally {
-            Marshal.ReleaseComObject(wSheet);
+            adxUtils.ReleaseComObject(wSheet);
           }
         }
       }
@@ -618,7 +619,7 @@ namespace ObroVik.AddIns.XLConsolidate {
           if (callBack != null) {
             callBack(wBook);
           }
-          Marshal.ReleaseComObject(wBook);
+          adxUtils.ReleaseComObject(wBook);
         }
       }
     }
@@ -639,14 +640,14 @@ namespace ObroVik.AddIns.XLConsolidate {
             bool release = true;
             bool cancel = action(column, i, ref release);
             if (release) {
-              Marshal.ReleaseComObject(column);
+              adxUtils.ReleaseComObject(column);
             }
             if (cancel) {
               break;
             }
           }
         }
-        Marshal.ReleaseComObject(columns);
+        adxUtils.ReleaseComObject(columns);
       }
     }
 
@@ -655,7 +656,7 @@ namespace ObroVik.AddIns.XLConsolidate {
       Range cell = column.Cells[row, 1] as Range;
       if (cell != null) {
         columnName = GetCellValue(CellValue.GetValue(cell));
-        Marshal.ReleaseComObject(cell);
+        adxUtils.ReleaseComObject(cell);
       }
       return columnName;
     }
@@ -682,7 +683,7 @@ namespace ObroVik.AddIns.XLConsolidate {
           Range rangeEx = GetResizeRange(selection, dx, dy);
           if (rangeEx != null) {
             adxRangeUtils.RangeSelect(rangeEx);
-            Marshal.ReleaseComObject(rangeEx);
+            adxUtils.ReleaseComObject(rangeEx);
           }
           return;
         }
@@ -717,7 +718,7 @@ namespace ObroVik.AddIns.XLConsolidate {
             }
             finally {
               if ((book != null) && freeComObject) {
-                Marshal.ReleaseComObject(book);
+                adxUtils.ReleaseComObject(book);
                 book = null;
               }
             }
@@ -728,7 +729,7 @@ namespace ObroVik.AddIns.XLConsolidate {
             getError(ex.Message);
           }
         }
-        Marshal.ReleaseComObject(workbooks);
+        adxUtils.ReleaseComObject(workbooks);
       }
       return wb;
     }
@@ -773,14 +774,14 @@ namespace ObroVik.AddIns.XLConsolidate {
           if (result && checkIntersect) {
             Range r = xlApp.Intersect(range, filter.Range);
             if (r != null) {
-              Marshal.ReleaseComObject(r);
+              adxUtils.ReleaseComObject(r);
             } else {
               result = false;
             }
           }
-          Marshal.ReleaseComObject(filter);
+          adxUtils.ReleaseComObject(filter);
         }
-        Marshal.ReleaseComObject(table);
+        adxUtils.ReleaseComObject(table);
       } else {
         Worksheet sheet = range.Worksheet;
         if (sheet != null) {
@@ -791,14 +792,14 @@ namespace ObroVik.AddIns.XLConsolidate {
             if (result && checkIntersect) {
               Range r = xlApp.Intersect(range, filter.Range);
               if (r != null) {
-                Marshal.ReleaseComObject(r);
+                adxUtils.ReleaseComObject(r);
               } else {
                 result = false;
               }
             }
-            Marshal.ReleaseComObject(filter);
+            adxUtils.ReleaseComObject(filter);
           }
-          Marshal.ReleaseComObject(sheet);
+          adxUtils.ReleaseComObject(sheet);
         }
       }
       return result;
@@ -838,7 +839,7 @@ namespace ObroVik.AddIns.XLConsolidate {
             Worksheet wsDst = dstRange.Worksheet as Worksheet;
             adxRangeUtils.RangeSelect(dstRange);
             wsDst.Paste(Type.Missing, true);
-            Marshal.ReleaseComObject(wsDst);
+            adxUtils.ReleaseComObject(wsDst);
           }  else {
             string formula = GetRelativeLinkFormulaR1C1(srcRange, dstRange, copyOption.AbsoluteLink);
             adxRangeUtils.set_FormulaR1C1(dstRange, formula);
@@ -886,7 +887,7 @@ namespace ObroVik.AddIns.XLConsolidate {
         if (getLastCell != null) {
           getLastCell(endCell);
         }
-        Marshal.ReleaseComObject(endCell);
+        adxUtils.ReleaseComObject(endCell);
       }
     }
 
@@ -914,10 +915,10 @@ namespace ObroVik.AddIns.XLConsolidate {
       }
       finally {
         if (shWorksheet != null) {
-          Marshal.ReleaseComObject(shWorksheet);
+          adxUtils.ReleaseComObject(shWorksheet);
         }
         if (wkbWorkbook != null) {
-          Marshal.ReleaseComObject(wkbWorkbook);
+          adxUtils.ReleaseComObject(wkbWorkbook);
         }
       }
     }

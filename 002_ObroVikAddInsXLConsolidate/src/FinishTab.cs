@@ -6,6 +6,8 @@ using System.Runtime.InteropServices;
 using ObroVik.AddIns.AdxControls;
 using ObroVik.AddIns.Templates.CustomControls;
 using ObroVik.AddIns.XLConsolidate.Localization;
+using ObroVik.AddIns.XLConsolidate.Classes;
+using ObroVik.AddIns.XLConsolidate.UI;
 
 namespace ObroVik.AddIns.XLConsolidate
 {

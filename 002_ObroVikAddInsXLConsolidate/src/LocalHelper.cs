@@ -4,7 +4,7 @@ using System.IO;
 
 using Microsoft.Office.Interop.Excel;
 
-using ObroVik.AddIns.Common.XL;
+using ObroVik.AddIns.XL;
 
 namespace ObroVik.AddIns.XLConsolidate
 {

@@ -16,7 +16,7 @@ namespace ObroVik.AddIns.XLConsolidate
         /// </summary>
         public void Dispose()
         {
-            if ( savedSelectedRange != null ) Marshal.ReleaseComObject(savedSelectedRange);
+            if ( savedSelectedRange != null ) ObroVik.AddIns.Common.adxUtils.ReleaseComObject(savedSelectedRange);
             savedSelectedRange = null;
         }
     }

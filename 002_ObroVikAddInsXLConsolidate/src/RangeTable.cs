@@ -39,7 +39,7 @@ namespace ObroVik.AddIns.XLConsolidate
                 // The setter owns the COM reference: assigning a new value, or null, releases the
                 // previous range.
                 if (headerRowRange != null)
-                    Marshal.ReleaseComObject(headerRowRange);
+                    adxUtils.ReleaseComObject(headerRowRange);
                 headerRowRange = value;
             }
         }
@@ -56,7 +56,7 @@ namespace ObroVik.AddIns.XLConsolidate
             set
             {
                 if (dataBodyRange != null)
-                    Marshal.ReleaseComObject(dataBodyRange);
+                    adxUtils.ReleaseComObject(dataBodyRange);
                 dataBodyRange = value;
             }
         }
@@ -73,7 +73,7 @@ namespace ObroVik.AddIns.XLConsolidate
             set
             {
                 if (actualRange != null)
-                    Marshal.ReleaseComObject(actualRange);
+                    adxUtils.ReleaseComObject(actualRange);
                 actualRange = value;
             }
         }
@@ -93,9 +93,9 @@ namespace ObroVik.AddIns.XLConsolidate
                     // Only the part of the given range that lies inside the used range is kept, so
                     // empty margins are not treated as data.
                     ActualRange = adxExcelUtils.Application.Intersect(range, usedRange);
-                    Marshal.ReleaseComObject(usedRange);
+                    adxUtils.ReleaseComObject(usedRange);
                 }
-                Marshal.ReleaseComObject(worksheet);
+                adxUtils.ReleaseComObject(worksheet);
             }
                 
             if (ActualRange != null)
@@ -115,7 +115,7 @@ namespace ObroVik.AddIns.XLConsolidate
                         HeaderRowRange = table.Get_HeaderRowRange();
                     if (table.GetListRowsCount() > 0)
                         DataBodyRange = table.Get_DataBodyRange();
-                    Marshal.ReleaseComObject(table);
+                    adxUtils.ReleaseComObject(table);
                 }
                 else 
                 {

@@ -7,10 +7,9 @@ using ObroVik.AddIns.Templates.CustomControls;
 using ObroVik.AddIns.Templates;
 using ObroVik.AddIns.Common;
 using System.Drawing;
-using ObroVik.AddIns.Controls;
 using ObroVik.AddIns.XLConsolidate.Localization;
 using ObroVik.AddIns.Styles;
-using ObroVik.AddIns.XLConsolidate.Source;
+using ObroVik.AddIns.XLConsolidate.UI;
 
 namespace ObroVik.AddIns.XLConsolidate
 {

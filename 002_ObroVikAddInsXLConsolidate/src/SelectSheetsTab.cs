@@ -10,11 +10,9 @@ using AdxHelper;
 
 using ObroVik.AddIns.AdxControls;
 using ObroVik.AddIns.Common;
-using ObroVik.AddIns.Controllers;
 using ObroVik.AddIns.Templates;
 using ObroVik.AddIns.Templates.CustomControls;
 using ObroVik.AddIns.XL;
-using ObroVik.AddIns.XL.NativeAPI;
 using ObroVik.AddIns.XLConsolidate.Localization;
 
 using ExcelDataReader;
@@ -22,6 +20,7 @@ using ExcelDataReader.Core;
 
 using Microsoft.Office.Interop.Excel;
 using ObroVik.NativeMethods;
+using ObroVik.AddIns.XLConsolidate.UI;
 
 namespace ObroVik.AddIns.XLConsolidate
 {

@@ -8,7 +8,7 @@ using ObroVik.AddIns.XL;
 using ObroVik.AddIns.Templates;
 using ObroVik.AddIns.Common;
 using System.Drawing;
-using ObroVik.AddIns.Controllers;
+using ObroVik.AddIns.XLConsolidate.Classes;
 
 namespace ObroVik.AddIns.XLConsolidate
 {
@@ -155,10 +155,10 @@ namespace ObroVik.AddIns.XLConsolidate
                             finally
                             {
                                 if (lastSheet != null)
-                                    Marshal.ReleaseComObject(lastSheet);
+                                    adxUtils.ReleaseComObject(lastSheet);
                                 if (firstSheet != null)
-                                    Marshal.ReleaseComObject(firstSheet);
-                                Marshal.ReleaseComObject(sheets);
+                                    adxUtils.ReleaseComObject(firstSheet);
+                                adxUtils.ReleaseComObject(sheets);
                             }
                         }
                     }
@@ -180,7 +180,7 @@ namespace ObroVik.AddIns.XLConsolidate
                                 sheet = (Worksheet)sheets.Add(Missing.Value, sheets[sheets.Count], Missing.Value, XlSheetType.xlWorksheet);
                             }
 
-                            Marshal.ReleaseComObject(sheets);
+                            adxUtils.ReleaseComObject(sheets);
                         }
                     }
                     break;
@@ -192,7 +192,7 @@ namespace ObroVik.AddIns.XLConsolidate
                         if (range != null)
                         {
                             sheet = range.Worksheet;
-                            Marshal.ReleaseComObject(range);
+                            adxUtils.ReleaseComObject(range);
                         }
                     }
                     break;
@@ -409,7 +409,7 @@ namespace ObroVik.AddIns.XLConsolidate
                 // callers drop it.
                 if (this.sheet != null)
                 {
-                    Marshal.ReleaseComObject(this.sheet);
+                    adxUtils.ReleaseComObject(this.sheet);
                 }
                 this.sheet = value;
             }
@@ -538,7 +538,7 @@ namespace ObroVik.AddIns.XLConsolidate
 
                                   // The displayed cell text is tried first. The raw value is used
                                   // only when no text is available.
-                                  var firstRowCell = ExcelHelper.GetCellText(firstRowRange, firstRowNumber, columnHeaderRowNumber);
+                                  object firstRowCell = ExcelHelper.GetCellText(firstRowRange, firstRowNumber, columnHeaderRowNumber);
                                   if (firstRowCell == null)
                                   {
                                       firstRowCell = listFirstRow != null ? listFirstRow[firstRowNumber, columnHeaderRowNumber] : null;
@@ -556,8 +556,8 @@ namespace ObroVik.AddIns.XLConsolidate
                       }
                     );
                 }
-                if (headerRange != null) Marshal.ReleaseComObject(headerRange);
-                if (firstRowRange != null) Marshal.ReleaseComObject(firstRowRange);
+                if (headerRange != null) adxUtils.ReleaseComObject(headerRange);
+                if (firstRowRange != null) adxUtils.ReleaseComObject(firstRowRange);
             }
         }
 
@@ -575,7 +575,7 @@ namespace ObroVik.AddIns.XLConsolidate
                     {
                         FillColumnNames(this.rangeColumns, table);
                     }
-                    Marshal.ReleaseComObject(table);
+                    adxUtils.ReleaseComObject(table);
                 }
             }
         }
@@ -600,7 +600,7 @@ namespace ObroVik.AddIns.XLConsolidate
                             if (force)
                                 this.RangeIsValid = false;
                         }
-                        Marshal.ReleaseComObject(range);
+                        adxUtils.ReleaseComObject(range);
                     }
                     else if (force)
                     {
@@ -672,7 +672,7 @@ namespace ObroVik.AddIns.XLConsolidate
                         table = ExcelAutoSelect.GetTableRange(AddinManager.Getinstance().ExcelApp);
                         if (table != null && ExcelHelper.IsSingleCell(table))
                         {
-                            Marshal.ReleaseComObject(table);
+                            adxUtils.ReleaseComObject(table);
                             table = null;
 
                             range = this.Sheet.UsedRange;
@@ -683,7 +683,7 @@ namespace ObroVik.AddIns.XLConsolidate
                         }
                     }
                     if (range != null)
-                        Marshal.ReleaseComObject(range);
+                        adxUtils.ReleaseComObject(range);
                 }
 
                 if (table != null)
@@ -701,7 +701,7 @@ namespace ObroVik.AddIns.XLConsolidate
             {
                 if (getTable != null)
                     getTable(table, this.Wrapper.LocalAddressAbsolute);
-                Marshal.ReleaseComObject(table);
+                adxUtils.ReleaseComObject(table);
             }
         }
 
@@ -800,7 +800,7 @@ namespace ObroVik.AddIns.XLConsolidate
                 {
                     this.DestRange.CopyByColumns(newRange, copyOption, columnNames, e);
                 });
-                Marshal.ReleaseComObject(sourceRange);
+                adxUtils.ReleaseComObject(sourceRange);
                 Utils.ReleaseMemory();
 
                 // A cancelled copy does not count as a block, so the next block gets no blank row
@@ -859,19 +859,19 @@ namespace ObroVik.AddIns.XLConsolidate
 
                                             copyOption.DataCopyMode = mode;
                                             processed = true;
-                                            Marshal.ReleaseComObject(newR);
+                                            adxUtils.ReleaseComObject(newR);
                                         }
-                                        Marshal.ReleaseComObject(newRange);
+                                        adxUtils.ReleaseComObject(newRange);
                                     }
                                 });
 
-                                Marshal.ReleaseComObject(sheet);
+                                adxUtils.ReleaseComObject(sheet);
                             }
                         }
                         finally
                         {
                             book.Close(false);
-                            Marshal.ReleaseComObject(book);
+                            adxUtils.ReleaseComObject(book);
                         }
                     }
                 }

@@ -9,7 +9,12 @@ namespace ObroVik.AddIns.XLConsolidate.Classes
         CopyToOneSheet = 2,
         CopyToOneSheetPerBook = 3,
         CopyAndGroupSameNameSheet = 4,
-        CopySheetsToOneBook = 5
+        CopySheetsToOneBook = 5,
+        CombineToOneSheet = 6,
+        CopySeveralRows = CopyToOneSheetPerBook,
+        CopySeveralColumns = CopyAndGroupSameNameSheet,
+        CopySeveralRowsColumns = CopySheetsToOneBook,
+        CopySeveralJoinAll = CopyToOneSheet
     }
     public enum CopyDestination
     {

@@ -73,5 +73,5 @@ namespace ObroVik.AddIns.XLConsolidate.UI
     }
 
     [System.Runtime.InteropServices.ComVisible(false)]
-    public enum WizardType { Consolidate, Combine, CopySeveral };    
+    public enum WizardType { Consolidate, Combine, CopySeveral, Copy1Several, Copy2Several, Copy3Several, Copy4Several, ConsolidateFrom, CombineFrom, Copy1From, Copy2From, Copy3From, Copy4From };    
 }

@@ -1,6 +1,7 @@
 using System;
 using ObroVik.AddIns.Common.XL;
 using ObroVik.AddIns.Common;
+using ObroVik.AddIns.XL;
 using Microsoft.Office.Interop.Excel;
 
 namespace ObroVik.AddIns.Common.XL
