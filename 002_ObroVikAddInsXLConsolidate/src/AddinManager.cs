@@ -261,7 +261,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 						// The selection is released whether or not it cast to a Range, so every
 						// COM object returned by InputBox is freed here; the wizard must not keep
 						// the reference past DoRangeSelected.
-						System.Runtime.InteropServices.Marshal.ReleaseComObject(selection);
+						adxUtils.ReleaseComObject(selection);
 					}
 				} catch (Exception unhandledException) {
 					// Failures here are only logged, since an exception escaping a delegate raised

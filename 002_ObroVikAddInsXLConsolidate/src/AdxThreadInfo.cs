@@ -82,7 +82,7 @@ namespace ObroVik.AddIns.XLConsolidate
             if (appObject != null)
             {
                 appObject.Method3();
-                Marshal.ReleaseComObject(appObject);
+                ObroVik.AddIns.Common.adxUtils.ReleaseComObject(appObject);
                 appObject = null;
             }
         }

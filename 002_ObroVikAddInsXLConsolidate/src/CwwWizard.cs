@@ -385,7 +385,7 @@ namespace ObroVik.AddIns.XLConsolidate
         finally
         {
           if (activeSheet != null)
-            Marshal.ReleaseComObject(activeSheet);
+            adxUtils.ReleaseComObject(activeSheet);
 
           activeSheet = null;
         }
@@ -546,12 +546,12 @@ namespace ObroVik.AddIns.XLConsolidate
           if (workbook != null)
           {
             adxWorksheetUtils.Activate(workbook);
-            Marshal.ReleaseComObject(workbook);
+            adxUtils.ReleaseComObject(workbook);
           }
         }
         adxWorksheetUtils.Activate(worksheet);
         ARange.Select();
-        Marshal.ReleaseComObject(worksheet);
+        adxUtils.ReleaseComObject(worksheet);
       }
     }
 
@@ -597,7 +597,7 @@ namespace ObroVik.AddIns.XLConsolidate
             }
             finally
             {
-              Marshal.ReleaseComObject(range);
+              adxUtils.ReleaseComObject(range);
             }
           }
         }
@@ -606,7 +606,7 @@ namespace ObroVik.AddIns.XLConsolidate
       {
         if (editRange != null)
         {
-          Marshal.ReleaseComObject(editRange);
+          adxUtils.ReleaseComObject(editRange);
           editRange = null;
         }
 

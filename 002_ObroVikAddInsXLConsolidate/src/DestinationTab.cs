@@ -265,7 +265,7 @@ namespace ObroVik.AddIns.XLConsolidate
         {
           if (getRange != null)
             getRange(range);
-          System.Runtime.InteropServices.Marshal.ReleaseComObject(range);
+          adxUtils.ReleaseComObject(range);
         }
       }
       catch (Exception)
@@ -368,7 +368,7 @@ namespace ObroVik.AddIns.XLConsolidate
       {
         textBoxDestRange.Text = ExcelHelper.GetAddressLocal(AddinManager.Getinstance().ExcelApp, cell, true);
         owner.SelectRange(range);
-        System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
+        adxUtils.ReleaseComObject(cell);
       }
     }
 

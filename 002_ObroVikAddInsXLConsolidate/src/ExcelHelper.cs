@@ -767,9 +767,9 @@ namespace ObroVik.AddIns.XLConsolidate {
       if (table != null) {
         // These are read by late binding through GetPropertyA, and a missing or non-boolean
         // FilterMode counts as not filtered.
-        AutoFilter filter = table.GetPropertyA("AutoFilter", BindingFlags.Instance | BindingFlags.GetProperty) as AutoFilter;
+        AutoFilter filter = table.GetPropertyA("AutoFilter", BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty) as AutoFilter;
         if (filter != null) {
-          bool? f = filter.GetPropertyA("FilterMode", BindingFlags.Instance | BindingFlags.GetProperty) as bool?;
+          bool? f = filter.GetPropertyA("FilterMode", BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty) as bool?;
           result = f != null ? f.Value : false;
           if (result && checkIntersect) {
             Range r = xlApp.Intersect(range, filter.Range);
@@ -787,7 +787,7 @@ namespace ObroVik.AddIns.XLConsolidate {
         if (sheet != null) {
           AutoFilter filter = sheet.AutoFilter;
           if (filter != null) {
-            bool? f = filter.GetPropertyA("FilterMode", BindingFlags.Instance | BindingFlags.GetProperty) as bool?;
+            bool? f = filter.GetPropertyA("FilterMode", BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty) as bool?;
             result = f != null ? f.Value : false;
             if (result && checkIntersect) {
               Range r = xlApp.Intersect(range, filter.Range);

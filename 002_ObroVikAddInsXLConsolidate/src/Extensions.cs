@@ -12,7 +12,7 @@ namespace ObroVik.AddIns.XLConsolidate
         /// member, is swallowed and null is returned, so null can mean either failure or a real
         /// null value.
         /// </summary>
-        public static object GetPropertyA(this object obj, string name, BindingFlags flags = BindingFlags.Instance | BindingFlags.GetProperty)
+        public static object GetPropertyA(this object obj, string name, BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty)
         {
             object propertyValue = null;
 

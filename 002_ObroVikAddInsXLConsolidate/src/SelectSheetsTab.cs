@@ -193,7 +193,7 @@ namespace ObroVik.AddIns.XLConsolidate
 								{
 									_failedRangeNode = sheetNode;
 								}
-								Marshal.ReleaseComObject(table);
+								adxUtils.ReleaseComObject(table);
 							}
 						}
 					}
@@ -395,7 +395,7 @@ namespace ObroVik.AddIns.XLConsolidate
 								{
 									if (excelBook != null)
 									{
-										Marshal.ReleaseComObject(excelBook);
+										adxUtils.ReleaseComObject(excelBook);
 									}
 									excelBook = null;
 								}
@@ -441,13 +441,13 @@ namespace ObroVik.AddIns.XLConsolidate
 					{
 						if (excelSheet != null)
 						{
-							Marshal.ReleaseComObject(excelSheet);
+							adxUtils.ReleaseComObject(excelSheet);
 						}
 						excelSheet = null;
 					}
 					if (!isValid)
 					{
-						Marshal.ReleaseComObject(owner.localOptions.savedSelectedRange);
+						adxUtils.ReleaseComObject(owner.localOptions.savedSelectedRange);
 						owner.localOptions.savedSelectedRange = null;
 					}
 				}
@@ -460,7 +460,7 @@ namespace ObroVik.AddIns.XLConsolidate
 			{
 				if (books != null)
 				{
-					Marshal.ReleaseComObject(books);
+					adxUtils.ReleaseComObject(books);
 				}
 				books = null;
 				tree.EndLoadNodes();
@@ -524,7 +524,7 @@ namespace ObroVik.AddIns.XLConsolidate
 						if (table != null)
 						{
 							owner.SelectRange(table);
-							Marshal.ReleaseComObject(table);
+							adxUtils.ReleaseComObject(table);
 						}
 					}
 				}
@@ -597,7 +597,7 @@ namespace ObroVik.AddIns.XLConsolidate
 			{
 				if (table != null)
 				{
-					Marshal.ReleaseComObject(table);
+					adxUtils.ReleaseComObject(table);
 				}
 				table = null;
 			}
@@ -645,7 +645,7 @@ namespace ObroVik.AddIns.XLConsolidate
 					{
 						if (table != null)
 						{
-							Marshal.ReleaseComObject(table);
+							adxUtils.ReleaseComObject(table);
 						}
 						table = null;
 					}
@@ -683,7 +683,7 @@ namespace ObroVik.AddIns.XLConsolidate
 				{
 					sheetName = (string)activeSheet.GetType().InvokeMember("Name",
 					System.Reflection.BindingFlags.GetProperty, null, activeSheet, null);
-					Marshal.ReleaseComObject(activeSheet);
+					adxUtils.ReleaseComObject(activeSheet);
 				}
 			});
 
@@ -1205,7 +1205,7 @@ namespace ObroVik.AddIns.XLConsolidate
 			{
 				if (selectedRange != null)
 				{
-					Marshal.ReleaseComObject(selectedRange);
+					adxUtils.ReleaseComObject(selectedRange);
 				}
 				selectedRange = null;
 			}

@@ -91,15 +91,13 @@ namespace ObroVik.AddIns.XL
             }
         }
 
-        public CultureInfo excelCulture
-        {
-            get { return new CultureInfo(this.excelApp.LanguageSettings.get_LanguageID(MsoAppLanguageID.msoLanguageIDUI)); }
-        }
+        public CultureInfo excelCulture => new CultureInfo(this.excelApp.LanguageSettings.get_LanguageID(MsoAppLanguageID.msoLanguageIDUI));
 
-        public string ProductVersion { get { return this.excelApp.Version; } }
-        public string ProductName { get { return "Microsoft Excel " + this.HelpUrlOfficeVersion; } }
-        public string ProductServicePack { get { return string.Empty; } }
-        public bool Is64bit { get { return Environment.Is64BitProcess; } }
+        public string ProductVersion => this.excelApp.Version;
+        public string ProductName => "Microsoft Excel " + this.HelpUrlOfficeVersion;
+        // Excel's object model tells no service pack.
+        public string ProductServicePack => string.Empty;
+        public bool Is64bit => Environment.Is64BitProcess;
 
         /// <summary>
         /// The release year that names the version in help addresses, e.g. "2016".
@@ -140,50 +138,20 @@ namespace ObroVik.AddIns.XL
             }
         }
 
-        public bool EnableEvents
-        {
-            get { return this.excelApp.EnableEvents; }
-            set { this.excelApp.EnableEvents = value; }
-        }
-
-        public bool ScreenUpdating
-        {
-            get { return this.excelApp.ScreenUpdating; }
-            set { this.excelApp.ScreenUpdating = value; }
-        }
-
-        public bool DisplayAlerts
-        {
-            get { return this.excelApp.DisplayAlerts; }
-            set { this.excelApp.DisplayAlerts = value; }
-        }
-
-        public XlCalculation Calculation
-        {
-            get { return this.excelApp.Calculation; }
-            set { this.excelApp.Calculation = value; }
-        }
-
-        public object StatusBar
-        {
-            get { return this.excelApp.StatusBar; }
-            set { this.excelApp.StatusBar = value; }
-        }
-
-        public XlReferenceStyle ReferenceStyle { get { return this.excelApp.ReferenceStyle; } }
-        public Workbooks Workbooks { get { return this.excelApp.Workbooks; } }
-        public Workbook ActiveWorkbook { get { return this.excelApp.ActiveWorkbook; } }
-        public object ActiveSheet { get { return this.excelApp.ActiveSheet; } }
-
+        public bool EnableEvents { get => this.excelApp.EnableEvents; set => this.excelApp.EnableEvents = value; }
+        public bool ScreenUpdating { get => this.excelApp.ScreenUpdating; set => this.excelApp.ScreenUpdating = value; }
+        public bool DisplayAlerts { get => this.excelApp.DisplayAlerts; set => this.excelApp.DisplayAlerts = value; }
+        public XlCalculation Calculation { get => this.excelApp.Calculation; set => this.excelApp.Calculation = value; }
+        public object StatusBar { get => this.excelApp.StatusBar; set => this.excelApp.StatusBar = value; }
+        public XlReferenceStyle ReferenceStyle => this.excelApp.ReferenceStyle;
+        public Workbooks Workbooks => this.excelApp.Workbooks;
+        public Workbook ActiveWorkbook => this.excelApp.ActiveWorkbook;
+        public object ActiveSheet => this.excelApp.ActiveSheet;
         /// <summary>
         /// The selection when it is a range of cells, else null.
         /// </summary>
-        public Range Selection { get { return this.excelApp.Selection as Range; } }
-
-        public Range Intersect(Range range1, Range range2)
-        {
-            return this.excelApp.Intersect(range1, range2);
-        }
+        public Range Selection => this.excelApp.Selection as Range;
+        public Range Intersect(Range range1, Range range2) => this.excelApp.Intersect(range1, range2);
 
         /// <summary>
         /// Converts an address (or formula) from one reference style to the other.

@@ -206,90 +206,24 @@ namespace ObroVik.AddIns.XL
     [ComVisible(false)]
     public static class XLExtensions
     {
-        public static Range RangeByAddressLocal(this string address)
-        {
-            return adxRangeUtils.RangeByAddressLocal(address);
-        }
-
-        public static string GetLocalAddress(this Range range, bool external)
-        {
-            return range.get_AddressLocal(true, true, adxExcelUtils.Application.ReferenceStyle, external);
-        }
-
-        public static Range RangeByPos(this Worksheet sheet, adxRangeUtils.TExcelRangePos pos)
-        {
-            return sheet.Range[sheet.Cells[pos.Row1, pos.Column1], sheet.Cells[pos.Row2, pos.Column2]];
-        }
-
-        public static int RowsCount(this Worksheet sheet)
-        {
-            return sheet.Rows.Count;
-        }
-
-        public static int ColumnsCount(this Worksheet sheet)
-        {
-            return sheet.Columns.Count;
-        }
-
-        public static bool IsEmptyValuesRange(this Range range)
-        {
-            return adxRangeUtils.IsEmptyValuesRange(range);
-        }
-
-        public static bool RangeHasData(this Range range)
-        {
-            return !adxRangeUtils.IsEmptyValuesRange(range);
-        }
-
-        public static bool IsSingleCellRange(this Range range)
-        {
-            return range.Rows.Count == 1 && range.Columns.Count == 1;
-        }
-
-        public static void RangeSelect(this Range range)
-        {
-            adxRangeUtils.RangeSelect(range);
-        }
-
-        public static Range RangeOffset(this Range range, int rows, int columns)
-        {
-            return range.Offset[rows, columns];
-        }
-
-        public static bool HasListObject(this Range range)
-        {
-            return range.ListObject != null;
-        }
-
-        public static object GetListObject(this Range range)
-        {
-            return range.ListObject;
-        }
+        public static Range RangeByAddressLocal(this string address) => adxRangeUtils.RangeByAddressLocal(address);
+        public static string GetLocalAddress(this Range range, bool external) => range.get_AddressLocal(true, true, adxExcelUtils.Application.ReferenceStyle, external);
+        public static Range RangeByPos(this Worksheet sheet, adxRangeUtils.TExcelRangePos pos) => sheet.Range[sheet.Cells[pos.Row1, pos.Column1], sheet.Cells[pos.Row2, pos.Column2]];
+        public static int RowsCount(this Worksheet sheet) => sheet.Rows.Count;
+        public static int ColumnsCount(this Worksheet sheet) => sheet.Columns.Count;
+        public static bool IsEmptyValuesRange(this Range range) => adxRangeUtils.IsEmptyValuesRange(range);
+        public static bool RangeHasData(this Range range) => !adxRangeUtils.IsEmptyValuesRange(range);
+        public static bool IsSingleCellRange(this Range range) => range.Rows.Count == 1 && range.Columns.Count == 1;
+        public static void RangeSelect(this Range range) => adxRangeUtils.RangeSelect(range);
+        public static Range RangeOffset(this Range range, int rows, int columns) => range.Offset[rows, columns];
+        public static bool HasListObject(this Range range) => range.ListObject != null;
+        public static object GetListObject(this Range range) => range.ListObject;
 
         // A list object is read late-bound, as the callers hold it as an object.
-        public static bool HasHeaderRow(this object listObject)
-        {
-            return (bool)adxExcelUtils.GetProperty(listObject, "ShowHeaders");
-        }
-
-        public static Range Get_HeaderRowRange(this object listObject)
-        {
-            return adxExcelUtils.GetProperty(listObject, "HeaderRowRange") as Range;
-        }
-
-        public static Range Get_DataBodyRange(this object listObject)
-        {
-            return adxExcelUtils.GetProperty(listObject, "DataBodyRange") as Range;
-        }
-
-        public static int GetListRowsCount(this object listObject)
-        {
-            return (int)adxExcelUtils.GetProperty(adxExcelUtils.GetProperty(listObject, "ListRows"), "Count");
-        }
-
-        public static void ReleaseComObject(this object obj)
-        {
-            ObroVik.AddIns.Common.adxUtils.ReleaseComObject(obj);
-        }
+        public static bool HasHeaderRow(this object listObject) => (bool)adxExcelUtils.GetProperty(listObject, "ShowHeaders");
+        public static Range Get_HeaderRowRange(this object listObject) => adxExcelUtils.GetProperty(listObject, "HeaderRowRange") as Range;
+        public static Range Get_DataBodyRange(this object listObject) => adxExcelUtils.GetProperty(listObject, "DataBodyRange") as Range;
+        public static int GetListRowsCount(this object listObject) => (int)adxExcelUtils.GetProperty(adxExcelUtils.GetProperty(listObject, "ListRows"), "Count");
+        public static void ReleaseComObject(this object obj) => ObroVik.AddIns.Common.adxUtils.ReleaseComObject(obj);
     }
 }
