@@ -1,4 +1,3 @@
-using ObroVik.AddIns;
 using ObroVik.AddIns.AdxControls;
 using ObroVik.AddIns.Common;
 using ObroVik.AddIns.Templates.CustomControls;

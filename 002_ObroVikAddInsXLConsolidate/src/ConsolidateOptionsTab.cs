@@ -2,8 +2,6 @@ namespace ObroVik.AddIns.XLConsolidate
 {
   using System;
   using System.Windows.Forms;
-  using ObroVik.AddIns.AdxControls;
-  using ObroVik.AddIns.Templates;
   using ObroVik.AddIns.XLConsolidate.Classes;
   using ObroVik.AddIns.XLConsolidate.UI;
 

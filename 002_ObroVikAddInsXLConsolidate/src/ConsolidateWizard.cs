@@ -4,7 +4,6 @@ using ObroVik.AddIns.Common;
 using ObroVik.AddIns.XL;
 using ObroVik.AddIns.XLConsolidate.Localization;
 using messages = ObroVik.AddIns.Templates.Localization.messages;
-using Microsoft.Office.Interop.Excel;
 using ObroVik.AddIns.XLConsolidate.Classes;
 using ObroVik.AddIns.XLConsolidate.UI;
 

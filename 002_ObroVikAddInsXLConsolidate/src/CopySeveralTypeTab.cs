@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using ObroVik.AddIns.Templates.CustomControls;
 using ObroVik.AddIns.XLConsolidate.Classes;
 using ObroVik.AddIns.XLConsolidate.UI;
 

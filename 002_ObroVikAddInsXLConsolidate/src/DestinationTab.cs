@@ -1,11 +1,9 @@
 using System;
 using System.Windows.Forms;
-using ObroVik.AddIns.AdxControls;
 using ObroVik.AddIns.Common;
 using ObroVik.AddIns.XL;
 using ObroVik.AddIns.Templates.CustomControls;
 using ObroVik.AddIns.XLConsolidate.Localization;
-using ObroVik.AddIns.Templates;
 using Excel = Microsoft.Office.Interop.Excel;
 using ObroVik.AddIns.XLConsolidate.Classes;
 using ObroVik.AddIns.XLConsolidate.UI;

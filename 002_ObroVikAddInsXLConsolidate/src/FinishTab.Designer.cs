@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using ObroVik.AddIns.Templates.CustomControls;
 using System.Drawing;
-using ObroVik.AddIns.XLConsolidate.Localization;
 
 namespace ObroVik.AddIns.XLConsolidate
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using ObroVik.AddIns.AdxControls;
-using ObroVik.AddIns.Templates.CustomControls;
 using ObroVik.AddIns.XLConsolidate.Localization;
 using ObroVik.AddIns.XLConsolidate.Classes;
 using ObroVik.AddIns.XLConsolidate.UI;

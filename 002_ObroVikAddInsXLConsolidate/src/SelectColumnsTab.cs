@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using ObroVik.AddIns.AdxControls;
 using ObroVik.AddIns.XL;
-using ObroVik.AddIns.Templates.CustomControls;
 using ObroVik.AddIns.Templates;
 using ObroVik.AddIns.Common;
 using System.Drawing;
 using ObroVik.AddIns.XLConsolidate.Localization;
-using ObroVik.AddIns.Styles;
 using ObroVik.AddIns.XLConsolidate.UI;
 
 namespace ObroVik.AddIns.XLConsolidate

@@ -6,12 +6,9 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using AdxHelper;
-
 using ObroVik.AddIns.AdxControls;
 using ObroVik.AddIns.Common;
 using ObroVik.AddIns.Templates;
-using ObroVik.AddIns.Templates.CustomControls;
 using ObroVik.AddIns.XL;
 using ObroVik.AddIns.XLConsolidate.Localization;
 

@@ -146,7 +146,27 @@ namespace ObroVik.AddIns.AdxControls
       }
     }
 
+    /// <summary>
+    /// GrowOnly keeps the width the label is given and wraps its text to it, growing in height.
+    /// </summary>
     public AutoSizeMode AutoSizeMode { get; set; }
+
+    public new Size Size
+    {
+      get { return base.Size; }
+      set
+      {
+        base.Size = value;
+        if (AutoSizeMode == AutoSizeMode.GrowOnly) MaximumSize = new Size(value.Width, 0);
+      }
+    }
+
+    public override Size GetPreferredSize(Size proposedSize)
+    {
+      if (MaximumSize.Width <= 0) return base.GetPreferredSize(proposedSize);
+      Size text = TextRenderer.MeasureText(Text, Font, new Size(MaximumSize.Width - Padding.Horizontal, int.MaxValue), TextFormatFlags.WordBreak);
+      return new Size(Math.Min(text.Width + Padding.Horizontal, MaximumSize.Width), text.Height + Padding.Vertical);
+    }
   }
 
   [ToolboxItem(false)]

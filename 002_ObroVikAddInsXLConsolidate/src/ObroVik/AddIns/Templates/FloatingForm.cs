@@ -127,9 +127,9 @@ namespace ObroVik.AddIns.Templates
     private static readonly System.Collections.Generic.List<Form> disabledWindows = new System.Collections.Generic.List<Form>();
 
     /// <summary>
-    /// Disabling blocks the host's main windows (every open top window that is not one of the
-    /// add-in's own forms) while a wizard is up; enabling gives back those it blocked. A wizard
-    /// shown by ShowDialogEx enables them when it closes.
+    /// Disabling blocks the host's main windows (every shown top window that is neither one of the
+    /// add-in's forms nor a modal dialog) while a wizard is up; enabling gives back those it
+    /// blocked. A wizard shown by ShowDialogEx enables them when it closes.
     /// </summary>
     public static void EnableXlMainWindows(bool enable)
     {
@@ -141,7 +141,7 @@ namespace ObroVik.AddIns.Templates
         return;
       }
       foreach (Form window in Application.OpenForms)
-        if (!(window is FloatingForm) && window.Enabled && window.Owner == null && window.Visible)
+        if (!(window is FloatingForm) && window.Enabled && window.Owner == null && window.Visible && !window.Modal)
         {
           window.Enabled = false;
           disabledWindows.Add(window);
