@@ -63,13 +63,12 @@ namespace ObroVik.AddIns.XLConsolidate
 		    {
 				books = adxExcelUtils.Application.excelApp.Workbooks;
 			    // If any workbook is already open, nothing is opened. Otherwise the first source
-			    // book is opened, unless there are no source books or it is already open. The
-			    // collection is indexed from 1.
+			    // book is opened, unless there are no source books or it is already open.
 			    if (books.Count != 0) return;
 				if (this.ActionData.SourceBooks == null) return;
 				if (this.ActionData.SourceBooks.Count == 0) return;
-				if (this.ActionData.SourceBooks[1].IsOpened) return;
-				this.ActionData.SourceBooks[1].Open();
+				if (this.ActionData.SourceBooks[0].IsOpened) return;
+				this.ActionData.SourceBooks[0].Open();
 			}
 		    finally
 		    {
