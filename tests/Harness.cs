@@ -1,5 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ObroVik.AddIns.Templates;
 using ObroVik.AddIns.XLConsolidate;
+using ObroVik.AddIns.XLConsolidate.UI;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
 
@@ -49,6 +55,75 @@ namespace Tests
         }
 
         internal static object[][] Rows(params object[][] rows) { return rows; }
+
+        /// <summary>The wizard as AddinManager.runWizard creates it, behind its licence check.</summary>
+        internal static CwwWizard Wizard(WizardType type)
+        {
+            AddinManager.CurrentWizardType = type;
+            AddinManager manager = AddinManager.Getinstance();
+            switch (type)
+            {
+                case WizardType.Consolidate: return new ConsolidateWizard(manager, type);
+                case WizardType.Combine: return new CombineWizard(manager, type);
+                default: return new CopySeveralWizard(manager, type);
+            }
+        }
+
+        /// <summary>A private control of a form or tab, as the user reaches it.</summary>
+        internal static T Get<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        /// <summary>
+        /// What CwwWizard.processData and Execute do once the licence check has passed: save the
+        /// options, run the job behind the progress dialog, and give the final message.
+        /// </summary>
+        internal static string Run(CwwWizard wizard)
+        {
+            wizard.Options.Save();
+            var error = new Wrapper<Exception>();
+            DialogResult result = ProgressForm.DialogExecuteThread(ActionProcess.Instance.Run, true, error, AddinManager.CurrentMessageCaption);
+            if (error.Value != null) throw error.Value;
+            Assert.Equal(DialogResult.OK, result);
+            return ActionProcess.Instance.GetFinalMessage(wizard.WizardType);
+        }
+
+        /// <summary>
+        /// Runs the action while answering every window it opens (a message or an input box):
+        /// answer gets the window and may fill it; the window is then closed. Returns the texts
+        /// the windows showed.
+        /// </summary>
+        internal static List<string> Dialogs(Action action, Action<Form> answer = null)
+        {
+            var texts = new List<string>();
+            var timer = new Timer { Interval = 100 };
+            var known = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (known.Contains(form) || !form.Visible || !form.Modal) continue;
+                    known.Add(form);
+                    texts.Add(string.Join(" ", All(form).Select(c => c.Text)));
+                    if (answer != null) answer(form);
+                    if (form.Visible) form.Close();
+                }
+            };
+            timer.Start();
+            try { action(); }
+            finally { timer.Stop(); timer.Dispose(); }
+            return texts;
+        }
+
+        static IEnumerable<Control> All(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control c in All(child)) yield return c;
+            }
+        }
 
         /// <summary>The used range's values as rows of text, for compact assertions.</summary>
         internal static string Text(Excel.Worksheet sheet)
