@@ -20,6 +20,7 @@ namespace ObroVik.AddIns.XLConsolidate
         public static readonly Dictionary<ConsolidationMode, string> ConsolidationModeProcessingMessage = new Dictionary<ConsolidationMode, string>
                                                                          {
                                                                              { ConsolidationMode.ConsolidateToOneSheet, "Combine data to {0} from:" },
+                                                                             { ConsolidationMode.CombineToOneSheet, "Combine data to {0} from:" },
                                                                              { ConsolidationMode.CopyToOneSheet, "Copy data to {0} from:"  },
                                                                              { ConsolidationMode.CopyToOneSheetPerBook, "Copy data to {0} from:" },
                                                                              { ConsolidationMode.CopyAndGroupSameNameSheet, "Copy data to {0} from:"  },

@@ -49,12 +49,13 @@ namespace Microsoft.Office.Interop.Excel
 
 		internal static Function ByName(string name) { return Functions.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase)); }
 
-		/// <summary>One source block: where it is and, for each result row and column, which of its rows and columns feed it.</summary>
+		/// <summary>One source block: where it is and, for each result row and column, which of its rows and columns feed it (a label repeated in a source feeds the same result row or column).</summary>
 		class Source
 		{
 			internal Worksheet Sheet;
 			internal Rect Area;
-			internal Dictionary<int, int> RowOf = new Dictionary<int, int>(), ColOf = new Dictionary<int, int>();
+			internal Dictionary<int, List<int>> RowOf = new Dictionary<int, List<int>>(), ColOf = new Dictionary<int, List<int>>();
+			internal static void Feed(Dictionary<int, List<int>> of, int result, int at) { if (!of.ContainsKey(result)) of[result] = new List<int>(); of[result].Add(at); }
 		}
 
 		/// <summary>Result categories: by label text (case-insensitive, in order of first appearance) or by position.</summary>
@@ -89,8 +90,8 @@ namespace Microsoft.Office.Interop.Excel
 				if ((long)a.Rows * a.Cols > 4000000) a = a.Intersect(r.sheet.UsedRect()) ?? new Rect(a.R1, a.C1, a.R1, a.C1);
 				s.Area = a;
 				int r0 = a.R1 + (topRow ? 1 : 0), c0 = a.C1 + (leftColumn ? 1 : 0);
-				for (int i = r0; i <= a.R2; i++) s.RowOf[leftColumn ? rows.Index(Ref.TextAt(s.Sheet, i, a.C1), Ref.ValueAt(s.Sheet, i, a.C1)) : i - r0] = i;
-				for (int j = c0; j <= a.C2; j++) s.ColOf[topRow ? cols.Index(Ref.TextAt(s.Sheet, a.R1, j), Ref.ValueAt(s.Sheet, a.R1, j)) : j - c0] = j;
+				for (int i = r0; i <= a.R2; i++) Source.Feed(s.RowOf, leftColumn ? rows.Index(Ref.TextAt(s.Sheet, i, a.C1), Ref.ValueAt(s.Sheet, i, a.C1)) : i - r0, i);
+				for (int j = c0; j <= a.C2; j++) Source.Feed(s.ColOf, topRow ? cols.Index(Ref.TextAt(s.Sheet, a.R1, j), Ref.ValueAt(s.Sheet, a.R1, j)) : j - c0, j);
 				if (!leftColumn) rows.Count = Math.Max(rows.Count, a.R2 - r0 + 1);
 				if (!topRow) cols.Count = Math.Max(cols.Count, a.C2 - c0 + 1);
 				sources.Add(s);
@@ -109,13 +110,14 @@ namespace Microsoft.Office.Interop.Excel
 				{
 					int details = 0;
 					foreach (Source s in sources.Where(x => x.RowOf.ContainsKey(i)))
+					foreach (int r in s.RowOf[i])
 					{
 						Ref.SetValue(ws, cur, C0 + labelCols, System.IO.Path.GetFileNameWithoutExtension(s.Sheet.book.Name));
 						for (int j = 0; j < cols.Count; j++)
 						{
-							int c;
-							if (!s.ColOf.TryGetValue(j, out c)) continue;
-							Rect cell = new Rect(s.RowOf[i], c, s.RowOf[i], c);
+							List<int> cs;
+							if (!s.ColOf.TryGetValue(j, out cs)) continue;
+							Rect cell = new Rect(r, cs[0], r, cs[0]);
 							Ref.SetInput(ws, cur, dataC0 + j, "=" + Ref.PrefixFrom(ws, s.Sheet) + Ref.Format(cell, true, true, XlReferenceStyle.xlR1C1, cur, dataC0 + j), true);
 						}
 						ws.hiddenRows.Add(cur);
@@ -131,8 +133,9 @@ namespace Microsoft.Office.Interop.Excel
 						List<object> values = new List<object>();
 						foreach (Source s in sources)
 						{
-							int r, c;
-							if (s.RowOf.TryGetValue(i, out r) && s.ColOf.TryGetValue(j, out c)) values.Add(Ref.ValueAt(s.Sheet, r, c));
+							List<int> rs, cs;
+							if (s.RowOf.TryGetValue(i, out rs) && s.ColOf.TryGetValue(j, out cs))
+								values.AddRange(from r in rs from c in cs select Ref.ValueAt(s.Sheet, r, c));
 						}
 						Ref.SetValue(ws, cur, dataC0 + j, fn.Apply(values, false));
 					}

@@ -1,0 +1,133 @@
+using System.Linq;
+using DialogResult = System.Windows.Forms.DialogResult;
+using ObroVik.AddIns.AdxControls;
+using ObroVik.AddIns.XLConsolidate;
+using ObroVik.AddIns.XLConsolidate.Classes;
+using ObroVik.AddIns.XLConsolidate.UI;
+using ObroVik.AddIns.Templates.CustomControls;
+using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
+
+namespace Tests
+{
+    public class ConsolidateCombineTests
+    {
+        /// <summary>The Consolidate wizard through its options tab: by labels of the top row and left column, with the function picked in the combo box.</summary>
+        static CwwWizard ConsolidateByLabels(ConsolidationFunction.FunctionId function)
+        {
+            CwwWizard wizard = Harness.Wizard(WizardType.Consolidate);
+            Table tree = Harness.Get<Table>(wizard.ActiveTab, "tree");
+            for (int i = 0; i < 4; i++) tree.Nodes[0].Nodes[i].Checked = i < 3;
+            wizard.NextClick();
+            Assert.Equal(WizardTabId.ConsolidateOptionsTab, wizard.ActiveTab.Id);
+            Harness.Get<RadioButton>(wizard.ActiveTab, "radioConsolidateByCategory").Checked = true;
+            Harness.Get<CheckBox>(wizard.ActiveTab, "checkBoxUseHeader").Checked = true;
+            Harness.Get<CheckBox>(wizard.ActiveTab, "checkBoxUseLeftColumn").Checked = true;
+            Harness.Get<ComboBox>(wizard.ActiveTab, "comboBoxConsolidationFunction").SelectedIndex = ConsolidationFunction.FindIndexOfFunction(function);
+            wizard.NextClick();
+            Assert.Equal(WizardTabId.DestinationTab, wizard.ActiveTab.Id);
+            return wizard;
+        }
+
+        static Excel.Workbook LabelledBook()
+        {
+            return Harness.Book(
+                Harness.Rows(new object[] { "Item", "Q1", "Q2" }, new object[] { "A", 1, 2 }, new object[] { "B", 3, 4 }, new object[] { "A", 3, 6 }),
+                Harness.Rows(new object[] { "Item", "Q2", "Q1", "Q3" }, new object[] { "C", 10, 20, 30 }, new object[] { "A", 100, 200, 300 }),
+                Harness.Rows(new object[] { "Name", "Q1" }, new object[] { "b", 1000 }),
+                Harness.Rows());
+        }
+
+        [Fact]
+        public void ConsolidateSumByLabelsToANewWorkbook()
+        {
+            Excel.Application excel = Harness.Excel;
+            LabelledBook();
+            CwwWizard wizard = ConsolidateByLabels(ConsolidationFunction.FunctionId.xlSum);
+            Harness.Get<RadioButton>(wizard.ActiveTab, "radioCopyToNewWorkbook").Checked = true;
+            wizard.NextClick();
+            Assert.Equal(DialogResult.OK, wizard.DialogResult);
+            string message = Harness.Run(wizard);
+            Assert.Equal(2, excel.Workbooks.Count);
+            Assert.Equal("Item,Q1,Q2,Q3|A,204,108,300|B,1003,4,|C,20,10,30", Harness.Text((Excel.Worksheet)excel.ActiveSheet));
+            Assert.Contains("3", message);
+        }
+
+        [Fact]
+        public void ConsolidateAverageByLabelsToAnExistingRangeThatMustBeEmpty()
+        {
+            Excel.Application excel = Harness.Excel;
+            Excel.Workbook book = LabelledBook();
+            CwwWizard wizard = ConsolidateByLabels(ConsolidationFunction.FunctionId.xlAverage);
+            Harness.Get<RadioButton>(wizard.ActiveTab, "radioCopyToExistingSheet").Checked = true;
+            var place = Harness.Get<SelectRangeButtonEdit>(wizard.ActiveTab, "textBoxDestRange");
+            place.Text = "Sheet1!$B$3";
+            Assert.Single(Harness.Dialogs(wizard.NextClick));
+            Assert.Equal(WizardTabId.DestinationTab, wizard.ActiveTab.Id);
+            place.Text = "Sheet4!$B$2";
+            wizard.NextClick();
+            Assert.Equal(DialogResult.OK, wizard.DialogResult);
+            string message = Harness.Run(wizard);
+            Assert.Equal(4, book.Sheets.Count);
+            Assert.Equal("Item,Q1,Q2,Q3|A,68,36,300|B,501.5,4,|C,20,10,30", Harness.Text((Excel.Worksheet)book.Sheets[4]));
+            Excel.Range used = ((Excel.Worksheet)book.Sheets[4]).UsedRange;
+            Assert.Equal(new[] { 2, 2 }, new[] { used.Row, used.Column });
+            Assert.Contains("3", message);
+        }
+
+        /// <summary>The Combine wizard over both sheets of a book whose second sheet has the first one's columns in another order and an extra one.</summary>
+        static CwwWizard Combine(bool selectColumns)
+        {
+            Harness.Book(
+                Harness.Rows(new object[] { "Name", "Age", "City" }, new object[] { "Ann", 30, "Oslo" }, new object[] { "Bob", 40, "Rome" }),
+                Harness.Rows(new object[] { "City", "Name", "Zip", "Age" }, new object[] { "Paris", "Cid", 75, 50 }));
+            CwwWizard wizard = Harness.Wizard(WizardType.Combine);
+            foreach (TableNode sheet in Harness.Get<Table>(wizard.ActiveTab, "tree").Nodes[0].Nodes) sheet.Checked = true;
+            Harness.Get<CheckBox>(wizard.ActiveTab, "checkBoxSelectColumn").Checked = selectColumns;
+            wizard.NextClick();
+            return wizard;
+        }
+
+        /// <summary>The AdvCopyOptions tab set to paste values with no blank rows, then a new sheet as the destination.</summary>
+        static string FinishCombine(CwwWizard wizard)
+        {
+            Assert.Equal(WizardTabId.AdvCopyOptionsTab, wizard.ActiveTab.Id);
+            Harness.Get<RadioButton>(wizard.ActiveTab, "radioPasteValues").Checked = true;
+            Harness.Get<CheckBox>(wizard.ActiveTab, "checkBoxAddBlankRowBetweenData").Checked = false;
+            wizard.NextClick();
+            Assert.Equal(WizardTabId.DestinationTab, wizard.ActiveTab.Id);
+            Harness.Get<RadioButton>(wizard.ActiveTab, "radioCopyToNewSheet").Checked = true;
+            wizard.NextClick();
+            Assert.Equal(DialogResult.OK, wizard.DialogResult);
+            return Harness.Run(wizard);
+        }
+
+        [Fact]
+        public void CombineMatchesColumnsByHeaderInTheFirstSheetsLayout()
+        {
+            Excel.Application excel = Harness.Excel;
+            string message = FinishCombine(Combine(false));
+            Assert.Equal("Name,Age,City|Ann,30,Oslo|Bob,40,Rome|Cid,50,Paris", Harness.Text((Excel.Worksheet)excel.ActiveSheet));
+            Assert.Contains("2", message);
+        }
+
+        [Fact]
+        public void CombineOnlyTheColumnsCheckedOnTheSelectColumnsTab()
+        {
+            Excel.Application excel = Harness.Excel;
+            CwwWizard wizard = Combine(true);
+            Assert.Equal(WizardTabId.SelectColumnsTab, wizard.ActiveTab.Id);
+            Table columns = Harness.Get<Table>(wizard.ActiveTab, "table");
+            var until = System.DateTime.Now.AddSeconds(5);
+            while (columns.Nodes.Count == 0 && System.DateTime.Now < until) System.Windows.Forms.Application.DoEvents();
+            Assert.Equal(new[] { "Name", "Age", "City", "Zip" }, columns.Nodes.Cast<TableNode>().Select(n => ((ColumnInfo)n.Tag).ColumnName));
+            foreach (TableNode column in columns.Nodes) column.Checked = false;
+            Assert.Single(Harness.Dialogs(wizard.NextClick));
+            Assert.Equal(WizardTabId.SelectColumnsTab, wizard.ActiveTab.Id);
+            foreach (TableNode column in columns.Nodes) column.Checked = column != columns.Nodes[1];
+            wizard.NextClick();
+            FinishCombine(wizard);
+            Assert.Equal("Name,City,Zip|Ann,Oslo,|Bob,Rome,|Cid,Paris,75", Harness.Text((Excel.Worksheet)excel.ActiveSheet));
+        }
+    }
+}
