@@ -35,7 +35,7 @@ namespace Tests
                 Harness.Rows(new object[] { "Item", "Q1", "Q2" }, new object[] { "A", 1, 2 }, new object[] { "B", 3, 4 }, new object[] { "A", 3, 6 }),
                 Harness.Rows(new object[] { "Item", "Q2", "Q1", "Q3" }, new object[] { "C", 10, 20, 30 }, new object[] { "A", 100, 200, 300 }),
                 Harness.Rows(new object[] { "Name", "Q1" }, new object[] { "b", 1000 }),
-                Harness.Rows());
+                Harness.Rows(new object[] { "Totals" }));
         }
 
         [Fact]
@@ -53,6 +53,7 @@ namespace Tests
             Assert.Contains("3", message);
         }
 
+        /// <summary>The place must be empty to its right and below; the result's top-left label goes into it, not into the title above.</summary>
         [Fact]
         public void ConsolidateAverageByLabelsToAnExistingRangeThatMustBeEmpty()
         {
@@ -64,14 +65,12 @@ namespace Tests
             place.Text = "Sheet1!$B$3";
             Assert.Single(Harness.Dialogs(wizard.NextClick));
             Assert.Equal(WizardTabId.DestinationTab, wizard.ActiveTab.Id);
-            place.Text = "Sheet4!$B$2";
+            place.Text = "Sheet4!$A$2";
             wizard.NextClick();
             Assert.Equal(DialogResult.OK, wizard.DialogResult);
             string message = Harness.Run(wizard);
             Assert.Equal(4, book.Sheets.Count);
-            Assert.Equal("Item,Q1,Q2,Q3|A,68,36,300|B,501.5,4,|C,20,10,30", Harness.Text((Excel.Worksheet)book.Sheets[4]));
-            Excel.Range used = ((Excel.Worksheet)book.Sheets[4]).UsedRange;
-            Assert.Equal(new[] { 2, 2 }, new[] { used.Row, used.Column });
+            Assert.Equal("Totals,,,|Item,Q1,Q2,Q3|A,68,36,300|B,501.5,4,|C,20,10,30", Harness.Text((Excel.Worksheet)book.Sheets[4]));
             Assert.Contains("3", message);
         }
 

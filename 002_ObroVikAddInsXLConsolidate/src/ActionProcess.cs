@@ -570,8 +570,8 @@ namespace ObroVik.AddIns.XLConsolidate
 
                 if (aex == null)
                 {
-                    // CurrentRegion spans the whole consolidated block starting at the top-left
-                    // destination cell, and that block becomes the reported result range.
+                    // CurrentRegion spans the whole consolidated block (with any data touching it),
+                    // and that block becomes the reported result range.
                     XL.Range destRange = range.CurrentRegion;
 
                     if (moveContents && rngFirstCat != null)
@@ -579,7 +579,7 @@ namespace ObroVik.AddIns.XLConsolidate
                         XL.Range destRangeFirstCat = null;
                         if (destRange != null)
                         {
-                            destRangeFirstCat = destRange.Cells[1, 1] as XL.Range;
+                            destRangeFirstCat = range.Cells[1, 1] as XL.Range;
                         }
                         if (destRangeFirstCat != null)
                         {
