@@ -63,7 +63,7 @@ namespace Tests
             Harness.Get<RadioButton>(wizard.ActiveTab, "radioCopyToExistingSheet").Checked = true;
             var place = Harness.Get<SelectRangeButtonEdit>(wizard.ActiveTab, "textBoxDestRange");
             place.Text = "Sheet1!$B$3";
-            Assert.Single(Harness.Dialogs(wizard.NextClick));
+            Assert.Contains("are not empty", Assert.Single(Harness.Dialogs(wizard.NextClick)));
             Assert.Equal(WizardTabId.DestinationTab, wizard.ActiveTab.Id);
             place.Text = "Sheet4!$A$2";
             wizard.NextClick();
@@ -121,7 +121,7 @@ namespace Tests
             while (columns.Nodes.Count == 0 && System.DateTime.Now < until) System.Windows.Forms.Application.DoEvents();
             Assert.Equal(new[] { "Name", "Age", "City", "Zip" }, columns.Nodes.Cast<TableNode>().Select(n => ((ColumnInfo)n.Tag).ColumnName));
             foreach (TableNode column in columns.Nodes) column.Checked = false;
-            Assert.Single(Harness.Dialogs(wizard.NextClick));
+            Assert.Contains("No columns are selected", Assert.Single(Harness.Dialogs(wizard.NextClick)));
             Assert.Equal(WizardTabId.SelectColumnsTab, wizard.ActiveTab.Id);
             foreach (TableNode column in columns.Nodes) column.Checked = column != columns.Nodes[1];
             wizard.NextClick();

@@ -105,7 +105,9 @@ namespace Tests
                 {
                     if (known.Contains(form) || !form.Visible || !form.Modal) continue;
                     known.Add(form);
-                    texts.Add(string.Join(" ", All(form).Select(c => c.Text)));
+                    // Mono's message box draws its text itself, from this field.
+                    FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                    texts.Add(string.Join(" ", new[] { message == null ? "" : (string)message.GetValue(form) }.Concat(All(form).Select(c => c.Text))));
                     if (answer != null) answer(form);
                     if (form.Visible) form.Close();
                 }
