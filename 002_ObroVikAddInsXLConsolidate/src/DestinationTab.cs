@@ -281,7 +281,7 @@ namespace ObroVik.AddIns.XLConsolidate
         { 
           LaunchConditions.lcKind.NoActiveWorkbook,
           LaunchConditions.lcKind.ProtectedBook
-        }) == LaunchConditions.CheckResult.Ok;
+        }, null, LaunchConditions.MessageType.None) == LaunchConditions.CheckResult.Ok;
     }
 
     private bool CheckIsProtectedSheet(Excel.Range range)
@@ -294,7 +294,7 @@ namespace ObroVik.AddIns.XLConsolidate
           LaunchConditions.lcKind.MultipleDataRangesSelected,
           LaunchConditions.lcKind.ProtectedSheet
         },
-        range) == LaunchConditions.CheckResult.Ok;
+        range, LaunchConditions.MessageType.None) == LaunchConditions.CheckResult.Ok;
     }
 
     internal void UpdateState()
