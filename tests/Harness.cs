@@ -107,7 +107,7 @@ namespace Tests
                     known.Add(form);
                     // Mono's message box draws its text itself, from this field.
                     FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-                    texts.Add(string.Join(" ", new[] { message == null ? "" : (string)message.GetValue(form) }.Concat(All(form).Select(c => c.Text))));
+                    texts.Add(message != null ? (string)message.GetValue(form) : string.Join(" ", All(form).Select(c => c.Text)));
                     if (answer != null) answer(form);
                     if (form.Visible) form.Close();
                 }

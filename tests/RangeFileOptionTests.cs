@@ -14,19 +14,6 @@ namespace Tests
 {
     public class RangeFileOptionTests
     {
-        /// <summary>Harness.Dialogs giving a message box's own text (Mono paints it: no control holds it).</summary>
-        static System.Collections.Generic.List<string> Dialogs(System.Action action, System.Action<Form> answer = null)
-        {
-            var boxes = new System.Collections.Generic.List<string>();
-            var texts = Harness.Dialogs(action, form =>
-            {
-                var field = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                boxes.Add(field == null ? null : (string)field.GetValue(form));
-                if (answer != null) answer(form);
-            });
-            return texts.Select((text, i) => boxes[i] ?? text).ToList();
-        }
-
         /// <summary>Clicks a button of the focused sheet's range column, answering the input box with the address.</summary>
         static System.Collections.Generic.List<string> ClickRangeButton(CwwWizard wizard, TableNode sheet, string button, string address = null)
         {
@@ -34,7 +21,7 @@ namespace Tests
             if (!wizard.Visible) wizard.Show();
             tree.FocusedNode = sheet;
             Application.DoEvents();
-            return Dialogs(() => Harness.Get<ObroVik.AddIns.AdxControls.Button>(wizard.ActiveTab, button).PerformClick(), form =>
+            return Harness.Dialogs(() => Harness.Get<ObroVik.AddIns.AdxControls.Button>(wizard.ActiveTab, button).PerformClick(), form =>
             {
                 TextBox box = form.Controls.OfType<TextBox>().FirstOrDefault();
                 if (box == null || address == null) return;
@@ -126,7 +113,7 @@ namespace Tests
                     dialog.InitialDirectory = System.IO.Path.GetDirectoryName(file);
                     dialog.FileName = System.IO.Path.GetFileName(file);
                     wizard.Show();
-                    Dialogs(() => Harness.Get<ObroVik.AddIns.AdxControls.Button>(wizard.ActiveTab, "buttonAddFile").PerformClick(),
+                    Harness.Dialogs(() => Harness.Get<ObroVik.AddIns.AdxControls.Button>(wizard.ActiveTab, "buttonAddFile").PerformClick(),
                         form => { if (form.AcceptButton != null) form.AcceptButton.PerformClick(); });
                     Table tree = Harness.Get<Table>(wizard.ActiveTab, "tree");
                     tree.Nodes[1].Checked = tree.Nodes[1].Nodes[0].Checked = true;
@@ -191,7 +178,7 @@ namespace Tests
             Excel.Application excel = Harness.Excel;
             Excel.Workbook book = Harness.Book(Harness.Rows(new object[] { 1, 2 }));
             AddinManager manager = AddinManager.Getinstance();
-            var texts = Dialogs(() => Harness.Get<ObroVik.MSO.ADXRibbonButton>(manager, "consolidateRibbonButton").RaiseOnClick(null, false));
+            var texts = Harness.Dialogs(() => Harness.Get<ObroVik.MSO.ADXRibbonButton>(manager, "consolidateRibbonButton").RaiseOnClick(null, false));
             Assert.Contains("Your trial period has expired.", Assert.Single(texts));
             Assert.Null(Harness.Get<CwwWizard>(manager, "wizard"));
             Assert.Empty(Application.OpenForms.OfType<CwwWizard>());
@@ -223,11 +210,11 @@ namespace Tests
                 Assert.Equal(WizardTabId.DestinationTab, wizard.ActiveTab.Id);
                 Harness.Get<RadioButton>(wizard.ActiveTab, "radioCopyToExistingSheet").Checked = true;
                 Harness.Get<Control>(wizard.ActiveTab, "textBoxDestRange").Text = "[" + book.Name + "]Sheet2!$A$1";
-                Assert.Equal(new[] { "The worksheet is protected. Unprotect it and try again." }, Dialogs(() => wizard.NextClick()));
+                Assert.Equal(new[] { "The worksheet is protected. Unprotect it and try again." }, Harness.Dialogs(() => wizard.NextClick()));
                 Assert.Equal(WizardTabId.DestinationTab, wizard.ActiveTab.Id);
                 book.Protect(Structure: true);
                 Harness.Get<RadioButton>(wizard.ActiveTab, "radioCopyToNewSheet").Checked = true;
-                Assert.Equal(new[] { "Unable to add a sheet to a protected workbook. Unprotect the workbook and try again." }, Dialogs(() => wizard.NextClick()));
+                Assert.Equal(new[] { "Unable to add a sheet to a protected workbook. Unprotect the workbook and try again." }, Harness.Dialogs(() => wizard.NextClick()));
                 Assert.Equal(WizardTabId.DestinationTab, wizard.ActiveTab.Id);
             }
         }
