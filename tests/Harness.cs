@@ -31,6 +31,9 @@ namespace Tests
                     excel = new Excel.Application();
                     Module = new AddinModule(excel);
                     Module.RaiseAddinInitialize();
+                    // The licence nag a shown wizard posts comes once a day; today's turn is taken
+                    // here, so it can't block a test. The licence check itself still refuses.
+                    ObroVik.AddIns.Common.DisplayModeParameters.Instance.TakeWarningTurn();
                 }
                 while (excel.Workbooks.Count > 0) excel.Workbooks[1].Close(false);
                 return excel;
