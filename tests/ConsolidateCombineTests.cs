@@ -125,6 +125,12 @@ namespace Tests
             Assert.Equal(WizardTabId.SelectColumnsTab, wizard.ActiveTab.Id);
             foreach (TableNode column in columns.Nodes) column.Checked = column != columns.Nodes[1];
             wizard.NextClick();
+            wizard.BackClick();
+            Assert.Equal(WizardTabId.SelectColumnsTab, wizard.ActiveTab.Id);
+            wizard.BackClick();
+            Assert.Equal(WizardTabId.SelectSheetsTab, wizard.ActiveTab.Id);
+            wizard.NextClick();
+            wizard.NextClick();
             FinishCombine(wizard);
             Assert.Equal("Name,City,Zip|Ann,Oslo,|Bob,Rome,|Cid,Paris,75", Harness.Text((Excel.Worksheet)excel.ActiveSheet));
         }
