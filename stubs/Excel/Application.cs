@@ -1,5 +1,5 @@
 // Stand-in for Excel's application object and its collections (Microsoft.Office.Interop.Excel:
-// _Application, Application, ApplicationClass, Workbooks, Windows, Window, AutoCorrect): an in-memory
+// _Application, Application, Workbooks, Windows, Window, AutoCorrect): an in-memory
 // spreadsheet host with its own clipboard, activation events and the range input box.
 using System;
 using System.Collections;
@@ -41,17 +41,12 @@ namespace Microsoft.Office.Interop.Excel
 		public event AppEvents_WindowResizeEventHandler WindowResize;
 
 		public Application Application { get { return (Application)this; } }
-		public object Parent { get { return this; } }
 		public string Name { get { return "Microsoft Excel"; } }
 		public string Version { get { return "16.0"; } }
-		public int Hwnd { get { return 0; } }
-		public bool Visible { get; set; }
-		public string Caption { get; set; }
 		public Workbooks Workbooks { get { return workbooks; } }
 		public Workbook ActiveWorkbook { get { return active; } }
 		public object ActiveSheet { get { return active == null ? null : active.ActiveSheet; } }
 		public Window ActiveWindow { get { return active == null ? null : active.window; } }
-		public Sheets Worksheets { get { return active == null ? null : active.Worksheets; } }
 		public object Selection { get { Worksheet s = ActiveSheet as Worksheet; return s == null ? null : s.selection; } }
 		public XlReferenceStyle ReferenceStyle { get; set; }
 		public bool DisplayAlerts { get; set; }
@@ -73,7 +68,6 @@ namespace Microsoft.Office.Interop.Excel
 
 		/// <summary>Range[Cell1, Cell2]: addresses resolve against the active sheet unless they name a sheet or book.</summary>
 		public RangeIndexer Range { get { return new RangeIndexer((a, b) => Ref.RangeOf(this, ActiveSheet as Worksheet, a, b)); } }
-		public Range get_Range(object Cell1, object Cell2 = null) { return Range[Cell1, Cell2 ?? Type.Missing]; }
 
 		public Range Intersect(Range Arg1, Range Arg2, params object[] more)
 		{
@@ -90,11 +84,6 @@ namespace Microsoft.Office.Interop.Excel
 		public object ConvertFormula(object Formula, XlReferenceStyle FromReferenceStyle, object ToReferenceStyle = null, object ToAbsolute = null, object RelativeTo = null)
 		{
 			return Ref.ConvertFormula(this, (string)Formula, FromReferenceStyle, ToReferenceStyle, ToAbsolute, RelativeTo as Range);
-		}
-
-		public object ConvertFormulaLocal(object Formula, XlReferenceStyle FromReferenceStyle, object ToReferenceStyle = null, object ToAbsolute = null, object RelativeTo = null)
-		{
-			return ConvertFormula(Formula, FromReferenceStyle, ToReferenceStyle, ToAbsolute, RelativeTo);
 		}
 
 		/// <summary>Asks for a value in a small modal dialog. Type 8 asks for a range: the Range is returned, or false on Cancel.</summary>
@@ -183,7 +172,6 @@ namespace Microsoft.Office.Interop.Excel
 	}
 
 	public class Application : _Application { }
-	public class ApplicationClass : Application { }
 
 	/// <summary>What Copy put on the application's clipboard: the source cells, read when pasted.</summary>
 	internal class ClipData
@@ -203,8 +191,6 @@ namespace Microsoft.Office.Interop.Excel
 	{
 		private readonly _Application app;
 		internal Workbooks(_Application app) { this.app = app; }
-		public Application Application { get { return app.Application; } }
-		public object Parent { get { return app; } }
 		public int Count { get { return app.books.Count; } }
 
 		public Workbook this[object Index]
@@ -266,21 +252,14 @@ namespace Microsoft.Office.Interop.Excel
 		private readonly Workbook book;
 		private XlWindowState state = XlWindowState.xlMaximized;
 		internal Window(Workbook book) { this.book = book; Visible = true; }
-		public Application Application { get { return book.app.Application; } }
-		public object Parent { get { return book; } }
 		public bool Visible { get; set; }
 		/// <summary>0: the stand-in has no window of its own, so callers fall back to the active window.</summary>
 		public int Hwnd { get { return 0; } }
-		public string Caption { get { return book.Name; } }
-		public int Index { get { return 1; } }
 		public object ActiveSheet { get { return book.ActiveSheet; } }
-		public object Selection { get { return book.active.selection; } }
-		public Sheets SelectedSheets { get { return new Sheets(book, new List<Worksheet> { book.active }); } }
 		public XlWindowState WindowState
 		{
 			get { return state; }
 			set { if (state != value) { state = value; book.app.OnWindowResize(book); } }
 		}
-		public void Activate() { book.Activate(); }
 	}
 }
