@@ -1,5 +1,5 @@
 // Stand-in for Excel's copy, paste, special cells, filter and consolidation on a Range
-// (Microsoft.Office.Interop.Excel.Range: Copy, PasteSpecial, Worksheet.Paste, SpecialCells, AutoFilter, Consolidate).
+// (Microsoft.Office.Interop.Excel.Range: Copy, PasteSpecial, Worksheet.Paste, SpecialCells, Consolidate).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -141,29 +141,6 @@ namespace Microsoft.Office.Interop.Excel
 				else runs.Add(Tuple.Create(i, i));
 			}
 			return runs;
-		}
-
-		/// <summary>Sets a filter on the range (its current region when one cell; a table's own filter inside a table): with Field and Criteria1 ("value" or "=value"), hides the data rows whose text in that column differs. Without arguments, removes the filter.</summary>
-		public object AutoFilter(object Field = null, object Criteria1 = null)
-		{
-			Rect a = CellCount == 1 ? ((XlRange)CurrentRegion).A : A;
-			ListObject table = ListObject;
-			AutoFilter f = table != null ? table.AutoFilter : sheet.AutoFilter;
-			if (Missing(Field) && f != null)
-			{
-				for (int r = f.rect.R1; r <= f.rect.R2; r++) sheet.hiddenRows.Remove(r);
-				f.FilterMode = false;
-				if (table == null) sheet.AutoFilter = null;
-				return true;
-			}
-			if (f == null) sheet.AutoFilter = f = new AutoFilter(sheet, a);
-			if (Missing(Field) || Missing(Criteria1)) return true;
-			int col = f.rect.C1 + Convert.ToInt32(Field) - 1;
-			string want = Convert.ToString(Criteria1).TrimStart('=');
-			for (int r = f.rect.R1 + 1; r <= f.rect.R2; r++)
-				if (!string.Equals(Ref.TextAt(sheet, r, col), want, StringComparison.OrdinalIgnoreCase)) sheet.hiddenRows.Add(r);
-			f.FilterMode = true;
-			return true;
 		}
 
 		public object Consolidate(object SourceRange = null, object Function = null, object TopRow = null, object LeftColumn = null, object CreateLinks = null)

@@ -19,8 +19,6 @@ namespace Microsoft.Office.Interop.Excel
 
 	public interface Range : IEnumerable
 	{
-		Application Application { get; }
-		object Parent { get; }
 		Worksheet Worksheet { get; }
 		Areas Areas { get; }
 		Range Cells { get; }
@@ -36,7 +34,6 @@ namespace Microsoft.Office.Interop.Excel
 		RangeIndexer Range { get; }
 		Range get_Resize(object RowSize = null, object ColumnSize = null);
 		Range get_Offset(object RowOffset = null, object ColumnOffset = null);
-		Range get_Range(object Cell1, object Cell2 = null);
 		object Value { get; set; }
 		object get_Value(object RangeValueDataType = null);
 		void set_Value(object RangeValueDataType, object value);
@@ -54,11 +51,9 @@ namespace Microsoft.Office.Interop.Excel
 		string get_AddressLocal(object RowAbsolute = null, object ColumnAbsolute = null, XlReferenceStyle ReferenceStyle = XlReferenceStyle.xlA1, object External = null, object RelativeTo = null);
 		Range SpecialCells(XlCellType Type, object Value = null);
 		object Select();
-		object Activate();
 		object Copy(object Destination = null);
 		object PasteSpecial(XlPasteType Paste = XlPasteType.xlPasteAll, XlPasteSpecialOperation Operation = XlPasteSpecialOperation.xlPasteSpecialOperationNone, object SkipBlanks = null, object Transpose = null);
 		object Consolidate(object SourceRange = null, object Function = null, object TopRow = null, object LeftColumn = null, object CreateLinks = null);
-		object AutoFilter(object Field = null, object Criteria1 = null);
 	}
 
 	public class Areas : IEnumerable
@@ -90,8 +85,6 @@ namespace Microsoft.Office.Interop.Excel
 		private _Application App { get { return sheet.book.app; } }
 		private static bool Missing(object o) { return o == null || o is System.Reflection.Missing; }
 
-		public Application Application { get { return App.Application; } }
-		public object Parent { get { return sheet; } }
 		public Worksheet Worksheet { get { return _Workbook.Alive(sheet) ? sheet : throw Ref.Fail("The object invoked has disconnected from its clients."); } }
 		public Areas Areas { get { return new Areas(this); } }
 		public Range Cells { get { return new XlRange(sheet, areas, Mode.Cells); } }
@@ -364,7 +357,6 @@ namespace Microsoft.Office.Interop.Excel
 		}
 
 		public object Select() { sheet.selection = this; return true; }
-		public object Activate() { sheet.Activate(); return Select(); }
 
 		public IEnumerator GetEnumerator()
 		{

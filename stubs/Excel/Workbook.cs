@@ -1,5 +1,5 @@
 // Stand-in for Excel's workbooks and worksheets (Microsoft.Office.Interop.Excel: _Workbook, Workbook,
-// Sheets, _Worksheet, Worksheet, ListObjects, ListObject, ListRows, AutoFilter): books hold sheets, a
+// Sheets, _Worksheet, Worksheet, ListObject, ListRows, AutoFilter): books hold sheets, a
 // sheet holds its cells (value or formula, number format), hidden rows and columns, column widths,
 // merged areas, tables and its filter.
 using System;
@@ -29,16 +29,13 @@ namespace Microsoft.Office.Interop.Excel
 		}
 
 		public Application Application { get { return app.Application; } }
-		public object Parent { get { return app.Application; } }
 		public string Name { get; private set; }
 		/// <summary>The file's full path; a book never saved answers its name, as in Excel.</summary>
 		public string FullName { get { return fullName ?? Name; } }
 		public string Path { get { return fullName == null ? "" : System.IO.Path.GetDirectoryName(fullName); } }
 		public bool Saved { get; set; }
-		public bool ReadOnly { get { return false; } }
 		public bool ProtectStructure { get; private set; }
 		public void Protect(object Password = null, object Structure = null, object Windows = null) { ProtectStructure = Structure == null || Structure is System.Reflection.Missing || Convert.ToBoolean(Structure); }
-		public void Unprotect(object Password = null) { ProtectStructure = false; }
 		public Sheets Sheets { get { return new Sheets((Workbook)this, sheets); } }
 		public Sheets Worksheets { get { return Sheets; } }
 		public Windows Windows { get { return new Windows(new[] { window }); } }
@@ -87,8 +84,6 @@ namespace Microsoft.Office.Interop.Excel
 		private readonly Workbook book;
 		private readonly List<Worksheet> items;
 		internal Sheets(Workbook book, List<Worksheet> items) { this.book = book; this.items = items; }
-		public Application Application { get { return book.Application; } }
-		public object Parent { get { return book; } }
 		public int Count { get { return items.Count; } }
 
 		public object this[object Index]
@@ -150,11 +145,8 @@ namespace Microsoft.Office.Interop.Excel
 
 		public Application Application { get { return book.Application; } }
 		public object Parent { get { return book; } }
-		public int Index { get { return book.sheets.IndexOf((Worksheet)this) + 1; } }
 		public bool ProtectContents { get; private set; }
 		public AutoFilter AutoFilter { get; internal set; }
-		public bool AutoFilterMode { get { return AutoFilter != null; } }
-		public ListObjects ListObjects { get { return new ListObjects((Worksheet)this); } }
 
 		public string Name
 		{
@@ -213,8 +205,6 @@ namespace Microsoft.Office.Interop.Excel
 			b.app.OnSheetActivate(this);
 		}
 
-		public void Select(object Replace = null) { Activate(); }
-
 		/// <summary>Deletes the sheet; the sheet after it (else before it) becomes active. The last visible sheet can't be deleted.</summary>
 		public void Delete()
 		{
@@ -231,7 +221,6 @@ namespace Microsoft.Office.Interop.Excel
 		}
 
 		public void Protect(object Password = null) { ProtectContents = true; }
-		public void Unprotect(object Password = null) { ProtectContents = false; }
 
 		/// <summary>Pastes the clipboard at Destination, or at the selection; with Link, each cell gets a formula referring to its source.</summary>
 		public void Paste(object Destination = null, object Link = null)
@@ -297,26 +286,6 @@ namespace Microsoft.Office.Interop.Excel
 		}
 	}
 
-	public class ListObjects : IEnumerable
-	{
-		private readonly Worksheet sheet;
-		internal ListObjects(Worksheet sheet) { this.sheet = sheet; }
-		public int Count { get { return sheet.tables.Count; } }
-		public ListObject this[object Index] { get { return Index is string ? sheet.tables.First(t => t.Name == (string)Index) : sheet.tables[Convert.ToInt32(Index) - 1]; } }
-
-		/// <summary>Makes a table of the Source range; XlListObjectHasHeaders xlNo means it has no header row.</summary>
-		public ListObject Add(XlListObjectSourceType SourceType = XlListObjectSourceType.xlSrcRange, object Source = null, object LinkSource = null,
-			XlYesNoGuess XlListObjectHasHeaders = XlYesNoGuess.xlGuess, object Destination = null)
-		{
-			XlRange src = (Source as XlRange) ?? (XlRange)sheet.UsedRange;
-			ListObject t = new ListObject(sheet, src.areas[0], XlListObjectHasHeaders != XlYesNoGuess.xlNo);
-			sheet.tables.Add(t);
-			return t;
-		}
-
-		public IEnumerator GetEnumerator() { return sheet.tables.GetEnumerator(); }
-	}
-
 	/// <summary>A table on a sheet: its range, whether its first row is the header, and its filter.</summary>
 	public class ListObject
 	{
@@ -331,10 +300,8 @@ namespace Microsoft.Office.Interop.Excel
 			AutoFilter = new AutoFilter(sheet, rect);
 		}
 		public string Name { get; set; }
-		public object Parent { get { return sheet; } }
 		public bool ShowHeaders { get; set; }
 		public AutoFilter AutoFilter { get; private set; }
-		public Range Range { get { return new XlRange(sheet, rect); } }
 		public Range HeaderRowRange { get { return ShowHeaders ? new XlRange(sheet, new Rect(rect.R1, rect.C1, rect.R1, rect.C2)) : null; } }
 		public Range DataBodyRange { get { int r1 = rect.R1 + (ShowHeaders ? 1 : 0); return r1 > rect.R2 ? null : new XlRange(sheet, new Rect(r1, rect.C1, rect.R2, rect.C2)); } }
 		public ListRows ListRows { get { return new ListRows(rect.Rows - (ShowHeaders ? 1 : 0)); } }
@@ -354,6 +321,5 @@ namespace Microsoft.Office.Interop.Excel
 		internal AutoFilter(Worksheet sheet, Rect rect) { this.sheet = sheet; this.rect = rect; }
 		public bool FilterMode { get; internal set; }
 		public Range Range { get { return new XlRange(sheet, rect); } }
-		public object Parent { get { return sheet; } }
 	}
 }
