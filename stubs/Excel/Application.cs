@@ -30,15 +30,11 @@ namespace Microsoft.Office.Interop.Excel
 			StatusBar = false;
 		}
 
-		public event AppEvents_NewWorkbookEventHandler NewWorkbook;
-		public event AppEvents_WorkbookOpenEventHandler WorkbookOpen;
-		public event AppEvents_WorkbookActivateEventHandler WorkbookActivate;
 		public event AppEvents_WorkbookDeactivateEventHandler WorkbookDeactivate;
 		public event AppEvents_SheetActivateEventHandler SheetActivate;
 		public event AppEvents_SheetDeactivateEventHandler SheetDeactivate;
 		public event AppEvents_WindowActivateEventHandler WindowActivate;
 		public event AppEvents_WindowDeactivateEventHandler WindowDeactivate;
-		public event AppEvents_WindowResizeEventHandler WindowResize;
 
 		public Application Application { get { return (Application)this; } }
 		public string Name { get { return "Microsoft Excel"; } }
@@ -120,7 +116,6 @@ namespace Microsoft.Office.Interop.Excel
 		internal void Raise(Action a) { if (EnableEvents) a(); }
 		internal void OnSheetActivate(object sh) { Raise(() => { if (SheetActivate != null) SheetActivate(sh); }); }
 		internal void OnSheetDeactivate(object sh) { Raise(() => { if (SheetDeactivate != null) SheetDeactivate(sh); }); }
-		internal void OnWindowResize(Workbook b) { Raise(() => { if (WindowResize != null) WindowResize(b, b.window); }); }
 
 		/// <summary>Makes the book the active one, raising Excel's deactivate and activate events in Excel's order.</summary>
 		internal void SetActive(Workbook b)
@@ -135,21 +130,12 @@ namespace Microsoft.Office.Interop.Excel
 					if (WorkbookDeactivate != null) WorkbookDeactivate(old);
 				});
 			if (b != null)
-				Raise(() =>
-				{
-					if (WorkbookActivate != null) WorkbookActivate(b);
-					if (WindowActivate != null) WindowActivate(b, b.window);
-				});
+				Raise(() => { if (WindowActivate != null) WindowActivate(b, b.window); });
 		}
 
-		internal Workbook AddBook(Workbook b, bool opened)
+		internal Workbook AddBook(Workbook b)
 		{
 			books.Add(b);
-			Raise(() =>
-			{
-				if (opened) { if (WorkbookOpen != null) WorkbookOpen(b); }
-				else if (NewWorkbook != null) NewWorkbook(b);
-			});
 			SetActive(b);
 			return b;
 		}
@@ -210,7 +196,7 @@ namespace Microsoft.Office.Interop.Excel
 			Workbook b = new Workbook(app, "Book" + (++app.bookCounter), null);
 			b.AddSheet(null, false);
 			b.Saved = true;
-			return app.AddBook(b, false);
+			return app.AddBook(b);
 		}
 
 		/// <summary>Reads an .xlsx, .xls or .csv file into a new workbook; a book already open under the same name is returned as it is.</summary>
@@ -231,7 +217,7 @@ namespace Microsoft.Office.Interop.Excel
 			Workbook b = new Workbook(app, System.IO.Path.GetFileName(full), full);
 			FileReader.Load(b, full);
 			b.Saved = true;
-			return app.AddBook(b, true);
+			return app.AddBook(b);
 		}
 
 		public IEnumerator GetEnumerator() { return app.books.ToList().GetEnumerator(); }
@@ -250,16 +236,11 @@ namespace Microsoft.Office.Interop.Excel
 	public class Window
 	{
 		private readonly Workbook book;
-		private XlWindowState state = XlWindowState.xlMaximized;
 		internal Window(Workbook book) { this.book = book; Visible = true; }
 		public bool Visible { get; set; }
 		/// <summary>0: the stand-in has no window of its own, so callers fall back to the active window.</summary>
 		public int Hwnd { get { return 0; } }
 		public object ActiveSheet { get { return book.ActiveSheet; } }
-		public XlWindowState WindowState
-		{
-			get { return state; }
-			set { if (state != value) { state = value; book.app.OnWindowResize(book); } }
-		}
+		public XlWindowState WindowState { get { return XlWindowState.xlMaximized; } }
 	}
 }

@@ -27,7 +27,6 @@ namespace ObroVik.MSO
             app.SheetDeactivate += sh => { if (SheetDeactivate != null) SheetDeactivate(this, sh); };
             app.WindowActivate += (wb, wn) => { if (WindowActivate != null) WindowActivate(this, wb, wn); };
             app.WindowDeactivate += (wb, wn) => { if (WindowDeactivate != null) WindowDeactivate(this, wb, wn); };
-            app.WindowResize += (wb, wn) => { if (WindowResize != null) WindowResize(this, wb, wn); };
         }
     }
 }
