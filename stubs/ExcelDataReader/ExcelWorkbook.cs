@@ -20,15 +20,10 @@ namespace ExcelDataReader
 		SheetVisibility VisibleState { get; }
 	}
 
-	public interface IWorkSheets : IEnumerable<IWorkSheet>
-	{
-		int Count { get; }
-		IWorkSheet this[int index] { get; }
-	}
+	public interface IWorkSheets : IEnumerable<IWorkSheet> { }
 
 	public interface IWorkbook : IDisposable
 	{
-		string FileName { get; }
 		IWorkSheets Sheets { get; }
 	}
 
@@ -44,15 +39,12 @@ namespace ExcelDataReader
 
 		private readonly SheetList sheets = new SheetList();
 
-		private ExcelWorkbook(string fileName) { FileName = fileName; }
-
-		public string FileName { get; private set; }
 		public IWorkSheets Sheets { get { return sheets; } }
 
 		/// <summary>Reads the sheet list of an .xlsx, .xlsb, .xls or .csv file; throws when the file can't be read.</summary>
 		public static IWorkbook Open(string fileName)
 		{
-			ExcelWorkbook book = new ExcelWorkbook(fileName);
+			ExcelWorkbook book = new ExcelWorkbook();
 			bool csv = string.Equals(Path.GetExtension(fileName), ".csv", StringComparison.OrdinalIgnoreCase);
 			using (Stream stream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 			using (IExcelDataReader reader = csv ? ExcelReaderFactory.CreateCsvReader(stream) : ExcelReaderFactory.CreateReader(stream))

@@ -62,7 +62,7 @@ namespace ExcelHost
                 control = new Button { AutoSize = true };
                 control.Click += (s, e) =>
                 {
-                    button.RaiseOnClick(new RibbonControl(button.Id, excel.ActiveWindow), false);
+                    button.RaiseOnClick(new RibbonControl(), false);
                     ListSheets();
                 };
             }
@@ -120,17 +120,6 @@ namespace ExcelHost
         }
 
         /// <summary>The control Excel passes with a ribbon action.</summary>
-        private class RibbonControl : IRibbonControl
-        {
-            internal RibbonControl(string id, object context)
-            {
-                Id = id;
-                Context = context;
-            }
-
-            public string Id { get; private set; }
-            public object Context { get; private set; }
-            public string Tag { get { return string.Empty; } }
-        }
+        private class RibbonControl : IRibbonControl { }
     }
 }

@@ -13,12 +13,7 @@ namespace ObroVik.MSO
     public enum ADXRibbonXItemSize { Normal, Large }
 
     /// <summary>The control the host passes with a ribbon action.</summary>
-    public interface IRibbonControl
-    {
-        string Id { get; }
-        object Context { get; }
-        string Tag { get; }
-    }
+    public interface IRibbonControl { }
 
     public delegate void ADXRibbonOnAction_EventHandler(object sender, IRibbonControl control, bool pressed);
 
