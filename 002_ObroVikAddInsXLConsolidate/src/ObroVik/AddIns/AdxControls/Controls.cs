@@ -12,7 +12,7 @@ namespace ObroVik.AddIns.AdxControls
   public enum PanelType { Background, Content, Caption, Header, Primary, Panel3D }
   public enum LabelType { Normal, Caption, Header, HeaderLabel, FieldLabel, Description, Hint, CUHint, CUInstruction }
   public enum InfoTipType { Info, Information }
-  public enum TextBoxErrorMode { None, Error }
+  public enum TextBoxErrorMode { None }
 
   /// <summary>
   /// Palette shared by the controls of this namespace.

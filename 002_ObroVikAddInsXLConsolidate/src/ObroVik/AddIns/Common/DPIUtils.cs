@@ -28,8 +28,6 @@ namespace ObroVik.AddIns.Common
       }
     }
 
-    public static float DPIFactor { get { return DPI / 96f; } }
-
     /// <summary>
     /// Scales a size given at 96 DPI to the given DPI.
     /// </summary>

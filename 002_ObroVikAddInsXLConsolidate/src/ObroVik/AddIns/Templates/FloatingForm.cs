@@ -45,8 +45,6 @@ namespace ObroVik.AddIns.Templates
       }
     }
 
-    internal Form OwnerForm { get { return ownerForm; } }
-
     protected virtual void OnBeforeDPIChanged() { }
 
     protected virtual void OnDPIChanged(int dpi, float dpiFactor) { }

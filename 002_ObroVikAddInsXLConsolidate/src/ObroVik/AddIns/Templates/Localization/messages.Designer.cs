@@ -8,11 +8,6 @@ namespace ObroVik.AddIns.Templates.Localization {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
-        internal messages() {
-        }
-        
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
@@ -24,37 +19,27 @@ namespace ObroVik.AddIns.Templates.Localization {
             }
         }
         
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
-        
         internal static string ProtectedSheet {
             get {
-                return ResourceManager.GetString("ProtectedSheet", resourceCulture);
+                return ResourceManager.GetString("ProtectedSheet");
             }
         }
         
         internal static string WarningAddInStopped {
             get {
-                return ResourceManager.GetString("WarningAddInStopped", resourceCulture);
+                return ResourceManager.GetString("WarningAddInStopped");
             }
         }
         
         internal static string WarningNonEmptyCells {
             get {
-                return ResourceManager.GetString("WarningNonEmptyCells", resourceCulture);
+                return ResourceManager.GetString("WarningNonEmptyCells");
             }
         }
         
         internal static string WarningSelectValidRange {
             get {
-                return ResourceManager.GetString("WarningSelectValidRange", resourceCulture);
+                return ResourceManager.GetString("WarningSelectValidRange");
             }
         }
     }

@@ -8,11 +8,6 @@ namespace ObroVik.AddIns.Templates.Localization {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
-        internal ui() {
-        }
-        
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
@@ -24,37 +19,27 @@ namespace ObroVik.AddIns.Templates.Localization {
             }
         }
         
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
-        
         internal static string buttonSelectRangeTooltip {
             get {
-                return ResourceManager.GetString("buttonSelectRangeTooltip", resourceCulture);
+                return ResourceManager.GetString("buttonSelectRangeTooltip");
             }
         }
         
         internal static string RibbonTabSingleName {
             get {
-                return ResourceManager.GetString("RibbonTabSingleName", resourceCulture);
+                return ResourceManager.GetString("RibbonTabSingleName");
             }
         }
         
         internal static string RibbonTabSingleNameShort {
             get {
-                return ResourceManager.GetString("RibbonTabSingleNameShort", resourceCulture);
+                return ResourceManager.GetString("RibbonTabSingleNameShort");
             }
         }
         
         internal static string SelectedColumnsFormat {
             get {
-                return ResourceManager.GetString("SelectedColumnsFormat", resourceCulture);
+                return ResourceManager.GetString("SelectedColumnsFormat");
             }
         }
     }
