@@ -26,7 +26,6 @@ namespace Microsoft.Office.Interop.Excel
 			ReferenceStyle = XlReferenceStyle.xlA1;
 			DisplayAlerts = ScreenUpdating = EnableEvents = Interactive = UserControl = true;
 			Calculation = XlCalculation.xlCalculationAutomatic;
-			Cursor = XlMousePointer.xlDefault;
 			StatusBar = false;
 		}
 
@@ -51,7 +50,6 @@ namespace Microsoft.Office.Interop.Excel
 		public XlCalculation Calculation { get; set; }
 		public object StatusBar { get; set; }
 		public bool Interactive { get; set; }
-		public XlMousePointer Cursor { get; set; }
 		public bool UserControl { get; set; }
 		public AutoCorrect AutoCorrect { get; private set; }
 		public Microsoft.Office.Core.LanguageSettings LanguageSettings { get; private set; }

@@ -15,7 +15,6 @@ namespace Microsoft.Office.Interop.Excel
 	public enum XlSheetVisibility { xlSheetVisible = -1, xlSheetHidden = 0, xlSheetVeryHidden = 2 }
 	public enum XlCalculation { xlCalculationAutomatic = -4105, xlCalculationManual = -4135 }
 	public enum XlWindowState { xlMaximized = -4137, xlMinimized = -4140 }
-	public enum XlMousePointer { xlDefault = -4143 }
 	public enum XlCutCopyMode { xlCopy = 1 }
 	public enum XlConsolidationFunction
 	{

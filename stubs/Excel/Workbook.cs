@@ -296,10 +296,8 @@ namespace Microsoft.Office.Interop.Excel
 			this.sheet = sheet;
 			this.rect = rect;
 			ShowHeaders = headers;
-			Name = "Table" + (sheet.tables.Count + 1);
 			AutoFilter = new AutoFilter(sheet, rect);
 		}
-		public string Name { get; set; }
 		public bool ShowHeaders { get; set; }
 		public AutoFilter AutoFilter { get; private set; }
 		public Range HeaderRowRange { get { return ShowHeaders ? new XlRange(sheet, new Rect(rect.R1, rect.C1, rect.R1, rect.C2)) : null; } }

@@ -27,14 +27,12 @@ namespace ObroVik.AddIns.AdxControls
   public class TableNodeClickEventArgs : TableNodeEventArgs { public TableNodeClickEventArgs(TableNode node) : base(node) { } }
   public class TableNodeButtonClickEventArgs : TableNodeEventArgs
   {
-    public TableNodeButtonClickEventArgs(TableNode node, TableColumn column, Button button) : base(node) { Column = column; Button = button; }
-    public TableColumn Column { get; private set; }
+    public TableNodeButtonClickEventArgs(TableNode node, Button button) : base(node) { Button = button; }
     public Button Button { get; private set; }
   }
   public class TableShowButtonsEventArgs : TableNodeEventArgs
   {
-    public TableShowButtonsEventArgs(TableNode node, TableColumn column) : base(node) { Column = column; Show = true; }
-    public TableColumn Column { get; private set; }
+    public TableShowButtonsEventArgs(TableNode node) : base(node) { Show = true; }
     public bool Show { get; set; }
   }
 
@@ -493,7 +491,7 @@ namespace ObroVik.AddIns.AdxControls
         int right = left + column.Width;
         left = right;
         if (column.Buttons.Count == 0) continue;
-        var e = new TableShowButtonsEventArgs(focusedNode, column);
+        var e = new TableShowButtonsEventArgs(focusedNode);
         if (NeedShowButtonsForNode != null) NeedShowButtonsForNode(this, e);
         if (!e.Show) continue;
         Point origin = Parent.PointToClient(PointToScreen(new Point(row.Left + right, row.Top)));
@@ -508,7 +506,6 @@ namespace ObroVik.AddIns.AdxControls
             button.Click += onColumnButtonClick;
           }
           if (button.Parent != Parent) Parent.Controls.Add(button);
-          button.Tag = column;
           button.SetBounds(x - row.Height, origin.Y, row.Height, row.Height);
           x -= row.Height;
           button.Visible = true;
@@ -543,7 +540,7 @@ namespace ObroVik.AddIns.AdxControls
     {
       var button = (Button)sender;
       if (ColumnButtonClick != null && focusedNode != null)
-        ColumnButtonClick(this, new TableNodeButtonClickEventArgs(focusedNode, button.Tag as TableColumn, button));
+        ColumnButtonClick(this, new TableNodeButtonClickEventArgs(focusedNode, button));
     }
 
     protected override void OnItemChecked(ItemCheckedEventArgs e)

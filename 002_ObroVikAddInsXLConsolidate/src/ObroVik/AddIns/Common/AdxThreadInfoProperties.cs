@@ -6,17 +6,13 @@ using System.Resources;
 namespace ObroVik.AddIns.Common
 {
     /// <summary>
-    /// What the licence check needs to know of an add-in: the licensing component's class, the
-    /// add-in's strings, assembly, icon and product code.
+    /// What the licence check needs to know of an add-in: the licensing component's class and the
+    /// add-in's strings.
     /// </summary>
     public class AdxThreadInfoProperties
     {
         public Type CdwThreadClass { get; private set; }
         public ResourceManager StringsResource { get; private set; }
-        public Image LoadingGifResource { get; private set; }
-        public Assembly Assembly { get; private set; }
-        public Icon ProductIcon { get; private set; }
-        public AblebitsAddinBuyNowUrlCode ProductCode { get; private set; }
         /// <summary>True for an add-in sold as part of a collection; this one is sold alone.</summary>
         public bool IsCollection { get; set; }
 
@@ -24,10 +20,6 @@ namespace ObroVik.AddIns.Common
         {
             CdwThreadClass = cdwThreadClass;
             StringsResource = stringsResource;
-            LoadingGifResource = loadingGifResource;
-            Assembly = a;
-            ProductIcon = productIcon;
-            ProductCode = productCode;
         }
     }
 }

@@ -11,7 +11,6 @@ namespace ObroVik.AddIns.Templates
         internal string BuyUrl { get; private set; }
         /// <summary>The version for the About window, the product's id for the trial window.</summary>
         internal string ProductVersion { get; private set; }
-        internal string HelpFilePath { get; private set; }
         internal IxneNex.CDWThreadClass AppObject { get; private set; }
 
         internal RegistratorInfo(string productName, string supportMail, string siteUrl, string buyUrl,
@@ -22,7 +21,6 @@ namespace ObroVik.AddIns.Templates
             SiteUrl = siteUrl;
             BuyUrl = buyUrl;
             ProductVersion = productVersion;
-            HelpFilePath = helpFilePath;
             AppObject = appObject;
         }
 
