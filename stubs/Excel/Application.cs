@@ -75,9 +75,9 @@ namespace Microsoft.Office.Interop.Excel
 			return r;
 		}
 
-		public object ConvertFormula(object Formula, XlReferenceStyle FromReferenceStyle, object ToReferenceStyle = null, object ToAbsolute = null, object RelativeTo = null)
+		public object ConvertFormula(object Formula, XlReferenceStyle FromReferenceStyle, object ToReferenceStyle = null)
 		{
-			return Ref.ConvertFormula(this, (string)Formula, FromReferenceStyle, ToReferenceStyle, ToAbsolute, RelativeTo as Range);
+			return Ref.ConvertFormula((string)Formula, FromReferenceStyle, ToReferenceStyle);
 		}
 
 		/// <summary>Asks for a value in a small modal dialog. Type 8 asks for a range: the Range is returned, or false on Cancel.</summary>
@@ -189,10 +189,10 @@ namespace Microsoft.Office.Interop.Excel
 		}
 
 		/// <summary>A new book named BookN with one sheet, made active.</summary>
-		public Workbook Add(object Template = null)
+		public Workbook Add()
 		{
 			Workbook b = new Workbook(app, "Book" + (++app.bookCounter), null);
-			b.AddSheet(null, false);
+			b.AddSheet(null);
 			b.Saved = true;
 			return app.AddBook(b);
 		}
@@ -200,7 +200,7 @@ namespace Microsoft.Office.Interop.Excel
 		/// <summary>Reads an .xlsx, .xls or .csv file into a new workbook; a book already open under the same name is returned as it is.</summary>
 		public Workbook Open(string Filename, object UpdateLinks = null, object ReadOnly = null, object Format = null, object Password = null,
 			object WriteResPassword = null, object IgnoreReadOnlyRecommended = null, object Origin = null, object Delimiter = null,
-			object Editable = null, object Notify = null, object Converter = null, object AddToMru = null, object Local = null, object CorruptLoad = null)
+			object Editable = null, object Notify = null, object Converter = null, object AddToMru = null, object Local = null)
 		{
 			string full = System.IO.Path.GetFullPath(Filename);
 			Workbook open = app.books.FirstOrDefault(x => string.Equals(x.Name, System.IO.Path.GetFileName(full), StringComparison.OrdinalIgnoreCase));

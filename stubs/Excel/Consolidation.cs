@@ -30,21 +30,20 @@ namespace Microsoft.Office.Interop.Excel
 
 		static double Mean(List<double> v) { return v.Average(); }
 		static double Dev2(List<double> v) { double m = Mean(v); return v.Sum(x => (x - m) * (x - m)); }
-		static object Div(double a, double b) { return b == 0 ? (object)Ref.ErrDiv0 : a / b; }
 
 		internal static readonly List<Function> Functions = new List<Function>
 		{
 			new Function { Id = (int)XlConsolidationFunction.xlSum, Name = "SUM", Calc = (v, n) => v.Sum() },
 			new Function { Id = (int)XlConsolidationFunction.xlCount, Name = "COUNTA", Calc = (v, n) => (double)n },
 			new Function { Id = (int)XlConsolidationFunction.xlCountNums, Name = "COUNT", Calc = (v, n) => (double)v.Count },
-			new Function { Id = (int)XlConsolidationFunction.xlAverage, Name = "AVERAGE", Calc = (v, n) => v.Count == 0 ? Div(0, 0) : Mean(v) },
+			new Function { Id = (int)XlConsolidationFunction.xlAverage, Name = "AVERAGE", Calc = (v, n) => v.Count == 0 ? (object)Ref.ErrDiv0 : Mean(v) },
 			new Function { Id = (int)XlConsolidationFunction.xlMax, Name = "MAX", Calc = (v, n) => v.Count == 0 ? 0.0 : v.Max() },
 			new Function { Id = (int)XlConsolidationFunction.xlMin, Name = "MIN", Calc = (v, n) => v.Count == 0 ? 0.0 : v.Min() },
 			new Function { Id = (int)XlConsolidationFunction.xlProduct, Name = "PRODUCT", Calc = (v, n) => v.Count == 0 ? 0.0 : v.Aggregate(1.0, (a, b) => a * b) },
-			new Function { Id = (int)XlConsolidationFunction.xlStDev, Name = "STDEV", Calc = (v, n) => v.Count < 2 ? Div(0, 0) : Math.Sqrt(Dev2(v) / (v.Count - 1)) },
-			new Function { Id = (int)XlConsolidationFunction.xlStDevP, Name = "STDEVP", Calc = (v, n) => v.Count == 0 ? Div(0, 0) : Math.Sqrt(Dev2(v) / v.Count) },
-			new Function { Id = (int)XlConsolidationFunction.xlVar, Name = "VAR", Calc = (v, n) => v.Count < 2 ? Div(0, 0) : Dev2(v) / (v.Count - 1) },
-			new Function { Id = (int)XlConsolidationFunction.xlVarP, Name = "VARP", Calc = (v, n) => v.Count == 0 ? Div(0, 0) : Dev2(v) / v.Count },
+			new Function { Id = (int)XlConsolidationFunction.xlStDev, Name = "STDEV", Calc = (v, n) => v.Count < 2 ? (object)Ref.ErrDiv0 : Math.Sqrt(Dev2(v) / (v.Count - 1)) },
+			new Function { Id = (int)XlConsolidationFunction.xlStDevP, Name = "STDEVP", Calc = (v, n) => v.Count == 0 ? (object)Ref.ErrDiv0 : Math.Sqrt(Dev2(v) / v.Count) },
+			new Function { Id = (int)XlConsolidationFunction.xlVar, Name = "VAR", Calc = (v, n) => v.Count < 2 ? (object)Ref.ErrDiv0 : Dev2(v) / (v.Count - 1) },
+			new Function { Id = (int)XlConsolidationFunction.xlVarP, Name = "VARP", Calc = (v, n) => v.Count == 0 ? (object)Ref.ErrDiv0 : Dev2(v) / v.Count },
 		};
 
 		internal static Function ByName(string name) { return Functions.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase)); }

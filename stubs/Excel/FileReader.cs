@@ -24,7 +24,7 @@ namespace Microsoft.Office.Interop.Excel
 				bool csv = string.Equals(Path.GetExtension(fileName), ".csv", StringComparison.OrdinalIgnoreCase);
 				do
 				{
-					Worksheet sheet = book.AddSheet(null, false);
+					Worksheet sheet = book.AddSheet(null);
 					sheet.Name = csv ? Path.GetFileNameWithoutExtension(fileName).Substring(0, Math.Min(31, Path.GetFileNameWithoutExtension(fileName).Length)) : reader.Name;
 					int r = 0, width = 0;
 					while (reader.Read())

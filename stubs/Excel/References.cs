@@ -224,7 +224,7 @@ namespace Microsoft.Office.Interop.Excel
 			+ @"|R(?:\[-?\d+\]|\d+)?C(?:\[-?\d+\]|\d+)?(?::R(?:\[-?\d+\]|\d+)?C(?:\[-?\d+\]|\d+)?)?|R(?:\[-?\d+\]|\d+)?(?::R(?:\[-?\d+\]|\d+)?)?|C(?:\[-?\d+\]|\d+)?(?::C(?:\[-?\d+\]|\d+)?)?)(?![\w(\[])");
 
 		/// <summary>Rewrites every reference of a formula (string literals left alone) from one style to another, as seen from cell (baseR, baseC).</summary>
-		internal static string Convert(string formula, XlReferenceStyle from, XlReferenceStyle to, int baseR, int baseC, int absolute = 0)
+		internal static string Convert(string formula, XlReferenceStyle from, XlReferenceStyle to, int baseR, int baseC)
 		{
 			StringBuilder sb = new StringBuilder();
 			string[] parts = formula.Split('"');
@@ -236,8 +236,6 @@ namespace Microsoft.Office.Interop.Excel
 				{
 					Part[] p = ParseArea(m.Groups[2].Value, from, baseR, baseC);
 					if (p == null) return m.Value;
-					if (absolute >= 1 && absolute <= 4)
-						for (int k = 0; k < 2; k++) { p[k].RA = absolute <= 2; p[k].CA = absolute == 1 || absolute == 3; }
 					return m.Groups[1].Value + Format(p, to, baseR, baseC);
 				}));
 			}
@@ -257,12 +255,10 @@ namespace Microsoft.Office.Interop.Excel
 			});
 		}
 
-		internal static object ConvertFormula(_Application app, string formula, XlReferenceStyle from, object to, object toAbsolute, Range relativeTo)
+		internal static object ConvertFormula(string formula, XlReferenceStyle from, object to)
 		{
 			XlReferenceStyle target = to is XlReferenceStyle ? (XlReferenceStyle)to : to is int ? (XlReferenceStyle)(int)to : from;
-			XlRange rel = relativeTo as XlRange;
-			int abs = toAbsolute == null || toAbsolute is System.Reflection.Missing ? 0 : System.Convert.ToInt32(toAbsolute);
-			return Convert(formula, from, target, rel == null ? 1 : rel.Row, rel == null ? 1 : rel.Column, abs);
+			return Convert(formula, from, target, 1, 1);
 		}
 
 		/// <summary>What typing gives: "=..." a formula (A1, else R1C1), a number-like text a number, whole numbers as doubles, null clears.</summary>

@@ -35,7 +35,7 @@ namespace Microsoft.Office.Interop.Excel
 		public string Path { get { return fullName == null ? "" : System.IO.Path.GetDirectoryName(fullName); } }
 		public bool Saved { get; set; }
 		public bool ProtectStructure { get; private set; }
-		public void Protect(object Password = null, object Structure = null, object Windows = null) { ProtectStructure = Structure == null || Structure is System.Reflection.Missing || Convert.ToBoolean(Structure); }
+		public void Protect(object Structure = null) { ProtectStructure = Structure == null || Structure is System.Reflection.Missing || Convert.ToBoolean(Structure); }
 		public Sheets Sheets { get { return new Sheets((Workbook)this, sheets); } }
 		public Sheets Worksheets { get { return Sheets; } }
 		public Windows Windows { get { return new Windows(new[] { window }); } }
@@ -49,11 +49,11 @@ namespace Microsoft.Office.Interop.Excel
 			app.RemoveBook((Workbook)this);
 		}
 
-		internal Worksheet AddSheet(Worksheet before, bool activate)
+		internal Worksheet AddSheet(Worksheet before)
 		{
 			Worksheet s = new Worksheet((Workbook)this, NextSheetName());
 			sheets.Insert(before == null ? sheets.Count : sheets.IndexOf(before), s);
-			if (activate) s.Activate(); else if (active == null) active = s;
+			if (active == null) active = s;
 			Saved = false;
 			return s;
 		}
@@ -113,7 +113,7 @@ namespace Microsoft.Office.Interop.Excel
 				}
 				else if (at == null && Before == null || at == null && Before is System.Reflection.Missing)
 					at = book.active;
-				s = book.AddSheet(at, false);
+				s = book.AddSheet(at);
 				if (after != null) after = s;
 			}
 			s.Activate();
@@ -220,7 +220,7 @@ namespace Microsoft.Office.Interop.Excel
 			}
 		}
 
-		public void Protect(object Password = null) { ProtectContents = true; }
+		public void Protect() { ProtectContents = true; }
 
 		/// <summary>Pastes the clipboard at Destination, or at the selection; with Link, each cell gets a formula referring to its source.</summary>
 		public void Paste(object Destination = null, object Link = null)

@@ -13,12 +13,10 @@ namespace ObroVik.AddIns.Common
         private static Logger instance;
         private readonly string fileName;
         private readonly string header;
-        private readonly bool enabled;
 
         public Logger(string productName, string productVersion, bool isCollection, bool enabled)
         {
             this.header = productName + " " + productVersion + (isCollection ? " (collection)" : string.Empty);
-            this.enabled = enabled;
             this.fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), productName, "log.txt");
             instance = this;
         }
@@ -33,8 +31,6 @@ namespace ObroVik.AddIns.Common
 
         public void AddException(string place, Exception ex)
         {
-            if (!this.enabled)
-                return;
             try
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(this.fileName));

@@ -32,8 +32,6 @@ namespace ObroVik.AddIns.XL
         public void Set(string fullAddress, bool select)
         {
             this.FullAddress = fullAddress;
-            if (select)
-                this.Select(false);
         }
 
         public Range GetRange()
@@ -46,13 +44,8 @@ namespace ObroVik.AddIns.XL
             Range range = this.GetRange();
             if (range == null)
                 return;
-            if (activateWorkbook)
-                adxRangeUtils.RangeSelect(range);
-            else
-            {
-                ((_Worksheet)range.Worksheet).Activate();
-                range.Select();
-            }
+            ((_Worksheet)range.Worksheet).Activate();
+            range.Select();
         }
 
         /// <summary>
