@@ -2,7 +2,6 @@
 // IWorkbook, IWorkSheets, IWorkSheet, ExcelDataReader.Core.SheetVisibility), written over the ExcelDataReader
 // package: it reads the names and visibility of a file's sheets without Excel.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using ExcelDataReader.Core;
