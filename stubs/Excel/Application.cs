@@ -63,17 +63,7 @@ namespace Microsoft.Office.Interop.Excel
 		/// <summary>Range[Cell1, Cell2]: addresses resolve against the active sheet unless they name a sheet or book.</summary>
 		public RangeIndexer Range { get { return new RangeIndexer((a, b) => Ref.RangeOf(this, ActiveSheet as Worksheet, a, b)); } }
 
-		public Range Intersect(Range Arg1, Range Arg2, params object[] more)
-		{
-			Range r = Ref.Intersect(Arg1, Arg2);
-			foreach (object o in more)
-			{
-				if (r == null) break;
-				Range next = o as Range;
-				if (next != null) r = Ref.Intersect(r, next);
-			}
-			return r;
-		}
+		public Range Intersect(Range Arg1, Range Arg2) { return Ref.Intersect(Arg1, Arg2); }
 
 		public object ConvertFormula(object Formula, XlReferenceStyle FromReferenceStyle, object ToReferenceStyle = null)
 		{
