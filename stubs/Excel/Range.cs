@@ -37,13 +37,13 @@ namespace Microsoft.Office.Interop.Excel
 		object Value { get; set; }
 		object get_Value(object RangeValueDataType = null);
 		void set_Value(object RangeValueDataType, object value);
-		object Formula { get; set; }
+		object Formula { get; }
 		object FormulaR1C1 { get; set; }
 		object Text { get; }
 		object NumberFormat { get; set; }
 		object ColumnWidth { get; set; }
 		object Hidden { get; set; }
-		object MergeCells { get; set; }
+		object MergeCells { get; }
 		ListObject ListObject { get; }
 		int ListHeaderRows { get; }
 		Range CurrentRegion { get; }
@@ -203,11 +203,7 @@ namespace Microsoft.Office.Interop.Excel
 		public object get_Value(object RangeValueDataType = null) { return Grid((r, c) => Ref.ValueAt(sheet, r, c)); }
 		public void set_Value(object RangeValueDataType, object value) { Fill(value, (r, c, v) => Ref.SetInput(sheet, r, c, v, false)); }
 
-		public object Formula
-		{
-			get { return Grid((r, c) => Ref.FormulaAt(sheet, r, c, XlReferenceStyle.xlA1), ""); }
-			set { Fill(value, (r, c, v) => Ref.SetInput(sheet, r, c, v, false)); }
-		}
+		public object Formula { get { return Grid((r, c) => Ref.FormulaAt(sheet, r, c, XlReferenceStyle.xlA1), ""); } }
 
 		public object FormulaR1C1
 		{
@@ -274,7 +270,7 @@ namespace Microsoft.Office.Interop.Excel
 			}
 		}
 
-		/// <summary>True when the range lies within merged areas only, false when it touches none, else null. Setting true merges each area.</summary>
+		/// <summary>True when the range lies within merged areas only, false when it touches none, else null. </summary>
 		public object MergeCells
 		{
 			get
@@ -287,14 +283,6 @@ namespace Microsoft.Office.Interop.Excel
 					all &= CellsOf(a).All(p => hit.Any(m => m.Contains(p.Key, p.Value)));
 				}
 				return all && any ? true : any ? (object)null : false;
-			}
-			set
-			{
-				foreach (Rect a in areas)
-				{
-					sheet.merged.RemoveAll(m => m.Intersect(a) != null);
-					if (Convert.ToBoolean(value) && (a.Rows > 1 || a.Cols > 1)) sheet.merged.Add(a);
-				}
 			}
 		}
 

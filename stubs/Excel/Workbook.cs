@@ -145,7 +145,7 @@ namespace Microsoft.Office.Interop.Excel
 		public Application Application { get { return book.Application; } }
 		public object Parent { get { return book; } }
 		public bool ProtectContents { get; private set; }
-		public AutoFilter AutoFilter { get; internal set; }
+		public AutoFilter AutoFilter { get; }
 
 		public string Name
 		{
@@ -159,15 +159,7 @@ namespace Microsoft.Office.Interop.Excel
 			}
 		}
 
-		public XlSheetVisibility Visible
-		{
-			get { return visible; }
-			set
-			{
-				if (value != XlSheetVisibility.xlSheetVisible && book.sheets.Count(s => s.visible == XlSheetVisibility.xlSheetVisible && s != this) == 0) throw Ref.Fail();
-				visible = value;
-			}
-		}
+		public XlSheetVisibility Visible { get { return visible; } }
 
 		public Range Cells { get { return new XlRange((Worksheet)this, Rect.All); } }
 		public Range Rows { get { return new XlRange((Worksheet)this, new List<Rect> { Rect.All }, XlRange.Mode.Rows); } }
@@ -316,7 +308,7 @@ namespace Microsoft.Office.Interop.Excel
 		private readonly Worksheet sheet;
 		internal Rect rect;
 		internal AutoFilter(Worksheet sheet, Rect rect) { this.sheet = sheet; this.rect = rect; }
-		public bool FilterMode { get; internal set; }
+		public bool FilterMode { get; }
 		public Range Range { get { return new XlRange(sheet, rect); } }
 	}
 }

@@ -14,7 +14,7 @@ namespace ObroVik.AddIns.Common
         public Type CdwThreadClass { get; private set; }
         public ResourceManager StringsResource { get; private set; }
         /// <summary>True for an add-in sold as part of a collection; this one is sold alone.</summary>
-        public bool IsCollection { get; set; }
+        public bool IsCollection { get; }
 
         public void Init(Type cdwThreadClass, ResourceManager stringsResource, Image loadingGifResource, Assembly a, Icon productIcon, AblebitsAddinBuyNowUrlCode productCode)
         {
