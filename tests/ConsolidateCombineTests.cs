@@ -18,24 +18,43 @@ namespace Tests
             CwwWizard wizard = Harness.Wizard(WizardType.Consolidate);
             Table tree = Harness.Get<Table>(wizard.ActiveTab, "tree");
             for (int i = 0; i < 4; i++) tree.Nodes[0].Nodes[i].Checked = i < 3;
+            RangeFileOptionTests.ClickRangeButton(wizard, tree.Nodes[0].Nodes[0], "buttonAutoExpand");
             wizard.NextClick();
             Assert.Equal(WizardTabId.ConsolidateOptionsTab, wizard.ActiveTab.Id);
             Harness.Get<RadioButton>(wizard.ActiveTab, "radioConsolidateByCategory").Checked = true;
-            Harness.Get<CheckBox>(wizard.ActiveTab, "checkBoxUseHeader").Checked = true;
-            Harness.Get<CheckBox>(wizard.ActiveTab, "checkBoxUseLeftColumn").Checked = true;
+            CheckBox header = Harness.Get<CheckBox>(wizard.ActiveTab, "checkBoxUseHeader"), left = Harness.Get<CheckBox>(wizard.ActiveTab, "checkBoxUseLeftColumn");
+            header.Checked = left.Checked = true;
+            // The selection in the active sheet (A1:C4) leaves out the labels as they are checked now.
+            header.Checked = false;
+            Assert.Equal("$B$1:$C$4", Selected());
+            header.Checked = true;
+            Assert.Equal("$B$2:$C$4", Selected());
+            left.Checked = false;
+            Assert.Equal("$A$2:$C$4", Selected());
+            left.Checked = true;
+            Assert.Equal("$B$2:$C$4", Selected());
             Harness.Get<ComboBox>(wizard.ActiveTab, "comboBoxConsolidationFunction").SelectedIndex = ConsolidationFunction.FindIndexOfFunction(function);
             wizard.NextClick();
             Assert.Equal(WizardTabId.DestinationTab, wizard.ActiveTab.Id);
+            Harness.Settle();
             return wizard;
         }
 
+        static string Selected()
+        {
+            return ObroVik.AddIns.XL.adxExcelUtils.Application.Selection.get_Address(true, true, Excel.XlReferenceStyle.xlA1, false);
+        }
+
+        /// <summary>A book of four sheets, the first one active.</summary>
         static Excel.Workbook LabelledBook()
         {
-            return Harness.Book(
+            Excel.Workbook book = Harness.Book(
                 Harness.Rows(new object[] { "Item", "Q1", "Q2" }, new object[] { "A", 1, 2 }, new object[] { "B", 3, 4 }, new object[] { "A", 3, 6 }),
                 Harness.Rows(new object[] { "Item", "Q2", "Q1", "Q3" }, new object[] { "C", 10, 20, 30 }, new object[] { "A", 100, 200, 300 }),
                 Harness.Rows(new object[] { "Name", "Q1" }, new object[] { "b", 1000 }),
                 Harness.Rows(new object[] { "Totals" }));
+            ((Excel.Worksheet)book.Sheets[1]).Activate();
+            return book;
         }
 
         [Fact]

@@ -13,17 +13,11 @@ namespace Tests
     {
         static object[] R(params object[] cells) { return cells; }
 
-        /// <summary>Lets the tabs' posted Initialize run, as the message loop runs it before the user clicks.</summary>
-        static void Settle()
-        {
-            for (int i = 0; i < 10; i++) { Thread.Sleep(30); System.Windows.Forms.Application.DoEvents(); }
-        }
-
         /// <summary>The wizard up to its options tab: the way's radio on the type tab (none when the ribbon fixed it), every sheet checked.</summary>
         static CwwWizard ToOptions(WizardType type, string way)
         {
             CwwWizard wizard = Harness.Wizard(type);
-            Settle();
+            Harness.Settle();
             if (way != null)
             {
                 Assert.Equal(WizardTabId.CopySeveralTypeTab, wizard.ActiveTab.Id);
@@ -42,7 +36,7 @@ namespace Tests
         static void Next(CwwWizard wizard)
         {
             Assert.Empty(Harness.Dialogs(wizard.NextClick));
-            Settle();
+            Harness.Settle();
         }
 
         /// <summary>Sets every option on the options tab, runs the job and gives the final message.</summary>
@@ -109,6 +103,15 @@ namespace Tests
             Assert.Equal("=B4", ((Excel.Range)Sheet(result, 1).Cells[4, 3]).Formula);
             Assert.Equal(two.Name, Sheet(result, 2).Name);
             Assert.Equal("Name,Qty,Same|c,3,3", Harness.Text(Sheet(result, 2)));
+
+            // Cancelled from the progress dialog: no source book is copied into the new workbook.
+            wizard = ToOptions(WizardType.CopySeveral, "radioModeCopyToOneSheetPerBook");
+            Next(wizard);
+            var cancelled = new ObroVik.AddIns.Templates.ProgressValueArgs { DataObj = new Wrapper<System.Exception>(), Cancel = true };
+            ActionProcess.Instance.Run(cancelled);
+            Excel.Workbook empty = (Excel.Workbook)excel.Workbooks[excel.Workbooks.Count];
+            Assert.NotSame(result, empty);
+            Assert.Equal("Sheet1", Assert.Single(empty.Sheets.Cast<Excel.Worksheet>()).Name);
         }
 
         [Fact]

@@ -72,6 +72,12 @@ namespace Tests
             }
         }
 
+        /// <summary>Lets the tabs' posted work run, as the message loop runs it before the user's next step.</summary>
+        internal static void Settle()
+        {
+            for (int i = 0; i < 10; i++) { System.Threading.Thread.Sleep(30); Application.DoEvents(); }
+        }
+
         /// <summary>A private control of a form or tab, as the user reaches it.</summary>
         internal static T Get<T>(object owner, string name)
         {

@@ -15,7 +15,7 @@ namespace Tests
     public class RangeFileOptionTests
     {
         /// <summary>Clicks a button of the focused sheet's range column, answering the input box with the address.</summary>
-        static System.Collections.Generic.List<string> ClickRangeButton(CwwWizard wizard, TableNode sheet, string button, string address = null)
+        internal static System.Collections.Generic.List<string> ClickRangeButton(CwwWizard wizard, TableNode sheet, string button, string address = null)
         {
             Table tree = Harness.Get<Table>(wizard.ActiveTab, "tree");
             if (!wizard.Visible) wizard.Show();

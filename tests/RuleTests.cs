@@ -33,7 +33,7 @@ namespace Tests
             Assert.Equal(new[] { "Name", "Total", "Total (1)", "" }, columns.ConvertAll(c => c.ColumnName).ToArray());
             Assert.Equal("Ann", columns[0].FirstRowValue);
             Assert.False(columns[3].HaveColumnName);
-            Assert.EndsWith("C5", columns[3].ToString());
+            Assert.Equal("[" + book.Name + "]Sheet1!C5", columns[3].ToString());
         }
     }
 }

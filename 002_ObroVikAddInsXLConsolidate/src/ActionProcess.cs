@@ -749,6 +749,7 @@ namespace ObroVik.AddIns.XLConsolidate
 
 			foreach (WorkbookInfo sourceBook in this.ActionData.SourceBooks)
 			{
+				if (e.Cancel) return;
 				e.Text = Localization.ui.pbProcessing + " " + Path.GetFileName(sourceBook.FullName);
 				if (!sourceBook.IsOpened) sourceBook.Open();
 
@@ -814,6 +815,7 @@ namespace ObroVik.AddIns.XLConsolidate
 			if (e != null && e.Cancel) return;
 			foreach (WorkbookInfo sourceBook in this.ActionData.SourceBooks)
 			{
+				if (e.Cancel) return;
 				// If a source book is also the destination book, it is kept open so that closing
 				// the source does not close the results.
 				if ((sourceBook.Book == destBook.Book) && sourceBook.CanClose)
@@ -878,6 +880,7 @@ namespace ObroVik.AddIns.XLConsolidate
 			e.MaxValue = maxValue;
 			foreach (WorkbookInfo sourceBook in this.ActionData.SourceBooks)
 			{
+				if (e.Cancel) return;
 				if ((sourceBook.Book == destBook.Book) && sourceBook.CanClose)
 					sourceBook.CanClose = false;
 

@@ -425,7 +425,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 			// still be built.
 			if ((this.ribbonCreatedBox1 == false) || (this.ribbonCreatedBox2 == false)){
 				if (box != null){
-					if (box.Id == "TabIxnenexData_GroupMerge_Box1"){
+					if ((box.Id == "TabIxnenexData_GroupMerge_Box1") && (this.ribbonCreatedBox1 == false)){
 						// This assigns the same combineRibbonButton field that GetRibbonGroup
 						// fills, so whichever layout is built last is the one that enableRibbon
 						// shows and enables.
@@ -444,7 +444,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 						this.combineRibbonButton.KeyTip = "VBS";
 						this.ribbonCreatedBox1 = true;
 					}
-					if (box.Id == "TabIxnenexData_GroupMerge_Box2"){
+					if ((box.Id == "TabIxnenexData_GroupMerge_Box2") && (this.ribbonCreatedBox2 == false)){
             this.consolidateRibbonButton = new ADXRibbonButton(this.Module.GetContainer());
             box.Controls.Add(this.consolidateRibbonButton);
 						this.consolidateRibbonButton.Caption = ui.ribbonButtonConsolidateCaptionR2017;

@@ -242,11 +242,7 @@ namespace ObroVik.AddIns.XLConsolidate
       this.cbupdating = true;
       try
       {
-        if (this.checkBoxUseHeader.Checked)
-        {
-          this.UpdateSelection();
-        }
-        else
+        if (!this.checkBoxUseHeader.Checked)
         {
           // At least one label source must stay checked. Unchecking the header while the left
           // column is also off re-checks the header, so the saved option stays true.
@@ -257,8 +253,9 @@ namespace ObroVik.AddIns.XLConsolidate
         }
 
         // The option is written after any forced re-check, so it records the box's final state
-        // rather than the click.
+        // rather than the click; the selection is then refreshed from it.
         this.owner.Options.ConsolidationUseTopRowLabel = this.checkBoxUseHeader.Checked;
+        this.UpdateSelection();
       }
       finally
       {
@@ -274,11 +271,7 @@ namespace ObroVik.AddIns.XLConsolidate
       this.cbupdating = true;
       try
       {
-        if (this.checkBoxUseLeftColumn.Checked)
-        {
-          this.UpdateSelection();
-        }
-        else
+        if (!this.checkBoxUseLeftColumn.Checked)
         {
           // This mirrors the header rule: turning off the left column is undone when the header is
           // already off, so label mode never has zero labels.
@@ -289,6 +282,7 @@ namespace ObroVik.AddIns.XLConsolidate
         }
 
         this.owner.Options.ConsolidationUseLeftColumnLabel = this.checkBoxUseLeftColumn.Checked;
+        this.UpdateSelection();
       }
       finally
       {

@@ -160,6 +160,7 @@ namespace ObroVik.AddIns.XLConsolidate
             // 
             // pictureEdit3
             // 
+            this.pictureEdit3.BindControl = this.rbModeCopyToOneSheetPerBook;
             this.pictureEdit3.EditValue = resources.GetObject("pictureEdit3.EditValue");
             this.pictureEdit3.Location = new System.Drawing.Point(493, 186);
             this.pictureEdit3.Name = "pictureEdit3";

@@ -115,21 +115,20 @@ namespace ObroVik.AddIns.XLConsolidate
                         }
                         ExcelHelper.CopyRange(visibleSourceRange, rangeTo, copyOption);
                         bool found = false;
-                        // When a last cell is found, the size is taken from its absolute row and
-                        // column, not from the count added here, so it stays correct only while
-                        // the base cell is in row 1 and column 1.
+                        // When a last cell is found, the size is taken from its row and column,
+                        // counted from the base cell, not from the count added here.
                         ExcelHelper.FindLastCell(rangeTo, delegate(Range lastCell)
                         {
                             found = true;
-                            rangeRowsCount = lastCell.Row;
-                            rangeColumnsCount = lastCell.Column;
+                            rangeRowsCount = lastCell.Row - baseTopLeftCell.Row + 1;
+                            rangeColumnsCount = lastCell.Column - baseTopLeftCell.Column + 1;
                         });
-                        // When no last cell is found, the size grows by the copied rows, and the
-                        // width becomes the widest block seen so far.
+                        // When no last cell is found, the size grows by the copied block along the
+                        // copy direction, and across it becomes the largest block seen so far.
                         if (!found)
                         {
-                            rangeRowsCount += visibleRowsCount;
-                            rangeColumnsCount = Math.Max(rangeColumnsCount, visibleColumnsCount);
+                            rangeRowsCount = sideBySideCopy ? Math.Max(rangeRowsCount, visibleRowsCount) : rangeRowsCount + visibleRowsCount;
+                            rangeColumnsCount = sideBySideCopy ? rangeColumnsCount + visibleColumnsCount : Math.Max(rangeColumnsCount, visibleColumnsCount);
                         }
                     }
                     finally

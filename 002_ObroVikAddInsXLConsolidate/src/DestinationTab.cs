@@ -147,6 +147,7 @@ namespace ObroVik.AddIns.XLConsolidate
             // protected-sheet warning shown.
             if (!CheckIsProtectedSheet(xlTargetRange))
             {
+              xlTargetRange.ReleaseComObject();
               Messages.ShowWarning(owner.getIcon(), ObroVik.AddIns.Templates.Localization.messages.ProtectedSheet, AddinManager.CurrentMessageCaption);
               return false;
             }
@@ -165,10 +166,12 @@ namespace ObroVik.AddIns.XLConsolidate
               xlWorksheet.RowsCount(),
               xlWorksheet.ColumnsCount()));
 
-            // Returning here skips the ReleaseComObject calls below, so the two ranges and the
-            // worksheet stay referenced when the area is not empty.
+            // The two ranges and the worksheet are released whether or not the area is empty.
             if (!xlTargetRange2.IsEmptyValuesRange())
             {
+              xlTargetRange2.ReleaseComObject();
+              xlWorksheet.ReleaseComObject();
+              xlTargetRange.ReleaseComObject();
               Messages.ShowWarning(owner.getIcon(), ObroVik.AddIns.Templates.Localization.messages.WarningNonEmptyCells, AddinManager.CurrentMessageCaption);
               return false;
             }

@@ -18,9 +18,8 @@ namespace ObroVik.AddIns.XLConsolidate {
         if (xlApp.ReferenceStyle == XlReferenceStyle.xlA1) {
           range = sheet.Range[address];
         } else {
-          // In R1C1 mode the address is converted to A1 first. The range is then resolved through
-          // the application rather than through the given sheet.
-          range = xlApp.Range[adxExcelUtils.Application.ConvertFormulaLocal(address, XlReferenceStyle.xlR1C1, XlReferenceStyle.xlA1)];
+          // In R1C1 mode the address is converted to A1 first, then resolved on the given sheet.
+          range = sheet.Range[adxExcelUtils.Application.ConvertFormulaLocal(address, XlReferenceStyle.xlR1C1, XlReferenceStyle.xlA1)];
         }
       }
       catch (Exception ex) {
@@ -134,6 +133,8 @@ namespace ObroVik.AddIns.XLConsolidate {
           sheet.Delete();
         }
         catch (Exception) {
+        }
+        finally {
           xlApp.DisplayAlerts = displayAlerts;
         }
       }
@@ -222,6 +223,7 @@ namespace ObroVik.AddIns.XLConsolidate {
       if (wind != null) {
         // A workbook with no windows counts as hidden.
         if (wind.Count == 0) {
+          adxUtils.ReleaseComObject(wind);
           return false;
         }
         for (int i = 1; i <= wind.Count; i++) {
@@ -289,7 +291,7 @@ namespace ObroVik.AddIns.XLConsolidate {
         Range rangeCols = range.Columns;
         if (rangeCols != null) {
           dx = rangeCols.Count - left;
-          if (rangeCols.Count <= dx) {
+          if (rangeCols.Count <= left) {
             dx = rangeCols.Count - 1;
           }
           adxUtils.ReleaseComObject(rangeCols);
@@ -713,6 +715,7 @@ namespace ObroVik.AddIns.XLConsolidate {
               // returned book would be released.
               if (book.FullName.ToLower() == fileName.ToLower()) {
                 freeComObject = false;
+                adxUtils.ReleaseComObject(workbooks);
                 return book;
               }
             }
@@ -877,7 +880,7 @@ namespace ObroVik.AddIns.XLConsolidate {
       int pos = res1.IndexOf('!');
       if (pos <= 0)
         return string.Empty;
-      return res1.Substring(1, pos);
+      return res1.Substring(0, pos + 1);
     }
 
     internal static void FindLastCell(Range range, Action<Range> getLastCell) {

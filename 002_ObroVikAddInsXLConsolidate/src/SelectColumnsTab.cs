@@ -85,10 +85,10 @@ namespace ObroVik.AddIns.XLConsolidate
                     {
                         // Every column starts ticked, so the default is to combine all of them.
                         column.Value.Checked = true;
+                        // The Tag links the row to its ColumnInfo, and table_NodeCheckedChanged writes
+                        // checkbox changes back through it.
+                        table.Nodes.Add(true, column.Key, column.Value.FirstRowValue, column.Value.CountOccurences).Tag = column.Value;
                     }
-                    // The Tag links the row to its ColumnInfo, and table_NodeCheckedChanged writes
-                    // checkbox changes back through it.
-                    table.Nodes.Add(true, column.Key, column.Value.FirstRowValue, column.Value.CountOccurences).Tag = column.Value;
                 }
             }
             finally

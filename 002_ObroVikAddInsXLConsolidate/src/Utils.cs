@@ -71,7 +71,8 @@ namespace ObroVik.AddIns.XLConsolidate
 
         /// <summary>
         /// Runs pending finalizers first so objects they free, such as COM wrappers, can be
-        /// reclaimed by the collection that follows.
+        /// reclaimed by the collection that follows, and again after it so the wrappers it
+        /// queued are released before this returns.
         /// </summary>
         internal static void ReleaseMemory()
         {
@@ -84,6 +85,7 @@ namespace ObroVik.AddIns.XLConsolidate
                 generationToCollect = GC.MaxGeneration;
 
             GC.Collect(generationToCollect, GCCollectionMode.Forced);
+            GC.WaitForPendingFinalizers();
         }
         #endregion
     }

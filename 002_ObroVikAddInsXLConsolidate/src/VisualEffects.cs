@@ -369,6 +369,7 @@ namespace ObroVik.AddIns.XLConsolidate
                         brush.Dispose();
 						break;
                 }
+                attr.Dispose();
             }
         }
     }
@@ -460,11 +461,12 @@ namespace ObroVik.AddIns.XLConsolidate
             set 
             {
                 // An empty or null caption removes the caption control, so layout leaves no gap
-                // for it. It also leaves the control's old Text in place.
+                // for it.
                 if (advControl.Text != value)
                 {
                     if (String.IsNullOrEmpty(value))
                     {
+                        advControl.Text = value;
                         this.Controls.Remove(advControl);
                     }
                     else
@@ -502,18 +504,18 @@ namespace ObroVik.AddIns.XLConsolidate
             get { return toolTipImage; }
             set 
             {
-                // Assigning the image that is already set removes the picture from the panel
-                // instead of leaving it unchanged.
+                // Assigning the image that is already set leaves it unchanged; a null image
+                // removes the picture from the panel.
                 if (toolTipImage != value)
                 {
                     toolTipImage = value;
                     toolTip.Picture = toolTipImage;
-                    if (toolTip.Parent == null)
+                    if (toolTipImage == null)
+                        this.Controls.Remove(toolTip);
+                    else if (toolTip.Parent == null)
                         this.Controls.Add(toolTip);
                     UpdateControls();
                 }
-                else
-                    this.Controls.Remove(toolTip);
             }
         }
 
@@ -584,13 +586,13 @@ namespace ObroVik.AddIns.XLConsolidate
         {
             set
             {
-                // The click handler is attached on every non-empty caption change. Only changing
-                // to an empty caption detaches it, so repeated caption changes can stack handlers
-                // and open the link more than once per click.
+                // The click handler is attached once for a non-empty caption; changing to an
+                // empty caption detaches it.
                 if (advControl.Text != value)
                 {
                     if (String.IsNullOrEmpty(value))
                     {
+                        advControl.Text = value;
                         this.Controls.Remove(advControl);
                         advControl.Click -= OnLinkLabelClick;
                     }
@@ -598,6 +600,7 @@ namespace ObroVik.AddIns.XLConsolidate
                     {
                         advControl.Text = value;
                         ((HyperLinkControl)advControl).Link = linkUrl;
+                        advControl.Click -= OnLinkLabelClick;
                         advControl.Click += OnLinkLabelClick;
                         if (advControl.Parent == null)
                             this.Controls.Add(advControl);
@@ -704,7 +707,7 @@ namespace ObroVik.AddIns.XLConsolidate
                 // The hover color and underline are applied only when Link is set. The previous
                 // color is saved and restored on mouse leave.
                 ForeColor = System.Drawing.Color.FromArgb(31, 71, 163);
-                this.Font = new Font(this.Font, System.Drawing.FontStyle.Underline);
+                this.Font = new Font(this.Font, this.Font.Style | System.Drawing.FontStyle.Underline);
             }
         }
 
@@ -715,7 +718,7 @@ namespace ObroVik.AddIns.XLConsolidate
             {
                 this.Cursor = Cursors.Default;
                 ForeColor = fontColor;
-                this.Font = new Font(this.Font, System.Drawing.FontStyle.Regular);
+                this.Font = new Font(this.Font, this.Font.Style & ~System.Drawing.FontStyle.Underline);
             }
         }
 
@@ -729,8 +732,8 @@ namespace ObroVik.AddIns.XLConsolidate
         {
             get { return picture; }
             // The control is sized to the picture, capped at 32x32, and the image is drawn
-            // unscaled from the top-left corner. A null picture throws here.
-            set { if (picture != value) { picture = value; Size picsize = picture.Size; if (picsize.Width > 32) { picsize.Width = 32; } if (picsize.Height > 32) { picsize.Height = 32; } this.Size = picsize; this.Invalidate(false); } }
+            // unscaled from the top-left corner. A null picture gives an empty size.
+            set { if (picture != value) { picture = value; Size picsize = picture == null ? Size.Empty : picture.Size; if (picsize.Width > 32) { picsize.Width = 32; } if (picsize.Height > 32) { picsize.Height = 32; } this.Size = picsize; this.Invalidate(false); } }
         }
 
         public PictureTipControl() {Size = new Size(0, 0);}

@@ -453,9 +453,9 @@ namespace ObroVik.Extensions
         }
        if (moved || sized)
         {
-          // A move message is sent only when both x and y change and the new size is positive. Any
+          // A move message is sent only when x or y changes and the new size is positive. Any
           // other change just records the new position.
-          if (position.x != wPos.x && position.y != wPos.y 
+          if ((position.x != wPos.x || position.y != wPos.y) 
               && Visible && wPos.cx > 0 && wPos.cy > 0)
             DoMoveMessage();
           position = wPos;

@@ -235,6 +235,7 @@ namespace ObroVik.Extensions
                 if (watchObjectDisposable != null)
                   watchObjectDisposable.Dispose();
                 watchObjects.Remove(watchObjects[i]);
+                i--;
               }
             }
           }

@@ -1285,11 +1285,11 @@ namespace ObroVik.XL
   		public ADXRegionState RegionState
 		{
 			 // When the region is not shown, the item's default state is returned instead of
-			 // ssUnknown. This needs Item to be non-null.
+			 // ssUnknown; without an Item, ssUnknown is returned.
 			 get 
 			{
 				AdxInternalRegionState state = GetRegionState();
-                if (state == AdxInternalRegionState.ssUnknown)
+                if (state == AdxInternalRegionState.ssUnknown && Item != null)
                     return Item.DefaultRegionState;
                 else
                     return (ADXRegionState) state;

@@ -333,6 +333,7 @@ namespace ObroVik.XL
             : base()
         {
             taskPaneInstances = new ADXExcelCachedTaskPanesCollection();
+            taskPaneInstancesCollection = new ADXExcelTaskPaneInstancesCollection(taskPaneInstances.Instances);
         }
 
         /// <summary>
@@ -341,8 +342,6 @@ namespace ObroVik.XL
         /// <param name="container">An ADXExcelTaskPanesManager object</param>
         public ADXExcelTaskPanesCollectionItem(IContainer container)
         {
-            // Only this constructor creates the public instances wrapper, so TaskPaneInstances is
-            // null for items built with the parameterless constructor.
             container.Add(this);
             taskPaneInstances = new ADXExcelCachedTaskPanesCollection();
             taskPaneInstancesCollection = new ADXExcelTaskPaneInstancesCollection(taskPaneInstances.Instances);

@@ -176,7 +176,7 @@ namespace ObroVik.XL
 						components.Dispose();
 					}
 				}
-				base.Dispose(true);
+				base.Dispose(disposing);
 			}
 		}
 
@@ -476,10 +476,11 @@ namespace ObroVik.XL
 
 			try
 			{
-				classesRoot = Registry.ClassesRoot.OpenSubKey ("Excel.Application", false);
+				RegistryKey appKey = Registry.ClassesRoot.OpenSubKey ("Excel.Application", false);
 				// When Excel.Application is missing, the first OpenSubKey returns null and this
 				// call throws; the catch logs it and classesRoot stays null.
-				classesRoot = classesRoot.OpenSubKey ("CurVer", false);
+				classesRoot = appKey.OpenSubKey ("CurVer", false);
+				appKey.Close ();
 			}
 			catch (Exception exception)
 			{
@@ -741,11 +742,9 @@ namespace ObroVik.XL
 			{
 				result = settings.GetValue(Position.ToString() + ObroVik.Extensions.ADXForm.SizeKeyValue, 0);
 
-				// An integer value returns early, so the key is closed only when the value is not
-				// an integer.
+				settings.Close();
 				if(result != null && result is int)
 					return (int)result;
-				settings.Close();
 			}
 			return 0;
 		}
@@ -756,12 +755,7 @@ namespace ObroVik.XL
 		internal static RegistryKey AdxRegistryKey()
 		{
 			return Registry.CurrentUser
-				.CreateSubKey("Software")
-				.CreateSubKey("Microsoft")
-				.CreateSubKey("Office")
-				.CreateSubKey("Excel")
-				.CreateSubKey("AddIns")
-				.CreateSubKey(Globals.ADXXLForm);  
+				.CreateSubKey("Software\\Microsoft\\Office\\Excel\\AddIns\\" + Globals.ADXXLForm);  
 		}
 
 		/// <summary>

@@ -579,7 +579,7 @@ namespace ObroVik.AddIns.XLConsolidate.Actions
                         }
                         else
                         {
-                            if (!onlyExists)
+                            if (!onlyExists && !wait.Contains(item))
                                 wait.Add(item);
                         }
                     }

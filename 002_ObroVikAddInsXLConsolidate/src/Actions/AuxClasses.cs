@@ -97,7 +97,7 @@ namespace ObroVik.AddIns.XLConsolidate.Actions
             Boolean temp = xlApp.DisplayAlerts; xlApp.DisplayAlerts = false;
             try
             {
-                Microsoft.Office.Interop.Excel.Sheets sheets = xlApp.Worksheets as Microsoft.Office.Interop.Excel.Sheets;
+                Microsoft.Office.Interop.Excel.Sheets sheets = wb.Worksheets as Microsoft.Office.Interop.Excel.Sheets;
                 if (sheets != null)
                 {
                     // Index 2 is always the one deleted, so the first sheet is kept. Excel will

@@ -6,6 +6,7 @@ namespace ObroVik.AddIns.XLConsolidate.Actions {
   internal class OpenedWorkbookInfo : WorkbookInfo {
     /// <summary>
     /// Wraps a workbook that is already open in Excel, taking FullName from the live Book.
+    /// The wrapped workbook's FullName is copied once here and does not follow a later Save As.
     /// </summary>
     public OpenedWorkbookInfo(Microsoft.Office.Interop.Excel.Workbook book) : base(false) {
       Book = book;

@@ -107,9 +107,10 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         }
         finally
         {
-          // The cleanup runs whether the dialog was confirmed, cancelled or threw. Clearing
-          // activeForm first lets the wizard open again even if a later Excel call in this block
-          // fails.
+          // The cleanup runs whether the dialog was confirmed, cancelled or threw. The modal form
+          // is disposed, and clearing activeForm first lets the wizard open again even if a later
+          // Excel call in this block fails.
+          activeForm.Dispose();
           activeForm = null;
           adxWorksheetUtils.ResetFindOptions(adxExcelUtils.Application.ActiveSheet as Excel.Worksheet);
           adxExcelUtils.Application.ScreenUpdating = true;
@@ -377,13 +378,13 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         {
           this.CopyDestination_RadioButtons.Value = Options.DestinationPlace;
           // For an existing worksheet, the typed address is selected in Excel if it resolves.
-          // Otherwise the selection saved when the wizard opened is restored.
+          // Otherwise the selection saved when the wizard opened, if it was a range, is restored.
           if (this.CopyDestination_RadioButtons.Value == CopyDestination.coExistingWorksheet)
           {
             string rangeAddress = (this.edCopyDestRange.Text ?? string.Empty).Trim();
             Excel.Range range = string.IsNullOrEmpty(rangeAddress) ? null : adxRangeUtils.RangeByAddressLocal(rangeAddress);
             if (range != null) adxRangeUtils.RangeSelect(range);
-            else adxRangeUtils.RangeSelect(this.localOptions.savedSelectedRange);
+            else if (this.localOptions.savedSelectedRange != null) adxRangeUtils.RangeSelect(this.localOptions.savedSelectedRange);
             adxUtils.ReleaseComObject(range);
           }
         }

@@ -69,7 +69,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
                 {
                     wbs = ObroVik.AddIns.Common.XL.adxExcelUtils.Application.Workbooks;
                     // Only a lone open workbook is checked; with two or more nothing is changed.
-                    if (ObroVik.AddIns.Common.XL.adxExcelUtils.Application.Workbooks.Count == 1)
+                    if (wbs.Count == 1)
                     {
                         wb = wbs[1];
 

@@ -212,13 +212,13 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
 
             this.localOptions = new LocalOptions();
 
-            // The current selection is captured once, at construction. The cast assumes the
-            // selection is a range, and this constructor fails if it is not.
-            this.localOptions.savedSelectedRange = (Excel.Range)adxExcelUtils.Application.Selection;
+            // The current selection is captured once, at construction; a selection that is not a
+            // range (a chart or a shape) is saved as null.
+            this.localOptions.savedSelectedRange = adxExcelUtils.Application.Selection as Excel.Range;
             this.Options = new AppOptions();
-            // Cell A1 of the selected range's worksheet gives the local-format address. The COM
-            // reference is released right after use.
-            Excel.Range topLeftReferenceCell = (Excel.Range)localOptions.savedSelectedRange.Worksheet.Cells[1, 1];
+            // Cell A1 of the active worksheet gives the local-format address. The COM reference is
+            // released right after use.
+            Excel.Range topLeftReferenceCell = (Excel.Range)((Excel.Worksheet)adxExcelUtils.Application.ActiveSheet).Cells[1, 1];
             this.cellA1LocalAddress = localHelper.GetLocalAddress(topLeftReferenceCell);
             adxUtils.ReleaseComObject(topLeftReferenceCell);
 
@@ -343,19 +343,16 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
 
             this.lblHomePage.Links[0].LinkData = "http://www.vendor.example/consolidate-worksheets-excel/index.php?r1=visitsite&r2=xl-consolidate-worksheets&r3=about";
 
-            // Each query value is escaped on its own, then the whole string is escaped again. The
-            // version part is made of the product version, the registration suffix and the host
-            // version.
+            // Each query value is escaped on its own. The version part is made of the product
+            // version, the registration suffix and the host version.
             this.lblSupportPage.Links[0].LinkData = 
-                Uri.EscapeUriString(
                     string.Format("http://www.vendor.example/support/index.php?addin={0}&version={1}",
                     Uri.EscapeDataString("xl-consolidate-worksheets"),
                     Uri.EscapeDataString(string.Format("{0}{1}{2}/{3}",
                     Consts.ProductVersion.ToString(),
                     Consts.RegSuffixes[activated],
                     "",
-                    adxExcelUtils.Application.ProductVersion)))
-                    );
+                    adxExcelUtils.Application.ProductVersion)));
 
             RefreshButtons();
             Wizard_RefreshCaption(pcMain.SelectedTabPage);

@@ -197,12 +197,12 @@ namespace ObroVik.AddIns.XLConsolidate.UI {
 			catch (EAdxExcelAddinException ex) {
 				// common handing exception: warning ...
 				if (!(ex is EAdxExcelAddinAbortException)) {
-					// A warning or utility error code 3 shows a message box and keeps the current
-					// tab; an abort is ignored, and anything else propagates to the caller.
+					// A warning or the select-valid-range utility error shows a message box and keeps
+					// the current tab; an abort is ignored, and anything else propagates to the caller.
 					if (ex is EAdxExcelAddinWarning) {
 						Messages.ShowWarning(ex.Message, strings.ProductNameShort);
 					}
-					else if ((ex is EAdxExcelUtilsException) && ((ex as EAdxExcelUtilsException).ErrorCode == 3)) {
+					else if ((ex is EAdxExcelUtilsException) && ((ex as EAdxExcelUtilsException).ErrorCode == EAdxExcelUtilsException.eErrorCode.SelectValidRange)) {
 						Messages.ShowWarning(Templates.Localization.messages.WarningSelectValidRange, strings.ProductNameShort);
 					}
 					else

@@ -161,13 +161,13 @@ namespace ObroVik.AddIns.XLConsolidate.UI {
 			catch (EAdxExcelAddinException ex) {
 				// common handing exception: warning ...
 				if (!(ex is EAdxExcelAddinAbortException)) {
-					// Warnings and utility error code 3 become message boxes and leave the wizard
-					// open on the same tab; an abort exception is swallowed silently, and every
+					// Warnings and the select-valid-range utility error become message boxes and leave
+					// the wizard open on the same tab; an abort exception is swallowed silently, and every
 					// other add-in exception is rethrown.
 					if (ex is EAdxExcelAddinWarning) {
 						Messages.ShowWarning(ex.Message, strings.ProductNameShort);
 					}
-					else if ((ex is EAdxExcelUtilsException) && ((ex as EAdxExcelUtilsException).ErrorCode == 3)) {
+					else if ((ex is EAdxExcelUtilsException) && ((ex as EAdxExcelUtilsException).ErrorCode == EAdxExcelUtilsException.eErrorCode.SelectValidRange)) {
 						Messages.ShowWarning(Templates.Localization.messages.WarningSelectValidRange, strings.ProductNameShort);
 					}
 					else

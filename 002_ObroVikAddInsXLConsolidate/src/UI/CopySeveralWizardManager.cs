@@ -187,12 +187,12 @@ namespace ObroVik.AddIns.XLConsolidate.UI {
 			catch (EAdxExcelAddinException ex) {
 				// common handing exception: warning ...
 				if (!(ex is EAdxExcelAddinAbortException)) {
-					// Warnings and utility error code 3 are shown as messages and keep the wizard
-					// open; aborts are silently dropped, and other errors are rethrown.
+					// Warnings and the select-valid-range utility error are shown as messages and keep
+					// the wizard open; aborts are silently dropped, and other errors are rethrown.
 					if (ex is EAdxExcelAddinWarning) {
 						Messages.ShowWarning(ex.Message, strings.ProductNameShort);
 					}
-					else if ((ex is EAdxExcelUtilsException) && ((ex as EAdxExcelUtilsException).ErrorCode == 3)) {
+					else if ((ex is EAdxExcelUtilsException) && ((ex as EAdxExcelUtilsException).ErrorCode == EAdxExcelUtilsException.eErrorCode.SelectValidRange)) {
 						Messages.ShowWarning(Templates.Localization.messages.WarningSelectValidRange, strings.ProductNameShort);
 					}
 					else

@@ -175,9 +175,9 @@ namespace ObroVik.AddIns.Common.XL
                     addthis = addthis && worksheetIDs.Contains(sheetid);
                     if (visibleOnly)
                     {
-                        // Any state attribute, whether hidden or veryHidden, counts as not
-                        // visible.
-                        addthis = addthis && xain == null;
+                        // A state of hidden or veryHidden counts as not visible; no state, or
+                        // the state "visible", is visible.
+                        addthis = addthis && (xain == null || xain.Value == "visible");
                     }
                     if (addthis)
                     {

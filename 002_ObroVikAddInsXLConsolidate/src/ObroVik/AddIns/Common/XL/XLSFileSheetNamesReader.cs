@@ -24,13 +24,14 @@ namespace ObroVik.AddIns.Common.XL
             {
                 classicWbs = adxExcelUtils.Application.Workbooks;
                 // Arguments are passed positionally in Workbooks.Open parameter order; the
-                // workbook opened here is released as a COM object but is not closed in this
-                // method.
+                // workbook opened here is closed and released once its names are read.
                 wb = (Workbook)adxExcelUtils.InvokeMethod(classicWbs, "Open", fileName, false, true, System.Type.Missing, System.Type.Missing, System.Type.Missing, true, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, false);
                 ret = WorkbookSheetNamesReader.GetWorksheetNames(wb, visibleOnly);
             }
             finally
             {
+                if (wb != null)
+                    wb.Close(false);
                 // Restores the caller's screen-updating setting even when opening the file fails.
                 adxExcelUtils.Application.ScreenUpdating = lastSc;
                 ObroVik.AddIns.Common.adxUtils.ReleaseComObject(wb);
