@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Threading;
 using ObroVik.AddIns.AdxControls;
 using ObroVik.AddIns.XLConsolidate;
 using ObroVik.AddIns.XLConsolidate.Classes;
