@@ -935,7 +935,7 @@ namespace ObroVik.XL
 			}
 		}
 
-		internal void OnADXAfrerCellEdit(ADXAfterCellEditEventArgs e)
+		internal void OnADXAfterCellEdit(ADXAfterCellEditEventArgs e)
 		{
 			ADXAfterCellEditEventHandler handler = ADXAfterCellEdit;
 			if (handler != null)

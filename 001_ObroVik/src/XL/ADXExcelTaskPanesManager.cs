@@ -841,7 +841,7 @@ namespace ObroVik.XL
 					{
 						using (ADXAfterCellEditEventArgs e = new ADXAfterCellEditEventArgs())
 						{
-							form.OnADXAfrerCellEdit (e);
+							form.OnADXAfterCellEdit (e);
 						}
 					}
 				}
