@@ -388,13 +388,13 @@ namespace ObroVik.Extensions
     /// </summary>
     internal void UpdateState()
     {
-      TrackWindowState state = TrackWindowState.Off;
+      TrackWindowState newState = TrackWindowState.Off;
       // A zero or negative size is treated as Off even when the window is visible.
       if (!IsEmpty() && visible)
       {
-        state = minimize ? TrackWindowState.Minimize : TrackWindowState.Normal;
+        newState = minimize ? TrackWindowState.Minimize : TrackWindowState.Normal;
       }
-      State = state;
+      State = newState;
     }
     internal bool Visible
     {

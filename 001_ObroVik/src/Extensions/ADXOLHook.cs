@@ -115,16 +115,16 @@ namespace ObroVik.Extensions
     }
 		internal void UpdateOLExplorerParam(IntPtr ARegionHandle, IntPtr AWindowPosPtr)
 		{
-			bool condition = (this.HostVersion == OBDELIXHostVersion.v2010);
+			bool updateExplorer = (this.HostVersion == OBDELIXHostVersion.v2010);
 
 			// On 2013 and later hosts the explorer update runs only when currentView is 138. On
 			// 2010 it always runs, and on other hosts it never runs.
 			if (this.HostVersion >= OBDELIXHostVersion.v2013) 
 			{
-				condition = (this.currentView == 138);
+				updateExplorer = (this.currentView == 138);
 			}
 
-			if (condition)
+			if (updateExplorer)
 			{
 				if (intResource == null)
 				{

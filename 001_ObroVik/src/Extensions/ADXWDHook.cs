@@ -237,14 +237,14 @@ namespace ObroVik.Extensions
     /// An unknown host is not created here; the receiver is asked to set it up later through a
     /// posted command.
     /// </summary>
-    internal void InitHost(IntPtr hostHande)
+    internal void InitHost(IntPtr hostHandle)
     {
-      TrackMainWindow tw = this.FindWindow(hostHande);
+      TrackMainWindow tw = this.FindWindow(hostHandle);
       if (tw != null)
         tw.InitTrackWindows(false);
       else
       {
-        SubclassMessages.msgObdelixManagerCommand.PostMessage(ADXOLHook.Instance.ReceiverHandle, (IntPtr)399, hostHande);
+        SubclassMessages.msgObdelixManagerCommand.PostMessage(ADXOLHook.Instance.ReceiverHandle, (IntPtr)399, hostHandle);
       }
     }
 

@@ -196,10 +196,10 @@ namespace ObroVik.Extensions
                   // lParam packs width in the low word and height in the high word; for example
                   // 0x00320064 gives width 100 and height 50.
                   int dimXY = ((IntPtr)msg.lParam).ToInt32();
-                  int x = dimXY & 0xFFFF;
-                  int y = (dimXY & 0x7FFF0000) >> 16;
+                  int width = dimXY & 0xFFFF;
+                  int height = (dimXY & 0x7FFF0000) >> 16;
                   Rectangle wndRect = WindowsAPI.GetWindowRect(wnd);
-                  if (wndRect.Width != x || wndRect.Height != y)
+                  if (wndRect.Width != width || wndRect.Height != height)
                   {
                     string windowText = WindowsAPI.GetWindowText(msg.hWnd);
                     // Status bar, ribbon and untitled bars are skipped; other bars are reported to
@@ -379,10 +379,10 @@ namespace ObroVik.Extensions
           break;
         case WindowsAPI.WM_EXITSIZEMOVE:
           {
-            IntPtr hWnd = IntPtr.Zero;
-            hWnd = WindowsAPI.GetParent(msg.hWnd);
+            IntPtr parentWnd = IntPtr.Zero;
+            parentWnd = WindowsAPI.GetParent(msg.hWnd);
             // Only top-level windows report the end of a move or size, and only from v2013 on.
-            if (fParent.HostVersion >= OBDELIXHostVersion.v2013 && hWnd == IntPtr.Zero)
+            if (fParent.HostVersion >= OBDELIXHostVersion.v2013 && parentWnd == IntPtr.Zero)
               fParent.DoExitSizeMove(msg.hWnd, msg.wParam);
           }
           break;
