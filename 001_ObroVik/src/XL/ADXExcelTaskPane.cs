@@ -231,10 +231,10 @@ namespace ObroVik.XL
 			}
 			if (hWnd != IntPtr.Zero)
 			{
-				IntPtr hWnd0 = Utils.FindAnyChildWindow(hWnd, string.Empty, "OPH Previewer Parent Window", false);
-				if (hWnd0 != IntPtr.Zero)
+				IntPtr previewerWindow = Utils.FindAnyChildWindow(hWnd, string.Empty, "OPH Previewer Parent Window", false);
+				if (previewerWindow != IntPtr.Zero)
 				{
-					hWnd = Utils.FindAnyChildWindow(hWnd0, string.Empty, "EXCEL7", true);
+					hWnd = Utils.FindAnyChildWindow(previewerWindow, string.Empty, "EXCEL7", true);
 				}
 			}
 			if (hWnd != IntPtr.Zero)

@@ -296,9 +296,9 @@ namespace ObroVik.XL
             ADXExcelTaskPane adxExcelTaskPane = null;
             if (taskPaneInstances.Count > 0)
             {
-                foreach (ADXExcelTaskPane adxExcelTaskPane1 in taskPaneInstances)
-                    if ((IntPtr)adxExcelTaskPane1.HostHandle == args.HostHandle)
-                        return adxExcelTaskPane1;
+                foreach (ADXExcelTaskPane instance in taskPaneInstances)
+                    if ((IntPtr)instance.HostHandle == args.HostHandle)
+                        return instance;
             }
             return adxExcelTaskPane;
         }
@@ -307,21 +307,21 @@ namespace ObroVik.XL
         {
             if (FormsManager.CallingAssembly == null)
                 return null;
-            object obj = null;
+            object instance = null;
             // An explicit type takes precedence. Otherwise the instance is created by name from
             // the calling assembly, which returns null if no such type exists.
             if (TaskPaneClassType != null)
-                obj = Activator.CreateInstance(TaskPaneClassType);
+                instance = Activator.CreateInstance(TaskPaneClassType);
             else
-                obj = FormsManager.CallingAssembly.CreateInstance(AssemblyTaskPaneClassName);
-            if (obj == null)
+                instance = FormsManager.CallingAssembly.CreateInstance(AssemblyTaskPaneClassName);
+            if (instance == null)
                 return null;
-            if (obj is ADXExcelTaskPane)
+            if (instance is ADXExcelTaskPane)
             {
-                ((ADXExcelTaskPane) obj).SetHostHandle(FormsManager.HostHandle);
-                taskPaneInstances.Add((ADXExcelTaskPane) obj);
-                ((ADXExcelTaskPane) obj).Initialize(FormsManager, this);
-                return obj as ADXExcelTaskPane;
+                ((ADXExcelTaskPane) instance).SetHostHandle(FormsManager.HostHandle);
+                taskPaneInstances.Add((ADXExcelTaskPane) instance);
+                ((ADXExcelTaskPane) instance).Initialize(FormsManager, this);
+                return instance as ADXExcelTaskPane;
             }
             throw new System.Exception("The form is not ADXExcelTaskPane.");
         }
@@ -754,14 +754,14 @@ namespace ObroVik.XL
                 if (useOfficeThemeForBackground != value)
                 {
                     useOfficeThemeForBackground = value;
-                    foreach (ADXExcelTaskPane _task in taskPaneInstances)
+                    foreach (ADXExcelTaskPane taskPane in taskPaneInstances)
                     {
-                        if (_task != null)
+                        if (taskPane != null)
                         {
                             if (useOfficeThemeForBackground)
-                                _task.BackColor = _task.GetBackColor();
+                                taskPane.BackColor = taskPane.GetBackColor();
                             else
-                                _task.BackColor = _task.oldBackColor;
+                                taskPane.BackColor = taskPane.oldBackColor;
                         }
                     }
                 }

@@ -392,18 +392,18 @@ namespace ObroVik.XL
 			bool result = true;
             if ((int)ExcelVersion >= 15)
             {
-                IntPtr XLSheet = IntPtr.Zero;
+                IntPtr xlSheet = IntPtr.Zero;
                 if (WindowsAPI.GetClassName(appWindow) == "EXCEL7")
                 {
-                    XLSheet = appWindow;
+                    xlSheet = appWindow;
                 }
                 else
                 {
-                    XLSheet = Utils.FindChildWindow(appWindow, string.Empty, "EXCEL7", string.Empty, false);
+                    xlSheet = Utils.FindChildWindow(appWindow, string.Empty, "EXCEL7", string.Empty, false);
                 }
-                if (XLSheet != IntPtr.Zero)
+                if (xlSheet != IntPtr.Zero)
                 {
-                    result = WindowsAPI.IsWindowVisible(XLSheet);
+                    result = WindowsAPI.IsWindowVisible(xlSheet);
                 }
             }
 			return result;
@@ -1268,14 +1268,14 @@ namespace ObroVik.XL
 		{
 			if (Item == null || this.CallingAssembly == null)
 				return null;
-			object temp = this.CallingAssembly.CreateInstance(Item.AssemblyTaskPaneClassName);
-			if (temp == null)
+			object instance = this.CallingAssembly.CreateInstance(Item.AssemblyTaskPaneClassName);
+			if (instance == null)
 			{
 				return null;
 			}
-			if (temp is ADXExcelTaskPane)
+			if (instance is ADXExcelTaskPane)
 			{
-				return temp as ADXExcelTaskPane;
+				return instance as ADXExcelTaskPane;
 			}
 			return null;
 		}
