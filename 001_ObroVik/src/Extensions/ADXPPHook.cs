@@ -125,11 +125,11 @@ namespace ObroVik.Extensions
 			  case (int)WindowsAPI.WM.DPICHANGED:
 				  if (this.fParent != null)
 				  {
-					  var dPIValue = msg.wParam.ToInt64();
-					  // The low word of wParam is read as the Y DPI and passed to the parent hook.
-					  var yDpi = dPIValue & 0xffff;
+					  var dpiValue = msg.wParam.ToInt64();
+					  // The low word of wParam is the new horizontal DPI, passed to the parent hook.
+					  var xDpi = dpiValue & 0xffff;
 
-					  this.fParent.DoDPIChanged(msg.hWnd, (int)yDpi);
+					  this.fParent.DoDPIChanged(msg.hWnd, (int)xDpi);
 				  }
 			break;
       }
