@@ -322,16 +322,16 @@ namespace ObroVik.Extensions
           if (WindowsAPI.GetClassName(msg.hWnd) == "XLMAIN")
           {
             // The low word of wParam is the activation state and the high word the minimized flag;
-            // deactivation while not minimized asks the remembered form to handle focus loss.
-            int fInactive = ((IntPtr)msg.wParam).ToInt32() & 0xffff;
+            // activation while not minimized notifies the form remembered at deactivation.
+            int fActive = ((IntPtr)msg.wParam).ToInt32() & 0xffff;
             int fMinimized = (((IntPtr)msg.wParam).ToInt32() >> 16);
-            if (fInactive != 0 && fMinimized == 0)
+            if (fActive != 0 && fMinimized == 0)
             {
               if (ActiveControl != IntPtr.Zero)
               {
                 IntPtr thisWindow = msg.hWnd;
                 // From v2013 on each workbook has its own top-level window, so the notice goes
-                // only when the form belongs to the window being deactivated.
+                // only when the form belongs to the window being activated.
                 if (fParent.HostVersion >= OBDELIXHostVersion.v2013)
                   thisWindow = WindowsAPI.GetAncestor(ActiveControl, WindowsAPI.GetAncestorFlags.GetRoot);
                 if (thisWindow == msg.hWnd)
