@@ -73,13 +73,13 @@ namespace ObroVik.Extensions
           // For v2003 and earlier the menu state is tracked from keyboard menu entry, menu idle on
           // the main window and loss of command bar capture.
           if (fParent.HostVersion <= OBDELIXHostVersion.v2003
-              && ((IntPtr)msg.wParam).ToInt32() == 0xF100) // SC_KEYMENU
+              && msg.wParam.ToInt32() == 0xF100) // SC_KEYMENU
             fParent.MenuActive = true;
           break;
         case 0x0121: // WM_ENTERIDLE
           if (fParent.HostVersion <= OBDELIXHostVersion.v2003
               && !fParent.MenuActive && WindowsAPI.GetClassName(msg.hWnd) == "OpusApp"
-              && ((IntPtr)msg.wParam).ToInt32() == 2) // MSGF_MENU
+              && msg.wParam.ToInt32() == 2) // MSGF_MENU
             fParent.MenuActive = true;
           break;
         case 0x0215: // WM_CAPTURECHANGED
@@ -128,7 +128,7 @@ namespace ObroVik.Extensions
         case WindowsAPI.WM_DPICHANGED:
           if (fParent != null)
           {
-            int wParam = (int)((IntPtr)msg.wParam).ToInt64();
+            int wParam = (int)msg.wParam.ToInt64();
             fParent.DoDPIChanged(msg.hWnd, wParam & 0xffff);
           }
           break;

@@ -195,7 +195,7 @@ namespace ObroVik.Extensions
                 {
                   // lParam packs width in the low word and height in the high word; for example
                   // 0x00320064 gives width 100 and height 50.
-                  int dimXY = ((IntPtr)msg.lParam).ToInt32();
+                  int dimXY = msg.lParam.ToInt32();
                   int width = dimXY & 0xFFFF;
                   int height = (dimXY & 0x7FFF0000) >> 16;
                   Rectangle wndRect = WindowsAPI.GetWindowRect(wnd);
@@ -223,12 +223,12 @@ namespace ObroVik.Extensions
           // On the older hosts the menu state is tracked from messages: keyboard menu entry or
           // menu idle sets it, and losing capture to nothing from a command bar clears it.
           if ((fParent.HostVersion == OBDELIXHostVersion.v2000 || fParent.HostVersion == OBDELIXHostVersion.v2002 || fParent.HostVersion == OBDELIXHostVersion.v2003)
-              && ((IntPtr)msg.wParam).ToInt32() == 0xF100) // SC_KEYMENU
+              && msg.wParam.ToInt32() == 0xF100) // SC_KEYMENU
             fParent.MenuActive = true;
           break;
         case 0x0121: // WM_ENTERIDLE
           if ((fParent.HostVersion == OBDELIXHostVersion.v2000 || fParent.HostVersion == OBDELIXHostVersion.v2002 || fParent.HostVersion == OBDELIXHostVersion.v2003)
-              && !fParent.MenuActive && WindowsAPI.GetClassName(msg.hWnd) == "XLMAIN" && ((IntPtr)msg.wParam).ToInt32() == 2) // MSGF_MENU
+              && !fParent.MenuActive && WindowsAPI.GetClassName(msg.hWnd) == "XLMAIN" && msg.wParam.ToInt32() == 2) // MSGF_MENU
             fParent.MenuActive = true;
           break;
         case 0x0215: // WM_CAPTURECHANGED
@@ -323,8 +323,8 @@ namespace ObroVik.Extensions
           {
             // The low word of wParam is the activation state and the high word the minimized flag;
             // activation while not minimized notifies the form remembered at deactivation.
-            int fActive = ((IntPtr)msg.wParam).ToInt32() & 0xffff;
-            int fMinimized = (((IntPtr)msg.wParam).ToInt32() >> 16);
+            int fActive = msg.wParam.ToInt32() & 0xffff;
+            int fMinimized = (msg.wParam.ToInt32() >> 16);
             if (fActive != 0 && fMinimized == 0)
             {
               if (ActiveControl != IntPtr.Zero)
@@ -349,7 +349,7 @@ namespace ObroVik.Extensions
         case 0x0210: // WM_PARENTNOTIFY
           {
             // The low word of wParam holds the mouse message that caused the notification.
-            short mouseMessage = (short)((IntPtr)msg.wParam);
+            short mouseMessage = (short)msg.wParam;
             switch (mouseMessage)
             {
               case WindowsAPI.WM_LBUTTONDOWN:
@@ -371,7 +371,7 @@ namespace ObroVik.Extensions
           {
             if (fParent != null)
             {
-              int wParam = (int)((IntPtr)msg.wParam).ToInt64();
+              int wParam = (int)msg.wParam.ToInt64();
               // The low word of wParam is the new horizontal DPI.
               fParent.DoDPIChanged(msg.hWnd, wParam & 0xffff);
             }

@@ -297,7 +297,7 @@ namespace ObroVik.XL
             if (taskPaneInstances.Count > 0)
             {
                 foreach (ADXExcelTaskPane instance in taskPaneInstances)
-                    if ((IntPtr)instance.HostHandle == args.HostHandle)
+                    if (instance.HostHandle == args.HostHandle)
                         return instance;
             }
             return adxExcelTaskPane;
