@@ -379,8 +379,7 @@ namespace ObroVik.Extensions
           break;
         case WindowsAPI.WM_EXITSIZEMOVE:
           {
-            IntPtr parentWnd = IntPtr.Zero;
-            parentWnd = WindowsAPI.GetParent(msg.hWnd);
+            IntPtr parentWnd = WindowsAPI.GetParent(msg.hWnd);
             // Only top-level windows report the end of a move or size, and only from v2013 on.
             if (fParent.HostVersion >= OBDELIXHostVersion.v2013 && parentWnd == IntPtr.Zero)
               fParent.DoExitSizeMove(msg.hWnd, msg.wParam);

@@ -293,14 +293,13 @@ namespace ObroVik.XL
 
         internal ADXExcelTaskPane FindForm(ExcelContextArgs args)
         {
-            ADXExcelTaskPane adxExcelTaskPane = null;
             if (taskPaneInstances.Count > 0)
             {
                 foreach (ADXExcelTaskPane instance in taskPaneInstances)
                     if (instance.HostHandle == args.HostHandle)
                         return instance;
             }
-            return adxExcelTaskPane;
+            return null;
         }
 
         internal ADXExcelTaskPane CreateTaskPane(Type TaskPaneClassType)
@@ -699,13 +698,12 @@ namespace ObroVik.XL
                     vHandle = FormsManager.GetExcelActiveWindowHandle();
                 else
                     vHandle = FormsManager.HostHandle;
-                ADXExcelTaskPane vinstance = null;
                 foreach (ADXExcelTaskPane instance in taskPaneInstances)
                 {
                     if (instance.HostHandle == vHandle)
                         return instance;
                 }
-                return vinstance;
+                return null;
             }
         }
 
