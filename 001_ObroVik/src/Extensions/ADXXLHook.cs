@@ -144,7 +144,7 @@ namespace ObroVik.Extensions
           fParent.MouseActivate(msg.hWnd, false);
           break;
 
-        case 0x0047: // WM_WINDOWPOSCHANGED
+        case (int)WindowsAPI.WM.WINDOWPOSCHANGED:
           if (fParent.HostVersion >= OBDELIXHostVersion.v2007)
           {
             WindowsAPI.WINDOWPOS pos = (WindowsAPI.WINDOWPOS)Marshal.PtrToStructure(msg.lParam, typeof(WindowsAPI.WINDOWPOS));
