@@ -601,7 +601,7 @@ namespace ObroVik.XL
 			}
 		}
 
-		#region Atividaded
+		#region Active window
 		/// <summary>
 		/// Falls back to the Win32 active window when the application has no active window handle;
 		/// on any error it returns zero.
