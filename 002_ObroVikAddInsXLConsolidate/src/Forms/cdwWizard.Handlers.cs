@@ -213,7 +213,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
 
     private void internalFinishClick(object sender, EventArgs e)
     {
-      Processdata();
+      ProcessData();
     }
 
     private void btnFinish_Click(object sender, EventArgs e)
@@ -501,20 +501,20 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
       if (string.IsNullOrEmpty(this.Options.DestinationTopLeftCellAddress)) throw new EAdxExcelAddinWarning("Please select the top left cell for the resulting table.", this.edCopyDestRange);
     }
 
-    private int GetCountOfEmtpyCheckedBookNodes(TreeListNodes bookNodes, TreeListNode excludeBookNode)
+    private int GetCountOfEmptyCheckedBookNodes(TreeListNodes bookNodes, TreeListNode excludeBookNode)
     {
       int result = 0;
       foreach (TreeListNode node in bookNodes)
       {
         if (node != excludeBookNode && node.Checked)
         {
-          result += GetCountOfEmtpyCheckedSheetNodes(node, null);
+          result += GetCountOfEmptyCheckedSheetNodes(node, null);
         }
       }
       return result;
     }
 
-    private int GetCountOfEmtpyCheckedSheetNodes(TreeListNode bookNode, TreeListNode excludeSheetNode)
+    private int GetCountOfEmptyCheckedSheetNodes(TreeListNode bookNode, TreeListNode excludeSheetNode)
     {
       int result = 0;
       foreach (TreeListNode node in bookNode.Nodes)

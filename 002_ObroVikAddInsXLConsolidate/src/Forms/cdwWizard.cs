@@ -244,7 +244,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             this.ActionProcess.AfterFinish += new ActionProcess.ActionProcessFinishEvent(ActionProcess_AfterFinish);
             this.ActionProcess.ProcessRows += new ActionProcess.ActionProcessEvent(ActionProcess_ProcessRows);
 
-            InitializeUserObjetcs(threadInfo);
+            InitializeUserObjects(threadInfo);
         }
 
         #region Skinning code
@@ -317,7 +317,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
 
 
         #region user iterface code
-        private void InitializeUserObjetcs(AdxThreadInfo threadInfo) {
+        private void InitializeUserObjects(AdxThreadInfo threadInfo) {
             InitializeModeRadioButtonsDictionary();
             InitializeDataCopyModeRadioButtonsDictionary();
             InitializeDataCopyDestRadioButtonsDictionary();
@@ -451,7 +451,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         /// <summary>
         /// Start data processing proccess
         /// </summary>
-        void Processdata() {
+        void ProcessData() {
             // switch to last step: summary inforamtion
             this.pcMain.SelectedTabPage = tsFinish;
             // Assigning SelectedTabPage does not guarantee the switch, because a page-change

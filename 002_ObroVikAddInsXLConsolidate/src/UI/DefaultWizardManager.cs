@@ -241,12 +241,12 @@ namespace ObroVik.AddIns.XLConsolidate.UI
                         break;
                     case WizardTabId.DestinationTab:
                         // The source selection is checked again before running, and && skips the
-                        // destination check if it fails. Close runs only after Processdata
+                        // destination check if it fails. Close runs only after ProcessData
                         // returns, so an exception leaves the wizard open.
                         if (GetSelectSheetsTab().Validate() && ActiveTab.Validate())
                         {
                             GetSelectSheetsTab().PrepareActionData();
-                            Wizard.Processdata();
+                            Wizard.ProcessData();
                             Wizard.Close();
                         }
                         break;
