@@ -637,12 +637,12 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
     }
     #endregion
 
-    private void xdrWizard_KeyDown(object sender, KeyEventArgs e)
+    private void cdwWizard_KeyDown(object sender, KeyEventArgs e)
     {
       
     }
 
-    private void xdrWizard_FormClosing(object sender, FormClosingEventArgs e)
+    private void cdwWizard_FormClosing(object sender, FormClosingEventArgs e)
     {
       
     }
