@@ -16,10 +16,10 @@ namespace ObroVik.AddIns.XLConsolidate.UI
 
         /// <summary>
         /// Builds a new tab on every call, unlike the cached getters in
-        /// BeforeRedisignWizardManager. Unknown and any id not listed return null, so callers must
+        /// BeforeRedesignWizardManager. Unknown and any id not listed return null, so callers must
         /// check the result.
         /// </summary>
-        public CustomTab GeTab(WizardTabId wizardTabId)
+        public CustomTab GetTab(WizardTabId wizardTabId)
         {
             switch (wizardTabId)
             {
@@ -142,7 +142,7 @@ namespace ObroVik.AddIns.XLConsolidate.UI
     /// kept, so their input survives moving Back and Next.
     /// </summary>
     [global::System.Runtime.InteropServices.ComVisible(false)]
-    class BeforeRedisignWizardManager: DefaultWizardManager
+    class BeforeRedesignWizardManager: DefaultWizardManager
     {
         private SelectSheetsTab selectSheetsTab;
         private ConsolidateTypeTab consolidateTypeTab;
@@ -152,7 +152,7 @@ namespace ObroVik.AddIns.XLConsolidate.UI
         private DestinationTab destinationTab;
         private FinishTab finishTab;
 
-        public BeforeRedisignWizardManager(CwwWizard wizard)
+        public BeforeRedesignWizardManager(CwwWizard wizard)
             : base(wizard)
         {
             // The setter calls Wizard.SetActiveTab, so the wizard must already accept a tab while
