@@ -99,7 +99,7 @@ namespace ObroVik.AddIns.XLConsolidate
         protected Rectangle bounds = Rectangle.Empty;
 
         private Boolean enabled = true;
-        private EventHandler cn;
+        private EventHandler controlUpdated;
 
         private bool visible;
 
@@ -110,8 +110,8 @@ namespace ObroVik.AddIns.XLConsolidate
         {
             // Lock-free add and remove: retries the compare-exchange until no other thread has
             // changed the handler list in between.
-            add { EventHandler handler = this.cn; EventHandler comparand; do { comparand = handler; EventHandler handler2 = (EventHandler)Delegate.Combine(comparand, value); handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.cn, handler2, comparand); } while (handler != comparand); }
-            remove { EventHandler handler = this.cn; EventHandler comparand; do { comparand = handler; EventHandler handler2 = (EventHandler)Delegate.Remove(comparand, value); handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.cn, handler2, comparand); } while (handler != comparand); }
+            add { EventHandler handler = this.controlUpdated; EventHandler comparand; do { comparand = handler; EventHandler handler2 = (EventHandler)Delegate.Combine(comparand, value); handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.controlUpdated, handler2, comparand); } while (handler != comparand); }
+            remove { EventHandler handler = this.controlUpdated; EventHandler comparand; do { comparand = handler; EventHandler handler2 = (EventHandler)Delegate.Remove(comparand, value); handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.controlUpdated, handler2, comparand); } while (handler != comparand); }
         }
 
         internal Rectangle Bounds
@@ -124,13 +124,13 @@ namespace ObroVik.AddIns.XLConsolidate
             get { return visible; }
             // Raises ControlUpdated only on a real change, so setting the same value causes no
             // repaint.
-            set { if (visible != value) { visible = value; if (cn != null) cn(this, null); } }
+            set { if (visible != value) { visible = value; if (controlUpdated != null) controlUpdated(this, null); } }
         }
         internal Boolean Enabled 
         {
             get { return enabled; }
             // Disabling or enabling always drops any hover or pressed look back to isUp.
-            set { if (enabled != value) { enabled = value; state = ControlState.isUp; if (cn != null) cn(this, null);} }
+            set { if (enabled != value) { enabled = value; state = ControlState.isUp; if (controlUpdated != null) controlUpdated(this, null);} }
         }
 
         protected ControlState State
@@ -139,7 +139,7 @@ namespace ObroVik.AddIns.XLConsolidate
             // While disabled every requested state is stored as isUp. The equality check runs
             // against the requested value, so an isUp request that arrives while the state is
             // already isUp raises nothing.
-            set { if (state != value) { state = Enabled ? value : ControlState.isUp; if (cn != null) cn(this, null);} }
+            set { if (state != value) { state = Enabled ? value : ControlState.isUp; if (controlUpdated != null) controlUpdated(this, null);} }
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace ObroVik.AddIns.XLConsolidate
         }
         protected void DoControlUpdated()
         {
-            if (cn != null) cn(this, null);
+            if (controlUpdated != null) controlUpdated(this, null);
         }
         protected virtual void OnMouseMove(object sender, MouseEventArgs e)
         {
@@ -214,11 +214,11 @@ namespace ObroVik.AddIns.XLConsolidate
         /// Starts indeterminate; the first click turns it checked.
         /// </summary>
         private CheckState checkState = CheckState.Indeterminate;
-        private Action<CheckState> co;
+        private Action<CheckState> checkedChanged;
         public event Action<CheckState> CheckedChanged
         {
-            add { Action<CheckState> handler = this.co; Action<CheckState> comparand; do { comparand = handler; Action<CheckState> handler2 = (Action<CheckState>)Delegate.Combine(comparand, value); handler = System.Threading.Interlocked.CompareExchange<Action<CheckState>>(ref this.co, handler2, comparand); } while (handler != comparand); }
-            remove { Action<CheckState> handler = this.co; Action<CheckState> comparand; do { comparand = handler; Action<CheckState> handler2 = (Action<CheckState>)Delegate.Remove(comparand, value); handler = System.Threading.Interlocked.CompareExchange<Action<CheckState>>(ref this.co, handler2, comparand); } while (handler != comparand); }
+            add { Action<CheckState> handler = this.checkedChanged; Action<CheckState> comparand; do { comparand = handler; Action<CheckState> handler2 = (Action<CheckState>)Delegate.Combine(comparand, value); handler = System.Threading.Interlocked.CompareExchange<Action<CheckState>>(ref this.checkedChanged, handler2, comparand); } while (handler != comparand); }
+            remove { Action<CheckState> handler = this.checkedChanged; Action<CheckState> comparand; do { comparand = handler; Action<CheckState> handler2 = (Action<CheckState>)Delegate.Remove(comparand, value); handler = System.Threading.Interlocked.CompareExchange<Action<CheckState>>(ref this.checkedChanged, handler2, comparand); } while (handler != comparand); }
         }
 
         internal CheckState Checked
@@ -230,9 +230,9 @@ namespace ObroVik.AddIns.XLConsolidate
         }
         private void DoCheckedChanged()
         {
-            if (co != null)
+            if (checkedChanged != null)
             {
-                co(checkState);
+                checkedChanged(checkState);
             }
         }
         /// <summary>
@@ -628,7 +628,7 @@ namespace ObroVik.AddIns.XLConsolidate
     [ComVisible(false)]
     public class CheckEditToolTip : ToolTipControl
     {
-        private Action<object, Boolean> cp;
+        private Action<object, Boolean> checkedChanged;
         private CheckStyles checkStyle = (CheckStyles)(-2);
 
         public CheckEditToolTip() : base() { }
@@ -657,8 +657,8 @@ namespace ObroVik.AddIns.XLConsolidate
         }
         public event Action<object, Boolean> CheckedChanged
         {
-            add { Action<object, Boolean> handler = this.cp; Action<object, Boolean> comparand; do { comparand = handler; Action<object, Boolean> handler2 = (Action<object, Boolean>)Delegate.Combine(comparand, value); handler = System.Threading.Interlocked.CompareExchange<Action<object, Boolean>>(ref this.cp, handler2, comparand); } while (handler != comparand); }
-            remove { Action<object, Boolean> handler = this.cp; Action<object, Boolean> comparand; do { comparand = handler; Action<object, Boolean> handler2 = (Action<object, Boolean>)Delegate.Remove(comparand, value); handler = System.Threading.Interlocked.CompareExchange<Action<object, Boolean>>(ref this.cp, handler2, comparand); } while (handler != comparand); }
+            add { Action<object, Boolean> handler = this.checkedChanged; Action<object, Boolean> comparand; do { comparand = handler; Action<object, Boolean> handler2 = (Action<object, Boolean>)Delegate.Combine(comparand, value); handler = System.Threading.Interlocked.CompareExchange<Action<object, Boolean>>(ref this.checkedChanged, handler2, comparand); } while (handler != comparand); }
+            remove { Action<object, Boolean> handler = this.checkedChanged; Action<object, Boolean> comparand; do { comparand = handler; Action<object, Boolean> handler2 = (Action<object, Boolean>)Delegate.Remove(comparand, value); handler = System.Threading.Interlocked.CompareExchange<Action<object, Boolean>>(ref this.checkedChanged, handler2, comparand); } while (handler != comparand); }
         }
         public Boolean Checked
         {
@@ -678,9 +678,9 @@ namespace ObroVik.AddIns.XLConsolidate
 
         private void OnCheckedChanged(object sender, EventArgs e)
         {
-            if (cp!=null)
+            if (checkedChanged!=null)
             {
-                cp(this, Checked);
+                checkedChanged(this, Checked);
             }
         }
 	}
