@@ -220,7 +220,7 @@ namespace ObroVik.AddIns.XLConsolidate
             // The value is set before the handler below is attached, so loading it neither writes
             // back to Options nor calls UpdateSelection.
             this.cbTableHaveHeaders.Checked = owner.Options.MyTablesHaveHeaders;
-            this.cbTableHaveHeaders.CheckedChanged += new EventHandler(checkEdit1_CheckedChanged);
+            this.cbTableHaveHeaders.CheckedChanged += new EventHandler(cbTableHaveHeaders_CheckedChanged);
             // The buttons must be registered before Value is assigned further down, so the stored
             // mode can be mapped to one of them.
             owner.DataCopyMode_RadioButtons.Add(CopyPasteMode.PasteAll, this.rbPasteAll);
@@ -317,7 +317,7 @@ namespace ObroVik.AddIns.XLConsolidate
             UpdateState();
         }
 
-        private void checkEdit1_CheckedChanged(object sender, EventArgs e)
+        private void cbTableHaveHeaders_CheckedChanged(object sender, EventArgs e)
         {
             owner.Options.MyTablesHaveHeaders = cbTableHaveHeaders.Checked;
             UpdateSelection();
