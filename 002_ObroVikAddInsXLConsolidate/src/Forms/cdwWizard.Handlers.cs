@@ -323,18 +323,18 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
           list.Add(string.Format("\t{0}", info.SheetName));
         }
       }
-      List<string> list2 = null;
+      List<string> shownLines = null;
       // When the list is too long, maxRowsCount - 1 lines are kept and one line of dots is added,
       // so at most maxRowsCount lines are shown. With a limit of 11 and 15 entries, 10 names and
       // the dots appear.
       if (list.Count > maxRowsCount)
       {
-        list2 = list.GetRange(0, Math.Min(list.Count, maxRowsCount - 1));
-        list2.Add("".PadRight(MAX_SHOWED_KEY_COLUMNS_COUNT, '.'));
+        shownLines = list.GetRange(0, Math.Min(list.Count, maxRowsCount - 1));
+        shownLines.Add("".PadRight(MAX_SHOWED_KEY_COLUMNS_COUNT, '.'));
       }
-      else list2 = list;
+      else shownLines = list;
       StringBuilder sb = new StringBuilder();
-      foreach (string item in list2)
+      foreach (string item in shownLines)
       {
         sb.AppendLine(item);
       }
@@ -403,9 +403,9 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
     /// </summary>
     private void EnableWizardPages()
     {
-      bool copyModeMixed = Options.DataConsolidationMode == ConsolidationMode.ConsolidateToOneSheet;
-      this.tsConsolidateOptions.PageVisible = copyModeMixed;
-      this.tsCopyOptions.PageVisible = !copyModeMixed;
+      bool consolidating = Options.DataConsolidationMode == ConsolidationMode.ConsolidateToOneSheet;
+      this.tsConsolidateOptions.PageVisible = consolidating;
+      this.tsCopyOptions.PageVisible = !consolidating;
       this.cbAddBlankRowBetweenData.Visible = Options.DataConsolidationMode != ConsolidationMode.CopySheetsToOneBook;
 
       bool appendCopy = Options.DataConsolidationMode == ConsolidationMode.ConsolidateToOneSheet ||
@@ -727,9 +727,9 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
       // on the order picked in the dialog.
       fileNameList.Sort(StringComparer.CurrentCultureIgnoreCase);
 
-      List<string> addedBooks = new List<string>();
+      List<string> unreadBooks = new List<string>();
 
-      bool m_useWaitCursor = Application.UseWaitCursor;
+      bool savedUseWaitCursor = Application.UseWaitCursor;
 
       TreeListNode lastAddedNode = null;
 
@@ -745,10 +745,10 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
           
           // A file already open in Excel is read from the live workbook and not from disk, which
           // picks up any unsaved sheets.
-          Excel.Workbook significantWorkbook = FindOpenedWorkbook(fullFileName);
-          if (significantWorkbook != null)
+          Excel.Workbook openedWorkbook = FindOpenedWorkbook(fullFileName);
+          if (openedWorkbook != null)
           {
-            lastAddedNode = AddOpenedWorkbook(significantWorkbook);
+            lastAddedNode = AddOpenedWorkbook(openedWorkbook);
           }
           else if (IsXMLWorkbook(fullFileName))
           {
@@ -763,10 +763,10 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             lastAddedNode = addSheetsFromOtherWorkbook(fullFileName);
           }
 
-          // addedBooks collects only files that produced no node, such as those with no readable
+          // unreadBooks collects only files that produced no node, such as those with no readable
           // sheets. It is not read after the loop.
           if (lastAddedNode == null)
-            addedBooks.Add(fullFileName);
+            unreadBooks.Add(fullFileName);
         }
         if (lastAddedNode != null)
         {
@@ -778,7 +778,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
       {
         // The caller's UseWaitCursor value is restored and the tree load is ended even if reading
         // a file throws.
-        Application.UseWaitCursor = m_useWaitCursor;
+        Application.UseWaitCursor = savedUseWaitCursor;
         this.trSheets.EndUnboundLoad();
       }
 
