@@ -809,7 +809,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         for (int iBook = 1; iBook <= books.Count; iBook++)
         {
           workbook = (Excel.Workbook)books[iBook];
-          if (string.Equals(fileName, ((Excel.Workbook)workbook).FullName, StringComparison.InvariantCultureIgnoreCase))
+          if (string.Equals(fileName, workbook.FullName, StringComparison.InvariantCultureIgnoreCase))
           {
             // A matching workbook is returned without being released, so the caller owns that
             // reference. Non-matching ones are released right away.

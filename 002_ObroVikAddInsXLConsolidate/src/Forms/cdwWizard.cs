@@ -288,7 +288,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             // TopMost so it does not cover other applications.
             if (msg.Msg == WM_ACTIVATEAPP) {
                 if ((int)adxExcelUtils.Application.appVersion > 14) {
-                    bool fActivate = (((System.IntPtr)msg.WParam) != System.IntPtr.Zero);
+                    bool fActivate = (msg.WParam != System.IntPtr.Zero);
                     if (this.Visible) {
                         if (fActivate)
                         {
