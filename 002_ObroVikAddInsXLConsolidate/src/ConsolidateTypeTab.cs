@@ -154,8 +154,7 @@ namespace ObroVik.AddIns.XLConsolidate
 
         internal override bool Validate()
         {
-            bool valid = base.Validate();
-            return valid;
+            return base.Validate();
         }
 
         private void OnResize(object sender, EventArgs e)
