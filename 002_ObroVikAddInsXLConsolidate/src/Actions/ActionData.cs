@@ -89,7 +89,7 @@ namespace ObroVik.AddIns.XLConsolidate.Actions
         /// Counts headers using the raw HeaderData text. This leaves ColumnName and Columns empty
         /// and does not touch CombineWizardColumns.
         /// </summary>
-        public Dictionary<string, ColumnsInfo> PrepareColumns1()
+        public Dictionary<string, ColumnsInfo> PrepareColumnsFromHeaderData()
         {
             var result = new Dictionary<string, ColumnsInfo>();
             foreach (var sourceBook in SourceBooks)
