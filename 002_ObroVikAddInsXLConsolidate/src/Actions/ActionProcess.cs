@@ -573,8 +573,8 @@ namespace ObroVik.AddIns.XLConsolidate.Actions
                         {
                             // index++ keeps the waiting names in their original order ahead of the
                             // matched item.
-                            foreach (var s1 in wait)
-                                items.Insert(index++, s1);
+                            foreach (var waitingItem in wait)
+                                items.Insert(index++, waitingItem);
                             wait.Clear();
                         }
                         else
@@ -587,8 +587,8 @@ namespace ObroVik.AddIns.XLConsolidate.Actions
                 // New names after the last known name go at the end.
                 if (wait.Count > 0)
                 {
-                    foreach (var item2 in wait)
-                        items.Add(item2);
+                    foreach (var waitingItem in wait)
+                        items.Add(waitingItem);
                 }
             }
         }
