@@ -94,7 +94,7 @@ namespace ObroVik.AddIns.XLConsolidate.Actions
         {
             // Alerts are turned off so Excel's delete confirmation does not block the loop. The
             // finally block restores the user's setting even if a delete throws.
-            Boolean temp = xlApp.DisplayAlerts; xlApp.DisplayAlerts = false;
+            Boolean displayAlerts = xlApp.DisplayAlerts; xlApp.DisplayAlerts = false;
             try
             {
                 Microsoft.Office.Interop.Excel.Sheets sheets = wb.Worksheets as Microsoft.Office.Interop.Excel.Sheets;
@@ -116,7 +116,7 @@ namespace ObroVik.AddIns.XLConsolidate.Actions
             }
             finally
             {
-                xlApp.DisplayAlerts = temp;
+                xlApp.DisplayAlerts = displayAlerts;
             }
         }
         internal static void ActivateRange(Microsoft.Office.Interop.Excel.Range selection, Boolean useHeader)
