@@ -14,7 +14,7 @@ using ObroVik.AddIns.Templates;
 
 namespace ObroVik.AddIns.XLConsolidate.Actions
 {
-    #region class ColumnsChecker
+    #region class ColumnsInfo
     /// <summary>
     /// A merged header across source sheets, holding every column that carries it and the user's
     /// check state.
