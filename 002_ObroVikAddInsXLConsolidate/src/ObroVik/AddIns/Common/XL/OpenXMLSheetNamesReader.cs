@@ -26,14 +26,14 @@ namespace ObroVik.AddIns.Common.XL
             List<string> ret = null;
             // The archive is opened read-only and closed in the finally block, so it is released
             // even when a part is missing or its XML fails to parse.
-            System.IO.Compression.ZipStorer zs = System.IO.Compression.ZipStorer.Open(fileName, System.IO.FileAccess.Read);
+            System.IO.Compression.ZipStorer zip = System.IO.Compression.ZipStorer.Open(fileName, System.IO.FileAccess.Read);
             try
             {
-                List<System.IO.Compression.ZipStorer.ZipFileEntry> entries = zs.ReadCentralDir();
-                System.IO.Compression.ZipStorer.ZipFileEntry ru = GetFileEntryByFileName(entries, "_rels/.rels");
+                List<System.IO.Compression.ZipStorer.ZipFileEntry> entries = zip.ReadCentralDir();
+                System.IO.Compression.ZipStorer.ZipFileEntry rootRelationships = GetFileEntryByFileName(entries, "_rels/.rels");
 
 
-                string workbookPartTargetUri = GetRelationshipTargetUri(zs, ru, documentRelationshipType);
+                string workbookPartTargetUri = GetRelationshipTargetUri(zip, rootRelationships, documentRelationshipType);
                 System.IO.Compression.ZipStorer.ZipFileEntry workbookPart = GetFileEntryByFileName(entries, workbookPartTargetUri);
 
                 string workbookRelationshipsFileName = MakeWorkbookRelationshipsFileName(workbookPartTargetUri);
@@ -41,13 +41,13 @@ namespace ObroVik.AddIns.Common.XL
 
                 // Only relationships of the worksheet type are collected, so chart, dialog, and
                 // macro sheets listed in the workbook are left out of the result.
-                List<string> worksheetIDs = GetRelationshipIDs(zs, workbookPartRelationships, worksheetRelationshipType);
-                ret = GetSheetsInfo(zs, workbookPart, worksheetIDs, visibleOnly);
+                List<string> worksheetIDs = GetRelationshipIDs(zip, workbookPartRelationships, worksheetRelationshipType);
+                ret = GetSheetsInfo(zip, workbookPart, worksheetIDs, visibleOnly);
 
             }
             finally
             {
-                zs.Close();
+                zip.Close();
             }
 
             return ret.ToArray();
@@ -60,7 +60,7 @@ namespace ObroVik.AddIns.Common.XL
         /// </summary>
         private static System.IO.Compression.ZipStorer.ZipFileEntry GetFileEntryByFileName(List<System.IO.Compression.ZipStorer.ZipFileEntry> fileEntryList, string fileName)
         {
-            System.IO.Compression.ZipStorer.ZipFileEntry ret2 = new System.IO.Compression.ZipStorer.ZipFileEntry();
+            System.IO.Compression.ZipStorer.ZipFileEntry emptyEntry = new System.IO.Compression.ZipStorer.ZipFileEntry();
 
             foreach (System.IO.Compression.ZipStorer.ZipFileEntry fe in fileEntryList)
             {
@@ -84,14 +84,14 @@ namespace ObroVik.AddIns.Common.XL
 
             // When nothing matches, a default entry is returned rather than null, so a missing
             // part surfaces later when that entry is extracted.
-            return ret2;
+            return emptyEntry;
         }
 
         /// <summary>
         /// Returns the Target of the first relationship with the given type; if there is none,
         /// pathNode is null and reading its Value throws.
         /// </summary>
-        private static string GetRelationshipTargetUri(System.IO.Compression.ZipStorer zip, System.IO.Compression.ZipStorer.ZipFileEntry relsEntry, string documentRelationshipType)
+        private static string GetRelationshipTargetUri(System.IO.Compression.ZipStorer zip, System.IO.Compression.ZipStorer.ZipFileEntry relsEntry, string relationshipType)
         {
             string ret = string.Empty;
             using (MemoryStream ms = new MemoryStream())
@@ -108,7 +108,7 @@ namespace ObroVik.AddIns.Common.XL
                 // prefix before elements can be matched by name.
                 xnm.AddNamespace("default", relsXml.DocumentElement.NamespaceURI);
 
-                XmlNode pathNode = relsXml.SelectSingleNode(string.Format("//default:Relationships/default:Relationship[@Type='{0}']/@Target", documentRelationshipType), xnm);
+                XmlNode pathNode = relsXml.SelectSingleNode(string.Format("//default:Relationships/default:Relationship[@Type='{0}']/@Target", relationshipType), xnm);
                 ret = pathNode.Value;
             }
             return ret;
@@ -170,14 +170,14 @@ namespace ObroVik.AddIns.Common.XL
                     // Looked up by qualified name, so this depends on the document binding the
                     // relationships namespace to the "r" prefix; a missing attribute throws.
                     string sheetid = s.Attributes["r:id"].Value;
-                    XmlAttribute xain = s.Attributes["state"];
+                    XmlAttribute stateAttribute = s.Attributes["state"];
                     bool addthis = true;
                     addthis = addthis && worksheetIDs.Contains(sheetid);
                     if (visibleOnly)
                     {
                         // A state of hidden or veryHidden counts as not visible; no state, or
                         // the state "visible", is visible.
-                        addthis = addthis && (xain == null || xain.Value == "visible");
+                        addthis = addthis && (stateAttribute == null || stateAttribute.Value == "visible");
                     }
                     if (addthis)
                     {
