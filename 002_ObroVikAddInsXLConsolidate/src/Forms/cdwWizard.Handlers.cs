@@ -94,7 +94,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             // appVersion above 14 means Excel 2013 or later. There the final message is stored on
             // the add-in module and a user message is posted to it, so the module shows the
             // message after this modal dialog has closed. Older versions show it directly.
-            if ((int)adxExcelUtils.Application.appVersion > 14)
+            if (adxExcelUtils.Application.appVersion > ExcelVersion.excl2010)
             {
               resultMessage = activeForm.ActionProcess.GetFinalMessage();
               (AddinModule.CurrentInstance).stResultMessage = resultMessage;
@@ -146,7 +146,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         // appVersion 12 and later uses ribbon wording in the message. Earlier versions get the
         // Tools menu path.
         if (sheet.ProtectContents)
-          throw new EAdxExcelAddinWarning((int)adxExcelUtils.Application.appVersion >= 12 ? "You can not use the Consolidate Worksheets Wizard on a protected sheet!\n\nTo unprotect the sheet go to\nReview tab -> Changes group -> Unprotect Sheet button.\nYou may be prompted for a password." : "You can not use the Consolidate Worksheets Wizard on a protected sheet!\n\nTo unprotect the sheet go to Tools -> Protection -> Unprotect Sheet.\nYou may be prompted for a password.");
+          throw new EAdxExcelAddinWarning(adxExcelUtils.Application.appVersion >= ExcelVersion.excl2007 ? "You can not use the Consolidate Worksheets Wizard on a protected sheet!\n\nTo unprotect the sheet go to\nReview tab -> Changes group -> Unprotect Sheet button.\nYou may be prompted for a password." : "You can not use the Consolidate Worksheets Wizard on a protected sheet!\n\nTo unprotect the sheet go to Tools -> Protection -> Unprotect Sheet.\nYou may be prompted for a password.");
 
         //check cell region
         try

@@ -200,7 +200,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
 
             // The form is kept topmost only when the host version number is above 14. WndProc
             // applies the same test when the host is activated or deactivated.
-            this.TopMost = ((int)adxExcelUtils.Application.appVersion > 14);
+            this.TopMost = (adxExcelUtils.Application.appVersion > ExcelVersion.excl2010);
             this.currentSkin = DevExpress.Skins.CommonSkins.GetSkin(DevExpress.LookAndFeel.UserLookAndFeel.Default);
             ApplyDefaultSkinStyle();
 
@@ -287,7 +287,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             // the form is visible, activation raises it on top again, and deactivation clears
             // TopMost so it does not cover other applications.
             if (msg.Msg == WM_ACTIVATEAPP) {
-                if ((int)adxExcelUtils.Application.appVersion > 14) {
+                if (adxExcelUtils.Application.appVersion > ExcelVersion.excl2010) {
                     bool fActivate = (msg.WParam != System.IntPtr.Zero);
                     if (this.Visible) {
                         if (fActivate)
