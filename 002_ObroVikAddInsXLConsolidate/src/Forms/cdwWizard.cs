@@ -474,8 +474,8 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             try {
                 this.Options.Save();
                 this.ActionProcess.Run(ActionData);
-            } catch (EAdxExcelAddinWarning ex2) {
-                MessageBoxHtml.Show(ex2.Message, "Consolidate Worksheets Wizard for Microsoft Excel", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            } catch (EAdxExcelAddinWarning warning) {
+                MessageBoxHtml.Show(warning.Message, "Consolidate Worksheets Wizard for Microsoft Excel", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 this.DialogResult = DialogResult.Cancel;
             } catch {
                 this.DialogResult = DialogResult.Cancel;
