@@ -21,11 +21,11 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
 	/// </summary>
     public partial class cdwWizard : DevExpress.XtraEditors.XtraForm {
 
-        #region Global Constants() */
+        #region Global Constants
         private const string emptyDestinationAddress = null;
         private const int WM_ACTIVATEAPP = 0x001C;
         private const int MAX_SHOWED_KEY_COLUMNS_COUNT = 10;
-        #endregion Global Constants() */
+        #endregion Global Constants
 
         #region Global Variable Declarations
 
@@ -316,7 +316,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         #endregion
 
 
-        #region user iterface code
+        #region user interface code
         private void InitializeUserObjects(AdxThreadInfo threadInfo) {
             InitializeModeRadioButtonsDictionary();
             InitializeDataCopyModeRadioButtonsDictionary();
@@ -627,7 +627,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             RefreshButtons();
         }
 
-        #endregion user iterface code
+        #endregion user interface code
 
         #region constants
 
