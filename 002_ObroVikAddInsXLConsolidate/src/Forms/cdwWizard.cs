@@ -21,11 +21,11 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
 	/// </summary>
     public partial class cdwWizard : DevExpress.XtraEditors.XtraForm {
 
-        #region Global Constants() */
+        #region Global Constants
         private const string emptyDestinationAddress = null;
         private const int WM_ACTIVATEAPP = 0x001C;
         private const int MAX_SHOWED_KEY_COLUMNS_COUNT = 10;
-        #endregion Global Constants() */
+        #endregion Global Constants
 
         #region Global Variable Declarations
 
@@ -200,7 +200,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
 
             // The form is kept topmost only when the host version number is above 14. WndProc
             // applies the same test when the host is activated or deactivated.
-            this.TopMost = ((int)adxExcelUtils.Application.appVersion > 14);
+            this.TopMost = (adxExcelUtils.Application.appVersion > ExcelVersion.excl2010);
             this.currentSkin = DevExpress.Skins.CommonSkins.GetSkin(DevExpress.LookAndFeel.UserLookAndFeel.Default);
             ApplyDefaultSkinStyle();
 
@@ -244,7 +244,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             this.ActionProcess.AfterFinish += new ActionProcess.ActionProcessFinishEvent(ActionProcess_AfterFinish);
             this.ActionProcess.ProcessRows += new ActionProcess.ActionProcessEvent(ActionProcess_ProcessRows);
 
-            InitializeUserObjetcs(threadInfo);
+            InitializeUserObjects(threadInfo);
         }
 
         #region Skinning code
@@ -287,8 +287,8 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             // the form is visible, activation raises it on top again, and deactivation clears
             // TopMost so it does not cover other applications.
             if (msg.Msg == WM_ACTIVATEAPP) {
-                if ((int)adxExcelUtils.Application.appVersion > 14) {
-                    bool fActivate = (((System.IntPtr)msg.WParam) != System.IntPtr.Zero);
+                if (adxExcelUtils.Application.appVersion > ExcelVersion.excl2010) {
+                    bool fActivate = (msg.WParam != System.IntPtr.Zero);
                     if (this.Visible) {
                         if (fActivate)
                         {
@@ -316,8 +316,8 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         #endregion
 
 
-        #region user iterface code
-        private void InitializeUserObjetcs(AdxThreadInfo threadInfo) {
+        #region user interface code
+        private void InitializeUserObjects(AdxThreadInfo threadInfo) {
             InitializeModeRadioButtonsDictionary();
             InitializeDataCopyModeRadioButtonsDictionary();
             InitializeDataCopyDestRadioButtonsDictionary();
@@ -451,7 +451,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         /// <summary>
         /// Start data processing proccess
         /// </summary>
-        void Processdata() {
+        void ProcessData() {
             // switch to last step: summary inforamtion
             this.pcMain.SelectedTabPage = tsFinish;
             // Assigning SelectedTabPage does not guarantee the switch, because a page-change
@@ -474,8 +474,8 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             try {
                 this.Options.Save();
                 this.ActionProcess.Run(ActionData);
-            } catch (EAdxExcelAddinWarning ex2) {
-                MessageBoxHtml.Show(ex2.Message, "Consolidate Worksheets Wizard for Microsoft Excel", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            } catch (EAdxExcelAddinWarning warning) {
+                MessageBoxHtml.Show(warning.Message, "Consolidate Worksheets Wizard for Microsoft Excel", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 this.DialogResult = DialogResult.Cancel;
             } catch {
                 this.DialogResult = DialogResult.Cancel;
@@ -627,7 +627,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             RefreshButtons();
         }
 
-        #endregion user iterface code
+        #endregion user interface code
 
         #region constants
 

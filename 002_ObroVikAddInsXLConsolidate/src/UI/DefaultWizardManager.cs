@@ -16,10 +16,10 @@ namespace ObroVik.AddIns.XLConsolidate.UI
 
         /// <summary>
         /// Builds a new tab on every call, unlike the cached getters in
-        /// BeforeRedisignWizardManager. Unknown and any id not listed return null, so callers must
+        /// BeforeRedesignWizardManager. Unknown and any id not listed return null, so callers must
         /// check the result.
         /// </summary>
-        public CustomTab GeTab(WizardTabId wizardTabId)
+        public CustomTab GetTab(WizardTabId wizardTabId)
         {
             switch (wizardTabId)
             {
@@ -142,7 +142,7 @@ namespace ObroVik.AddIns.XLConsolidate.UI
     /// kept, so their input survives moving Back and Next.
     /// </summary>
     [global::System.Runtime.InteropServices.ComVisible(false)]
-    class BeforeRedisignWizardManager: DefaultWizardManager
+    class BeforeRedesignWizardManager: DefaultWizardManager
     {
         private SelectSheetsTab selectSheetsTab;
         private ConsolidateTypeTab consolidateTypeTab;
@@ -152,7 +152,7 @@ namespace ObroVik.AddIns.XLConsolidate.UI
         private DestinationTab destinationTab;
         private FinishTab finishTab;
 
-        public BeforeRedisignWizardManager(CwwWizard wizard)
+        public BeforeRedesignWizardManager(CwwWizard wizard)
             : base(wizard)
         {
             // The setter calls Wizard.SetActiveTab, so the wizard must already accept a tab while
@@ -241,12 +241,12 @@ namespace ObroVik.AddIns.XLConsolidate.UI
                         break;
                     case WizardTabId.DestinationTab:
                         // The source selection is checked again before running, and && skips the
-                        // destination check if it fails. Close runs only after Processdata
+                        // destination check if it fails. Close runs only after ProcessData
                         // returns, so an exception leaves the wizard open.
                         if (GetSelectSheetsTab().Validate() && ActiveTab.Validate())
                         {
                             GetSelectSheetsTab().PrepareActionData();
-                            Wizard.Processdata();
+                            Wizard.ProcessData();
                             Wizard.Close();
                         }
                         break;
@@ -263,7 +263,7 @@ namespace ObroVik.AddIns.XLConsolidate.UI
                 {
                     if (ex is ObroVik.AddIns.Common.XL.EAdxExcelAddinWarning)
                         ObroVik.AddIns.Common.Messages.ShowWarning(ex.Message, ObroVik.AddIns.XLConsolidate.Localization.strings.ProductNameShort);
-                    else if (ex is ObroVik.AddIns.Common.XL.EAdxExcelUtilsException && (ex as ObroVik.AddIns.Common.XL.EAdxExcelUtilsException).ErrorCode == ObroVik.AddIns.Common.XL.EAdxExcelUtilsException.eErrorCode.SelectValidRange)
+                    else if (ex is ObroVik.AddIns.Common.XL.EAdxExcelUtilsException && (ex as ObroVik.AddIns.Common.XL.EAdxExcelUtilsException).ErrorCode == ObroVik.AddIns.Common.XL.EAdxExcelUtilsException.InvalidRangeAddress)
                         ObroVik.AddIns.Common.Messages.ShowWarning(ObroVik.AddIns.Templates.Localization.messages.WarningSelectValidRange, ObroVik.AddIns.XLConsolidate.Localization.strings.ProductNameShort);
                     else
                         throw;

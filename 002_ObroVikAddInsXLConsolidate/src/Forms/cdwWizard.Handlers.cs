@@ -94,7 +94,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             // appVersion above 14 means Excel 2013 or later. There the final message is stored on
             // the add-in module and a user message is posted to it, so the module shows the
             // message after this modal dialog has closed. Older versions show it directly.
-            if ((int)adxExcelUtils.Application.appVersion > 14)
+            if (adxExcelUtils.Application.appVersion > ExcelVersion.excl2010)
             {
               resultMessage = activeForm.ActionProcess.GetFinalMessage();
               (AddinModule.CurrentInstance).stResultMessage = resultMessage;
@@ -146,7 +146,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         // appVersion 12 and later uses ribbon wording in the message. Earlier versions get the
         // Tools menu path.
         if (sheet.ProtectContents)
-          throw new EAdxExcelAddinWarning((int)adxExcelUtils.Application.appVersion >= 12 ? "You can not use the Consolidate Worksheets Wizard on a protected sheet!\n\nTo unprotect the sheet go to\nReview tab -> Changes group -> Unprotect Sheet button.\nYou may be prompted for a password." : "You can not use the Consolidate Worksheets Wizard on a protected sheet!\n\nTo unprotect the sheet go to Tools -> Protection -> Unprotect Sheet.\nYou may be prompted for a password.");
+          throw new EAdxExcelAddinWarning(adxExcelUtils.Application.appVersion >= ExcelVersion.excl2007 ? "You can not use the Consolidate Worksheets Wizard on a protected sheet!\n\nTo unprotect the sheet go to\nReview tab -> Changes group -> Unprotect Sheet button.\nYou may be prompted for a password." : "You can not use the Consolidate Worksheets Wizard on a protected sheet!\n\nTo unprotect the sheet go to Tools -> Protection -> Unprotect Sheet.\nYou may be prompted for a password.");
 
         //check cell region
         try
@@ -213,7 +213,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
 
     private void internalFinishClick(object sender, EventArgs e)
     {
-      Processdata();
+      ProcessData();
     }
 
     private void btnFinish_Click(object sender, EventArgs e)
@@ -323,18 +323,18 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
           list.Add(string.Format("\t{0}", info.SheetName));
         }
       }
-      List<string> list2 = null;
+      List<string> shownLines = null;
       // When the list is too long, maxRowsCount - 1 lines are kept and one line of dots is added,
       // so at most maxRowsCount lines are shown. With a limit of 11 and 15 entries, 10 names and
       // the dots appear.
       if (list.Count > maxRowsCount)
       {
-        list2 = list.GetRange(0, Math.Min(list.Count, maxRowsCount - 1));
-        list2.Add("".PadRight(MAX_SHOWED_KEY_COLUMNS_COUNT, '.'));
+        shownLines = list.GetRange(0, Math.Min(list.Count, maxRowsCount - 1));
+        shownLines.Add("".PadRight(MAX_SHOWED_KEY_COLUMNS_COUNT, '.'));
       }
-      else list2 = list;
+      else shownLines = list;
       StringBuilder sb = new StringBuilder();
-      foreach (string item in list2)
+      foreach (string item in shownLines)
       {
         sb.AppendLine(item);
       }
@@ -403,9 +403,9 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
     /// </summary>
     private void EnableWizardPages()
     {
-      bool copyModeMixed = Options.DataConsolidationMode == ConsolidationMode.ConsolidateToOneSheet;
-      this.tsConsolidateOptions.PageVisible = copyModeMixed;
-      this.tsCopyOptions.PageVisible = !copyModeMixed;
+      bool consolidating = Options.DataConsolidationMode == ConsolidationMode.ConsolidateToOneSheet;
+      this.tsConsolidateOptions.PageVisible = consolidating;
+      this.tsCopyOptions.PageVisible = !consolidating;
       this.cbAddBlankRowBetweenData.Visible = Options.DataConsolidationMode != ConsolidationMode.CopySheetsToOneBook;
 
       bool appendCopy = Options.DataConsolidationMode == ConsolidationMode.ConsolidateToOneSheet ||
@@ -477,7 +477,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         {
           MessageBoxHtml.Show(x.Message, "Consolidate Worksheets Wizard for Microsoft Excel", MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
-        else if (x is EAdxExcelUtilsException && (x as EAdxExcelUtilsException).ErrorCode == 3)
+        else if (x is EAdxExcelUtilsException && (x as EAdxExcelUtilsException).ErrorCode == EAdxExcelUtilsException.InvalidRangeAddress)
         {
           MessageBoxHtml.Show("Please select the valid range.", "Consolidate Worksheets Wizard for Microsoft Excel", MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
@@ -501,20 +501,20 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
       if (string.IsNullOrEmpty(this.Options.DestinationTopLeftCellAddress)) throw new EAdxExcelAddinWarning("Please select the top left cell for the resulting table.", this.edCopyDestRange);
     }
 
-    private int GetCountOfEmtpyCheckedBookNodes(TreeListNodes bookNodes, TreeListNode excludeBookNode)
+    private int GetCountOfEmptyCheckedBookNodes(TreeListNodes bookNodes, TreeListNode excludeBookNode)
     {
       int result = 0;
       foreach (TreeListNode node in bookNodes)
       {
         if (node != excludeBookNode && node.Checked)
         {
-          result += GetCountOfEmtpyCheckedSheetNodes(node, null);
+          result += GetCountOfEmptyCheckedSheetNodes(node, null);
         }
       }
       return result;
     }
 
-    private int GetCountOfEmtpyCheckedSheetNodes(TreeListNode bookNode, TreeListNode excludeSheetNode)
+    private int GetCountOfEmptyCheckedSheetNodes(TreeListNode bookNode, TreeListNode excludeSheetNode)
     {
       int result = 0;
       foreach (TreeListNode node in bookNode.Nodes)
@@ -637,12 +637,12 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
     }
     #endregion
 
-    private void xdrWizard_KeyDown(object sender, KeyEventArgs e)
+    private void cdwWizard_KeyDown(object sender, KeyEventArgs e)
     {
       
     }
 
-    private void xdrWizard_FormClosing(object sender, FormClosingEventArgs e)
+    private void cdwWizard_FormClosing(object sender, FormClosingEventArgs e)
     {
       
     }
@@ -727,9 +727,9 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
       // on the order picked in the dialog.
       fileNameList.Sort(StringComparer.CurrentCultureIgnoreCase);
 
-      List<string> addedBooks = new List<string>();
+      List<string> unreadBooks = new List<string>();
 
-      bool m_useWaitCursor = Application.UseWaitCursor;
+      bool savedUseWaitCursor = Application.UseWaitCursor;
 
       TreeListNode lastAddedNode = null;
 
@@ -745,10 +745,10 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
           
           // A file already open in Excel is read from the live workbook and not from disk, which
           // picks up any unsaved sheets.
-          Excel.Workbook significantWorkbook = FindOpenedWorkbook(fullFileName);
-          if (significantWorkbook != null)
+          Excel.Workbook openedWorkbook = FindOpenedWorkbook(fullFileName);
+          if (openedWorkbook != null)
           {
-            lastAddedNode = AddOpenedWorkbook(significantWorkbook);
+            lastAddedNode = AddOpenedWorkbook(openedWorkbook);
           }
           else if (IsXMLWorkbook(fullFileName))
           {
@@ -763,10 +763,10 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
             lastAddedNode = addSheetsFromOtherWorkbook(fullFileName);
           }
 
-          // addedBooks collects only files that produced no node, such as those with no readable
+          // unreadBooks collects only files that produced no node, such as those with no readable
           // sheets. It is not read after the loop.
           if (lastAddedNode == null)
-            addedBooks.Add(fullFileName);
+            unreadBooks.Add(fullFileName);
         }
         if (lastAddedNode != null)
         {
@@ -778,7 +778,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
       {
         // The caller's UseWaitCursor value is restored and the tree load is ended even if reading
         // a file throws.
-        Application.UseWaitCursor = m_useWaitCursor;
+        Application.UseWaitCursor = savedUseWaitCursor;
         this.trSheets.EndUnboundLoad();
       }
 
@@ -809,7 +809,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         for (int iBook = 1; iBook <= books.Count; iBook++)
         {
           workbook = (Excel.Workbook)books[iBook];
-          if (string.Equals(fileName, ((Excel.Workbook)workbook).FullName, StringComparison.InvariantCultureIgnoreCase))
+          if (string.Equals(fileName, workbook.FullName, StringComparison.InvariantCultureIgnoreCase))
           {
             // A matching workbook is returned without being released, so the caller owns that
             // reference. Non-matching ones are released right away.
