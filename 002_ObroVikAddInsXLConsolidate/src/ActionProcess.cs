@@ -103,7 +103,7 @@ namespace ObroVik.AddIns.XLConsolidate
 				// AutoExpandListRange is read and reset only when the Excel version number is 11
 				// or higher. The saved value is written back in the finally block under the same
 				// version check.
-				if ((int)adxExcelUtils.Application.appVersion >= 11)
+				if (adxExcelUtils.Application.appVersion >= ExcelVersion.excl2003)
 				{
 					autocorrect = adxExcelUtils.Application.excelApp.AutoCorrect;
 					autoExpandListRange = autocorrect.AutoExpandListRange;
@@ -140,7 +140,7 @@ namespace ObroVik.AddIns.XLConsolidate
 					adxExcelUtils.Application.DisplayAlerts = true;
 					adxExcelUtils.Application.excelApp.CutCopyMode = 0;
 
-					if ((int)adxExcelUtils.Application.appVersion >= 11)
+					if (adxExcelUtils.Application.appVersion >= ExcelVersion.excl2003)
 						autocorrect.AutoExpandListRange = autoExpandListRange;
 
 					adxExcelUtils.Application.EnableEvents = enableEvents;

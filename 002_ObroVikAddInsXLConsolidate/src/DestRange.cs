@@ -263,7 +263,7 @@ namespace ObroVik.AddIns.XLConsolidate
                 // it; countRows is the number of rows already used above the range.
                 int sumRowsCount = 1048576;
                 int count = rows.Count;
-                if ((int)adxExcelUtils.Application.appVersion < 12)
+                if (adxExcelUtils.Application.appVersion < ExcelVersion.excl2007)
                     sumRowsCount = 16384;
                 if (countRows + count > sumRowsCount)
                     res = true;
@@ -284,7 +284,7 @@ namespace ObroVik.AddIns.XLConsolidate
             {
                 // The limit is 16384 columns from version 12 on and 256 columns before it.
                 int sumColumnsCount = 16384;
-                if ((int)adxExcelUtils.Application.appVersion < 12)
+                if (adxExcelUtils.Application.appVersion < ExcelVersion.excl2007)
                     sumColumnsCount = 256;
                 if (columns.Count + countColumns > sumColumnsCount)
                     res = true;
