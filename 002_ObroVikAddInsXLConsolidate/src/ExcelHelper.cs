@@ -244,7 +244,7 @@ namespace ObroVik.AddIns.XLConsolidate {
     }
 
     internal static void DeleteAllWorkSheet(_Application xlApp, _Workbook wb) {
-      bool e = xlApp.DisplayAlerts;
+      bool displayAlerts = xlApp.DisplayAlerts;
       xlApp.DisplayAlerts = false;
       try {
         Sheets sheets = wb.Worksheets;
@@ -262,7 +262,7 @@ namespace ObroVik.AddIns.XLConsolidate {
         }
       }
       finally {
-        xlApp.DisplayAlerts = e;
+        xlApp.DisplayAlerts = displayAlerts;
       }
     }
 
@@ -368,19 +368,18 @@ namespace ObroVik.AddIns.XLConsolidate {
       /// and 12 flagged, the result is 11.
       /// </summary>
       public int GetFirstVisibleRow(int skipRows) {
-        int r = 0;
+        int firstRow = 0;
         if (v_rows != null) {
           int lb = v_rows.GetLowerBound(0);
           int ub = lb + v_rows.GetLength(0);
-          // Loop variable walks rows even though it is named c.
-          for (int c = lb + skipRows; c < ub; c++) {
-            if (v_rows[c, 1] == flag) {
-              r = c;
+          for (int row = lb + skipRows; row < ub; row++) {
+            if (v_rows[row, 1] == flag) {
+              firstRow = row;
               break;
             }
           }
         }
-        return r;
+        return firstRow;
       }
       public bool IsColumnVisible(int col) {
         if (v_columns == null) {
@@ -433,12 +432,12 @@ namespace ObroVik.AddIns.XLConsolidate {
       }
       else {
         // On the filtered path the action receives the visible-cells range, not the original
-        // range. If the sheet lookup fails, rowsm is null and the action is never called.
-        Range rowsm = ExcelHelper.GetSpecialCells(range, XlCellType.xlCellTypeVisible);
-        if (rowsm != null) {
+        // range. If the sheet lookup fails, visibleCells is null and the action is never called.
+        Range visibleCells = ExcelHelper.GetSpecialCells(range, XlCellType.xlCellTypeVisible);
+        if (visibleCells != null) {
           int columnsCount = 0;
           int rowsCount = 0;
-          Areas areas = rowsm.Areas;
+          Areas areas = visibleCells.Areas;
           if (areas != null) {
             for (int i = 1; i <= areas.Count; i++) {
               Range area = areas[i];
@@ -465,9 +464,9 @@ namespace ObroVik.AddIns.XLConsolidate {
             adxUtils.ReleaseComObject(areas);
           }
           if (action != null) {
-            action(rowsm, new RangeMask(v_rows, v_columns), rowsCount, columnsCount);
+            action(visibleCells, new RangeMask(v_rows, v_columns), rowsCount, columnsCount);
           }
-          adxUtils.ReleaseComObject(rowsm);
+          adxUtils.ReleaseComObject(visibleCells);
         }
       }
     }
@@ -475,10 +474,10 @@ namespace ObroVik.AddIns.XLConsolidate {
     internal static bool IsSingleCell(Range range) {
       bool result = false;
       if (range != null) {
-        Range rows = range.Cells;
-        if (rows != null) {
-          result = (rows.Count <= 1);
-          adxUtils.ReleaseComObject(rows);
+        Range cells = range.Cells;
+        if (cells != null) {
+          result = (cells.Count <= 1);
+          adxUtils.ReleaseComObject(cells);
         }
       }
       return result;
@@ -876,11 +875,11 @@ namespace ObroVik.AddIns.XLConsolidate {
     }
 
     internal static string GetSheetAddress(Range range) {
-      string res1 = range.get_Address(Type.Missing, Type.Missing, XlReferenceStyle.xlR1C1, true);
-      int pos = res1.IndexOf('!');
+      string address = range.get_Address(Type.Missing, Type.Missing, XlReferenceStyle.xlR1C1, true);
+      int pos = address.IndexOf('!');
       if (pos <= 0)
         return string.Empty;
-      return res1.Substring(0, pos + 1);
+      return address.Substring(0, pos + 1);
     }
 
     internal static void FindLastCell(Range range, Action<Range> getLastCell) {
