@@ -222,12 +222,12 @@ namespace ObroVik.AddIns.XLConsolidate
         public bool AppendSheet(SheetInfo sheetInfo)
         {
             var sheetName = sheetInfo.SheetName;
-            var lastSheet = this.Sheets.FirstOrDefault(s => String.Compare(s.SheetName, sheetName, true) == 0);
-            if (lastSheet == null)
+            var existingSheet = this.Sheets.FirstOrDefault(s => String.Compare(s.SheetName, sheetName, true) == 0);
+            if (existingSheet == null)
             {
                 this.Sheets.Add(sheetInfo);
             }
-            return lastSheet == null;
+            return existingSheet == null;
         }
 
         /// <summary>
@@ -236,14 +236,14 @@ namespace ObroVik.AddIns.XLConsolidate
         /// </summary>
         public SheetInfo AppendSheet(string sheetName)
         {
-            var lastSheet = this.Sheets.FirstOrDefault(s => String.Compare(s.SheetName, sheetName, true) == 0);
-            if (lastSheet == null)
+            var existingSheet = this.Sheets.FirstOrDefault(s => String.Compare(s.SheetName, sheetName, true) == 0);
+            if (existingSheet == null)
             {
-                lastSheet = new SheetInfo(this, sheetName);
-                this.Sheets.Add(lastSheet);
+                existingSheet = new SheetInfo(this, sheetName);
+                this.Sheets.Add(existingSheet);
             }
 
-            return lastSheet;
+            return existingSheet;
         }
 
         public virtual void Close(bool saveChanges)
@@ -508,40 +508,40 @@ namespace ObroVik.AddIns.XLConsolidate
 
                           int offset = mask.StartColumn; // Get original column number
                           int firstRowNumber = 1;
-                          int columnHeaderRowNumber = 1;
+                          int headerColumnNumber = 1;
                           for (int columnNumber = 0; columnNumber < listWholeHeader.GetLength(1); columnNumber++)
                           {
-                              // columnHeaderRowNumber is really the 1-based column index inside
-                              // the header. Adding StartColumn minus 1 gives the sheet column that
-                              // is checked for visibility.
-                              if (mask.IsColumnVisible(columnHeaderRowNumber + offset - 1))
+                              // headerColumnNumber is the 1-based column index inside the
+                              // header. Adding StartColumn minus 1 gives the sheet column that is
+                              // checked for visibility.
+                              if (mask.IsColumnVisible(headerColumnNumber + offset - 1))
                               {
                                   string columnName = string.Empty;
-                                  object columnHeaderCell = listWholeHeader[firstRowNumber, columnHeaderRowNumber];
+                                  object columnHeaderCell = listWholeHeader[firstRowNumber, headerColumnNumber];
                                   if (columnHeaderCell != null)
                                   {
                                       columnName = columnHeaderCell.ToString().Replace("\n", " ").Trim();
                                   }
-                                  string ColumnNameBase = columnName;
+                                  string columnNameBase = columnName;
                                   if (hasColumnWithName(rangeColumns, columnName))
                                   {
                                       int i = 1;
                                       while (hasColumnWithName(rangeColumns, columnName))
                                       {
-                                          columnName = string.Format("{0} ({1})", ColumnNameBase, i);
+                                          columnName = string.Format("{0} ({1})", columnNameBase, i);
                                           i++;
                                       }
                                   }
                                   ColumnInfo columnInfo = new ColumnInfo(columnName);
                                   columnInfo.HaveColumnName = !String.IsNullOrEmpty(columnName);
-                                  columnInfo.Address = sheetlink + "C" + (columnHeaderRowNumber + offset - 1).ToString();
+                                  columnInfo.Address = sheetlink + "C" + (headerColumnNumber + offset - 1).ToString();
 
                                   // The displayed cell text is tried first. The raw value is used
                                   // only when no text is available.
-                                  object firstRowCell = ExcelHelper.GetCellText(firstRowRange, firstRowNumber, columnHeaderRowNumber);
+                                  object firstRowCell = ExcelHelper.GetCellText(firstRowRange, firstRowNumber, headerColumnNumber);
                                   if (firstRowCell == null)
                                   {
-                                      firstRowCell = listFirstRow != null ? listFirstRow[firstRowNumber, columnHeaderRowNumber] : null;
+                                      firstRowCell = listFirstRow != null ? listFirstRow[firstRowNumber, headerColumnNumber] : null;
                                   }
                                   if (firstRowCell != null)
                                   {
@@ -549,7 +549,7 @@ namespace ObroVik.AddIns.XLConsolidate
                                   }
                                   rangeColumns.Add(columnInfo);
                               }
-                              columnHeaderRowNumber++;
+                              headerColumnNumber++;
                           }
                           listFirstRow = null;
                           listWholeHeader = null;
