@@ -261,11 +261,11 @@ namespace ObroVik.AddIns.XLConsolidate
             {
                 // The limit is 1048576 rows from Excel 2007 (version 12) on and 16384 rows before
                 // it; countRows is the number of rows already used above the range.
-                int sumRowsCount = 1048576;
+                int maxRowsCount = 1048576;
                 int count = rows.Count;
                 if (adxExcelUtils.Application.appVersion < ExcelVersion.excl2007)
-                    sumRowsCount = 16384;
-                if (countRows + count > sumRowsCount)
+                    maxRowsCount = 16384;
+                if (countRows + count > maxRowsCount)
                     res = true;
             }
             finally
@@ -283,10 +283,10 @@ namespace ObroVik.AddIns.XLConsolidate
             try
             {
                 // The limit is 16384 columns from version 12 on and 256 columns before it.
-                int sumColumnsCount = 16384;
+                int maxColumnsCount = 16384;
                 if (adxExcelUtils.Application.appVersion < ExcelVersion.excl2007)
-                    sumColumnsCount = 256;
-                if (columns.Count + countColumns > sumColumnsCount)
+                    maxColumnsCount = 256;
+                if (columns.Count + countColumns > maxColumnsCount)
                     res = true;
             }
             finally
