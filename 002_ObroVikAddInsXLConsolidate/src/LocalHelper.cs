@@ -18,14 +18,14 @@ namespace ObroVik.AddIns.XLConsolidate
         public static void FixGhostWorkbookIssue()
         {
             Application2 app = adxExcelUtils.Application;
-            Workbooks sl = null;
+            Workbooks books = null;
             Workbook wb = null;
             try
             {
-                sl = app.Workbooks;
-                if (sl.Count == 1)
+                books = app.Workbooks;
+                if (books.Count == 1)
                 {
-                    wb = sl[1];
+                    wb = books[1];
                     Boolean fix = wb.Saved && String.IsNullOrEmpty(wb.Path);
                     if (fix)
                         wb.Saved = false;
@@ -37,8 +37,8 @@ namespace ObroVik.AddIns.XLConsolidate
                 // when a call into Excel throws.
                 ObroVik.AddIns.Common.adxUtils.ReleaseComObject(wb);
                 wb = null;
-                ObroVik.AddIns.Common.adxUtils.ReleaseComObject(sl);
-                sl = null;
+                ObroVik.AddIns.Common.adxUtils.ReleaseComObject(books);
+                books = null;
             }
         }
     }
