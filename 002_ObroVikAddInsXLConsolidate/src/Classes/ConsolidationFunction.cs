@@ -32,9 +32,9 @@ namespace ObroVik.AddIns.XLConsolidate.Classes
             public readonly string Name;
             public readonly FunctionId Id; // Excel's values
 
-            public FunctionInfo(string Name, FunctionId id) 
+            public FunctionInfo(string name, FunctionId id) 
             {
-                this.Name = Name;
+                this.Name = name;
                 this.Id = id;
             }
 
