@@ -175,11 +175,11 @@ namespace ObroVik.AddIns.XLConsolidate
                 // (2)", in order, so each copy can map to its own checked entry.
                 if (usedColumnNames.Contains(colName))
                 {
-                    int index_col = 1;
+                    int suffixNumber = 1;
                     while (usedColumnNames.Contains(colName))
                     {
-                        colName = string.Format("{0} ({1})", origName, index_col);
-                        index_col++;
+                        colName = string.Format("{0} ({1})", origName, suffixNumber);
+                        suffixNumber++;
                     }
                 }
                 usedColumnNames.Add(colName);
