@@ -219,15 +219,15 @@ namespace ObroVik.AddIns.XLConsolidate {
 
     internal static bool IsWorkbookVisible(_Workbook wb) {
       bool result = false;
-      Windows wind = wb.Windows;
-      if (wind != null) {
+      Windows windows = wb.Windows;
+      if (windows != null) {
         // A workbook with no windows counts as hidden.
-        if (wind.Count == 0) {
-          adxUtils.ReleaseComObject(wind);
+        if (windows.Count == 0) {
+          adxUtils.ReleaseComObject(windows);
           return false;
         }
-        for (int i = 1; i <= wind.Count; i++) {
-          Window wnd = wind[i] as Window;
+        for (int i = 1; i <= windows.Count; i++) {
+          Window wnd = windows[i] as Window;
           if (wnd != null) {
             if (wnd.Visible) {
               result = true;
@@ -238,7 +238,7 @@ namespace ObroVik.AddIns.XLConsolidate {
             }
           }
         }
-        adxUtils.ReleaseComObject(wind);
+        adxUtils.ReleaseComObject(windows);
       }
       return result;
     }
