@@ -175,11 +175,11 @@ namespace ObroVik.AddIns.XLConsolidate
                 // (2)", in order, so each copy can map to its own checked entry.
                 if (usedColumnNames.Contains(colName))
                 {
-                    int index_col = 1;
+                    int suffixNumber = 1;
                     while (usedColumnNames.Contains(colName))
                     {
-                        colName = string.Format("{0} ({1})", origName, index_col);
-                        index_col++;
+                        colName = string.Format("{0} ({1})", origName, suffixNumber);
+                        suffixNumber++;
                     }
                 }
                 usedColumnNames.Add(colName);
@@ -261,11 +261,11 @@ namespace ObroVik.AddIns.XLConsolidate
             {
                 // The limit is 1048576 rows from Excel 2007 (version 12) on and 16384 rows before
                 // it; countRows is the number of rows already used above the range.
-                int sumRowsCount = 1048576;
+                int maxRowsCount = 1048576;
                 int count = rows.Count;
-                if ((int)adxExcelUtils.Application.appVersion < 12)
-                    sumRowsCount = 16384;
-                if (countRows + count > sumRowsCount)
+                if (adxExcelUtils.Application.appVersion < ExcelVersion.excl2007)
+                    maxRowsCount = 16384;
+                if (countRows + count > maxRowsCount)
                     res = true;
             }
             finally
@@ -283,10 +283,10 @@ namespace ObroVik.AddIns.XLConsolidate
             try
             {
                 // The limit is 16384 columns from version 12 on and 256 columns before it.
-                int sumColumnsCount = 16384;
-                if ((int)adxExcelUtils.Application.appVersion < 12)
-                    sumColumnsCount = 256;
-                if (columns.Count + countColumns > sumColumnsCount)
+                int maxColumnsCount = 16384;
+                if (adxExcelUtils.Application.appVersion < ExcelVersion.excl2007)
+                    maxColumnsCount = 256;
+                if (columns.Count + countColumns > maxColumnsCount)
                     res = true;
             }
             finally
