@@ -222,7 +222,7 @@ namespace ObroVik.AddIns.XLConsolidate
                 {
                     Messages.ShowWarning(this.getIcon(), x.Message, AddinManager.CurrentMessageCaption);
                 }
-                else if (x is EAdxExcelUtilsException && (x as EAdxExcelUtilsException).ErrorCode == 3)
+                else if (x is EAdxExcelUtilsException && (x as EAdxExcelUtilsException).ErrorCode == EAdxExcelUtilsException.InvalidRangeAddress)
                 {
                     Messages.ShowWarning(this.getIcon(), messages.WarningSelectValidRange, AddinManager.CurrentMessageCaption);
                 }
