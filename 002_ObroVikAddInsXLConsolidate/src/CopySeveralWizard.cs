@@ -45,7 +45,7 @@ namespace ObroVik.AddIns.XLConsolidate
                     ActiveTab = GetCopySeveralTypeTab();
                     break;
                 case WizardType.Copy1Several:
-                    Options.DataCopySeveralMode = ConsolidationMode.CopySeveralRows;
+                    Options.DataCopySeveralMode = ConsolidationMode.CopyToOneSheetPerBook;
                     SetConsolidationMode(Options.DataCopySeveralMode);
                     ActiveTab = GetSelectSheetsTab();
                     // The tab is initialised before the selection is captured, so PrepareSelection
@@ -58,7 +58,7 @@ namespace ObroVik.AddIns.XLConsolidate
                     }
                     break;
                 case WizardType.Copy2Several:
-                    Options.DataCopySeveralMode = ConsolidationMode.CopySeveralColumns;
+                    Options.DataCopySeveralMode = ConsolidationMode.CopyAndGroupSameNameSheet;
                     SetConsolidationMode(Options.DataCopySeveralMode);
                     ActiveTab = GetSelectSheetsTab();
                     ActiveTab.Initialize();
@@ -69,7 +69,7 @@ namespace ObroVik.AddIns.XLConsolidate
                     }
                     break;
                 case WizardType.Copy3Several:
-                    Options.DataCopySeveralMode = ConsolidationMode.CopySeveralRowsColumns;
+                    Options.DataCopySeveralMode = ConsolidationMode.CopySheetsToOneBook;
                     SetConsolidationMode(Options.DataCopySeveralMode);
                     ActiveTab = GetSelectSheetsTab();
                     ActiveTab.Initialize();
@@ -80,7 +80,7 @@ namespace ObroVik.AddIns.XLConsolidate
                     }
                     break;
                 case WizardType.Copy4Several:
-                    Options.DataCopySeveralMode = ConsolidationMode.CopySeveralJoinAll;
+                    Options.DataCopySeveralMode = ConsolidationMode.CopyToOneSheet;
                     SetConsolidationMode(Options.DataCopySeveralMode);
                     ActiveTab = GetSelectSheetsTab();
                     ActiveTab.Initialize();
