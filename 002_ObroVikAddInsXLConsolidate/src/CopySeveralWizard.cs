@@ -17,7 +17,7 @@ namespace ObroVik.AddIns.XLConsolidate
         /// Makes sure PrepareSelection runs at most once per wizard, so later visits to sheet
         /// selection keep the user's choices instead of resetting them to the worksheet selection.
         /// </summary>
-        private bool firstSelection;
+        private bool selectionPrepared;
 
         internal CopySeveralWizard(AddinManager manager, WizardType wizardType)
             : base(manager, wizardType)
@@ -51,10 +51,10 @@ namespace ObroVik.AddIns.XLConsolidate
                     // The tab is initialised before the selection is captured, so PrepareSelection
                     // acts on a ready tab.
                     ActiveTab.Initialize();
-                    if (!firstSelection)
+                    if (!selectionPrepared)
                     {
                         PrepareSelection();
-                        firstSelection = true;
+                        selectionPrepared = true;
                     }
                     break;
                 case WizardType.Copy2Several:
@@ -62,10 +62,10 @@ namespace ObroVik.AddIns.XLConsolidate
                     SetConsolidationMode(Options.DataCopySeveralMode);
                     ActiveTab = GetSelectSheetsTab();
                     ActiveTab.Initialize();
-                    if (!firstSelection)
+                    if (!selectionPrepared)
                     {
                         PrepareSelection();
-                        firstSelection = true;
+                        selectionPrepared = true;
                     }
                     break;
                 case WizardType.Copy3Several:
@@ -73,10 +73,10 @@ namespace ObroVik.AddIns.XLConsolidate
                     SetConsolidationMode(Options.DataCopySeveralMode);
                     ActiveTab = GetSelectSheetsTab();
                     ActiveTab.Initialize();
-                    if (!firstSelection)
+                    if (!selectionPrepared)
                     {
                         PrepareSelection();
-                        firstSelection = true;
+                        selectionPrepared = true;
                     }
                     break;
                 case WizardType.Copy4Several:
@@ -84,10 +84,10 @@ namespace ObroVik.AddIns.XLConsolidate
                     SetConsolidationMode(Options.DataCopySeveralMode);
                     ActiveTab = GetSelectSheetsTab();
                     ActiveTab.Initialize();
-                    if (!firstSelection)
+                    if (!selectionPrepared)
                     {
                         PrepareSelection();
-                        firstSelection = true;
+                        selectionPrepared = true;
                     }
                     break;
             }
@@ -186,10 +186,10 @@ namespace ObroVik.AddIns.XLConsolidate
                         {
                             ActiveTab = GetSelectSheetsTab();
                             ActiveTab.Initialize();
-                            if (!firstSelection)
+                            if (!selectionPrepared)
                             {
                                 PrepareSelection();
-                                firstSelection = true;
+                                selectionPrepared = true;
                             }
                         }
                         break;
