@@ -164,7 +164,7 @@ namespace ObroVik.AddIns.XLConsolidate
 			{
 				if (bookNode.Checked)
 				{
-					TableNode _failedRangeNode = null;
+					TableNode failedRangeNode = null;
 					foreach (TableNode sheetNode in bookNode.Nodes)
 					{
 						SheetInfo sheetInfo = sheetNode.Tag as SheetInfo;
@@ -186,15 +186,15 @@ namespace ObroVik.AddIns.XLConsolidate
 								// Only the first checked sheet with an invalid range in each
 								// checked workbook is remembered, so focus jumps to the topmost
 								// failure rather than the last one.
-								if (!sheetInfo.RangeIsValid && (_failedRangeNode == null))
+								if (!sheetInfo.RangeIsValid && (failedRangeNode == null))
 								{
-									_failedRangeNode = sheetNode;
+									failedRangeNode = sheetNode;
 								}
 								adxUtils.ReleaseComObject(table);
 							}
 						}
 					}
-					if (_failedRangeNode != null)
+					if (failedRangeNode != null)
 					{
 						if (!SkipValidateRange)
 						{
@@ -202,7 +202,7 @@ namespace ObroVik.AddIns.XLConsolidate
 						}
 						// Focus moves to the failing sheet even when SkipValidateRange suppresses
 						// the warning, so a silent check still points the user at the problem.
-						_failedRangeNode.Focused = true;
+						failedRangeNode.Focused = true;
 						return false;
 					}
 				}
@@ -780,7 +780,7 @@ namespace ObroVik.AddIns.XLConsolidate
 						continue;
 					}
 
-					List<string> sh_names = new List<string>();
+					List<string> sheetNames = new List<string>();
 					IWorkbook book = null;
 					try
 					{
@@ -806,7 +806,7 @@ namespace ObroVik.AddIns.XLConsolidate
 									// filter used for workbooks already open in Excel.
 									if (sheet.VisibleState == SheetVisibility.VISIBLE)
 									{
-										sh_names.Add(sheet.Name);
+										sheetNames.Add(sheet.Name);
 									}
 								}
 							}
@@ -825,16 +825,16 @@ namespace ObroVik.AddIns.XLConsolidate
 							{
 								if (sheet.Visible == XlSheetVisibility.xlSheetVisible)
 								{
-									sh_names.Add(sheet.Name);
+									sheetNames.Add(sheet.Name);
 								}
 							});
 						});
 					}
 					// A file with no visible sheets, or one neither reader could open, gets no
 					// node but still advances the progress bar.
-					if ((sh_names != null) && (sh_names.Count > 0))
+					if ((sheetNames != null) && (sheetNames.Count > 0))
 					{
-						newFilesNode = addWorkbookNode(fileName, sh_names);
+						newFilesNode = addWorkbookNode(fileName, sheetNames);
 						if (newFilesNode != null)
 						{
 							newFilesNode.Expanded = false;
