@@ -668,8 +668,6 @@ namespace ObroVik.AddIns.XLConsolidate
 
 		void addOpenedWorkbooks()
 		{
-			var action = ActionProcess.Instance;
-
 			string activeBookFullName = string.Empty;
 			string sheetName = string.Empty;
 			ExcelHelper.GetActiveWorkbook(AddinManager.Getinstance().ExcelApp, (workbook) =>
@@ -1224,7 +1222,7 @@ namespace ObroVik.AddIns.XLConsolidate
 				{
 					List<string> files = new List<string>(addFileDialog.FileNames);
 					ProgressForm.Caption = AddinManager.CurrentMessageCaption;
-					ProgressForm.DialogExecuteThread(addClosedWorkbooks, true, (object)files);
+					ProgressForm.DialogExecuteThread(addClosedWorkbooks, true, files);
 				}
 				finally
 				{
