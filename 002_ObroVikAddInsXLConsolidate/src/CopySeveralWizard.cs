@@ -17,7 +17,7 @@ namespace ObroVik.AddIns.XLConsolidate
         /// Makes sure PrepareSelection runs at most once per wizard, so later visits to sheet
         /// selection keep the user's choices instead of resetting them to the worksheet selection.
         /// </summary>
-        private bool firstSelection;
+        private bool selectionPrepared;
 
         internal CopySeveralWizard(AddinManager manager, WizardType wizardType)
             : base(manager, wizardType)
@@ -45,49 +45,49 @@ namespace ObroVik.AddIns.XLConsolidate
                     ActiveTab = GetCopySeveralTypeTab();
                     break;
                 case WizardType.Copy1Several:
-                    Options.DataCopySeveralMode = ConsolidationMode.CopySeveralRows;
+                    Options.DataCopySeveralMode = ConsolidationMode.CopyToOneSheetPerBook;
                     SetConsolidationMode(Options.DataCopySeveralMode);
                     ActiveTab = GetSelectSheetsTab();
                     // The tab is initialised before the selection is captured, so PrepareSelection
                     // acts on a ready tab.
                     ActiveTab.Initialize();
-                    if (!firstSelection)
+                    if (!selectionPrepared)
                     {
                         PrepareSelection();
-                        firstSelection = true;
+                        selectionPrepared = true;
                     }
                     break;
                 case WizardType.Copy2Several:
-                    Options.DataCopySeveralMode = ConsolidationMode.CopySeveralColumns;
+                    Options.DataCopySeveralMode = ConsolidationMode.CopyAndGroupSameNameSheet;
                     SetConsolidationMode(Options.DataCopySeveralMode);
                     ActiveTab = GetSelectSheetsTab();
                     ActiveTab.Initialize();
-                    if (!firstSelection)
+                    if (!selectionPrepared)
                     {
                         PrepareSelection();
-                        firstSelection = true;
+                        selectionPrepared = true;
                     }
                     break;
                 case WizardType.Copy3Several:
-                    Options.DataCopySeveralMode = ConsolidationMode.CopySeveralRowsColumns;
+                    Options.DataCopySeveralMode = ConsolidationMode.CopySheetsToOneBook;
                     SetConsolidationMode(Options.DataCopySeveralMode);
                     ActiveTab = GetSelectSheetsTab();
                     ActiveTab.Initialize();
-                    if (!firstSelection)
+                    if (!selectionPrepared)
                     {
                         PrepareSelection();
-                        firstSelection = true;
+                        selectionPrepared = true;
                     }
                     break;
                 case WizardType.Copy4Several:
-                    Options.DataCopySeveralMode = ConsolidationMode.CopySeveralJoinAll;
+                    Options.DataCopySeveralMode = ConsolidationMode.CopyToOneSheet;
                     SetConsolidationMode(Options.DataCopySeveralMode);
                     ActiveTab = GetSelectSheetsTab();
                     ActiveTab.Initialize();
-                    if (!firstSelection)
+                    if (!selectionPrepared)
                     {
                         PrepareSelection();
-                        firstSelection = true;
+                        selectionPrepared = true;
                     }
                     break;
             }
@@ -186,10 +186,10 @@ namespace ObroVik.AddIns.XLConsolidate
                         {
                             ActiveTab = GetSelectSheetsTab();
                             ActiveTab.Initialize();
-                            if (!firstSelection)
+                            if (!selectionPrepared)
                             {
                                 PrepareSelection();
-                                firstSelection = true;
+                                selectionPrepared = true;
                             }
                         }
                         break;
@@ -222,7 +222,7 @@ namespace ObroVik.AddIns.XLConsolidate
                 {
                     Messages.ShowWarning(this.getIcon(), x.Message, AddinManager.CurrentMessageCaption);
                 }
-                else if (x is EAdxExcelUtilsException && (x as EAdxExcelUtilsException).ErrorCode == 3)
+                else if (x is EAdxExcelUtilsException && (x as EAdxExcelUtilsException).ErrorCode == EAdxExcelUtilsException.InvalidRangeAddress)
                 {
                     Messages.ShowWarning(this.getIcon(), messages.WarningSelectValidRange, AddinManager.CurrentMessageCaption);
                 }
