@@ -160,23 +160,23 @@ namespace ObroVik.AddIns.XLConsolidate
             // The emptiness check covers everything from the chosen top-left cell to the sheet's
             // last row and column, so any value below or to the right of it blocks the step, not
             // just the cells the result will occupy.
-            var xlTargetRange2 = xlWorksheet.RangeByPos(new adxRangeUtils.TExcelRangePos(
+            var xlRangeToSheetEnd = xlWorksheet.RangeByPos(new adxRangeUtils.TExcelRangePos(
               xlTargetRange.Row,
               xlTargetRange.Column,
               xlWorksheet.RowsCount(),
               xlWorksheet.ColumnsCount()));
 
             // The two ranges and the worksheet are released whether or not the area is empty.
-            if (!xlTargetRange2.IsEmptyValuesRange())
+            if (!xlRangeToSheetEnd.IsEmptyValuesRange())
             {
-              xlTargetRange2.ReleaseComObject();
+              xlRangeToSheetEnd.ReleaseComObject();
               xlWorksheet.ReleaseComObject();
               xlTargetRange.ReleaseComObject();
               Messages.ShowWarning(owner.getIcon(), ObroVik.AddIns.Templates.Localization.messages.WarningNonEmptyCells, AddinManager.CurrentMessageCaption);
               return false;
             }
 
-            xlTargetRange2.ReleaseComObject();
+            xlRangeToSheetEnd.ReleaseComObject();
             xlWorksheet.ReleaseComObject();
             xlTargetRange.ReleaseComObject();
 
@@ -304,15 +304,15 @@ namespace ObroVik.AddIns.XLConsolidate
     {
       // New-sheet and custom-location output are allowed only for the three modes that write into
       // one sheet.
-      var visibility =
+      var oneSheetMode =
         owner.Options.DataConsolidationMode == ConsolidationMode.ConsolidateToOneSheet
         ||
         owner.Options.DataConsolidationMode == ConsolidationMode.CopyToOneSheet
         ||
         owner.Options.DataConsolidationMode == ConsolidationMode.CombineToOneSheet;
 
-      radioCopyToNewSheet.Enabled = visibility;
-      radioCopyToExistingSheet.Enabled = visibility;
+      radioCopyToNewSheet.Enabled = oneSheetMode;
+      radioCopyToExistingSheet.Enabled = oneSheetMode;
 
       // Clearing the text when the box is disabled keeps a stale address from reaching Validate
       // after the user switches options.
