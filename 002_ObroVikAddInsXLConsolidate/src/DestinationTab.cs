@@ -145,7 +145,7 @@ namespace ObroVik.AddIns.XLConsolidate
             // Both the multiple-area check and the protection check run on the typed range; a
             // false result means LaunchConditions did not return Ok, and only then is the
             // protected-sheet warning shown.
-            if (!CheckIsProtectedSheet(xlTargetRange))
+            if (!CheckSheetNotProtected(xlTargetRange))
             {
               xlTargetRange.ReleaseComObject();
               Messages.ShowWarning(owner.getIcon(), ObroVik.AddIns.Templates.Localization.messages.ProtectedSheet, AddinManager.CurrentMessageCaption);
@@ -194,7 +194,7 @@ namespace ObroVik.AddIns.XLConsolidate
         // the owner's A1 address.
         case CopyDestination.coNewWorksheet:
           {
-            if (!CheckIsProtectedBook())
+            if (!CheckBookNotProtected())
             {
               Messages.ShowWarning(owner.getIcon(), messages.msgUnableToAddSheetIntoProtectedWorkbook, AddinManager.CurrentMessageCaption);
               return false;
@@ -275,7 +275,7 @@ namespace ObroVik.AddIns.XLConsolidate
       }
     }
 
-    private bool CheckIsProtectedBook()
+    private bool CheckBookNotProtected()
     {
       return LaunchConditions.Check(
         owner.getIcon(),
@@ -287,7 +287,7 @@ namespace ObroVik.AddIns.XLConsolidate
         }, null, LaunchConditions.MessageType.None) == LaunchConditions.CheckResult.Ok;
     }
 
-    private bool CheckIsProtectedSheet(Excel.Range range)
+    private bool CheckSheetNotProtected(Excel.Range range)
     {
       return LaunchConditions.Check(
         owner.getIcon(),
