@@ -130,23 +130,23 @@ namespace ObroVik.AddIns.XLConsolidate
                 }
             }
 
-            List<string> lstResultWookBook = null;
+            List<string> lstResultWorkBook = null;
             if (lstWorkBook.Count > maxRowsCount)
             {
                 // With more entries than maxRowsCount, keep maxRowsCount - 1 of them and add a
                 // dots line, so the label shows exactly maxRowsCount lines. For example, 14
                 // entries with a limit of 10 give 9 entries plus the dots. maxRowsCount must be at
                 // least 1, or GetRange gets a negative count and throws.
-                lstResultWookBook = lstWorkBook.GetRange(0, Math.Min(lstWorkBook.Count, maxRowsCount - 1));
-                lstResultWookBook.Add("...........".PadRight(10, '.'));
+                lstResultWorkBook = lstWorkBook.GetRange(0, Math.Min(lstWorkBook.Count, maxRowsCount - 1));
+                lstResultWorkBook.Add("...........".PadRight(10, '.'));
             }
             else
             {
-                lstResultWookBook = lstWorkBook;
+                lstResultWorkBook = lstWorkBook;
             }
 
             StringBuilder sb = new StringBuilder();
-            foreach (string item in lstResultWookBook)
+            foreach (string item in lstResultWorkBook)
             {
                 sb.AppendLine(item);
             }
