@@ -124,7 +124,7 @@ namespace ObroVik.AddIns.XLConsolidate
             if (this.Parent == null)
                 return;
 
-            owner.AsyncDispatcher.PostCallback("SelectSheetsTab.OnParentChanged", (param) =>
+            owner.AsyncDispatcher.PostCallback("SelectColumnsTab.OnParentChanged", (param) =>
                 {
                     // The callback runs later, so the tab may have been removed from its parent in
                     // the meantime. Check again before doing anything.
