@@ -44,14 +44,14 @@ namespace ObroVik.AddIns.XLConsolidate
                 {
                     if ( c != null )
                     {
-                        string val = c.ColumnName;
+                        string name = c.ColumnName;
                         // A null name is matched as an empty name.
-                        if ( val == null ) val = string.Empty;
+                        if ( name == null ) name = string.Empty;
                         // Only the incoming name is trimmed. A stored " Total" does not match an
                         // incoming "Total", but "total " matches a stored "Total".
-                        ColumnInfo itm = items.FirstOrDefault(item => string.Compare(item.ColumnName, val.Trim(), true) == 0);
+                        ColumnInfo existing = items.FirstOrDefault(item => string.Compare(item.ColumnName, name.Trim(), true) == 0);
 
-                        if ( itm == null && !onlyExists )
+                        if ( existing == null && !onlyExists )
                         {
                             items.Add(c);
                         }
@@ -66,10 +66,10 @@ namespace ObroVik.AddIns.XLConsolidate
         {
             if ( col != null )
             {
-                string val = col.ColumnName;
-                if ( val == null ) val = string.Empty;
-                ColumnInfo itm = items.FirstOrDefault(item => string.Compare(item.ColumnName, val.Trim(), true) == 0);
-                if ( itm == null && !onlyExists ) items.Add(col);
+                string name = col.ColumnName;
+                if ( name == null ) name = string.Empty;
+                ColumnInfo existing = items.FirstOrDefault(item => string.Compare(item.ColumnName, name.Trim(), true) == 0);
+                if ( existing == null && !onlyExists ) items.Add(col);
             }
         }
         #endregion
