@@ -145,7 +145,7 @@ namespace ObroVik.AddIns.XLConsolidate
             // Both the multiple-area check and the protection check run on the typed range; a
             // false result means LaunchConditions did not return Ok, and only then is the
             // protected-sheet warning shown.
-            if (!CheckIsProtectedSheet(xlTargetRange))
+            if (!CheckSheetNotProtected(xlTargetRange))
             {
               xlTargetRange.ReleaseComObject();
               Messages.ShowWarning(owner.getIcon(), ObroVik.AddIns.Templates.Localization.messages.ProtectedSheet, AddinManager.CurrentMessageCaption);
@@ -160,23 +160,23 @@ namespace ObroVik.AddIns.XLConsolidate
             // The emptiness check covers everything from the chosen top-left cell to the sheet's
             // last row and column, so any value below or to the right of it blocks the step, not
             // just the cells the result will occupy.
-            var xlTargetRange2 = xlWorksheet.RangeByPos(new adxRangeUtils.TExcelRangePos(
+            var xlRangeToSheetEnd = xlWorksheet.RangeByPos(new adxRangeUtils.TExcelRangePos(
               xlTargetRange.Row,
               xlTargetRange.Column,
               xlWorksheet.RowsCount(),
               xlWorksheet.ColumnsCount()));
 
             // The two ranges and the worksheet are released whether or not the area is empty.
-            if (!xlTargetRange2.IsEmptyValuesRange())
+            if (!xlRangeToSheetEnd.IsEmptyValuesRange())
             {
-              xlTargetRange2.ReleaseComObject();
+              xlRangeToSheetEnd.ReleaseComObject();
               xlWorksheet.ReleaseComObject();
               xlTargetRange.ReleaseComObject();
               Messages.ShowWarning(owner.getIcon(), ObroVik.AddIns.Templates.Localization.messages.WarningNonEmptyCells, AddinManager.CurrentMessageCaption);
               return false;
             }
 
-            xlTargetRange2.ReleaseComObject();
+            xlRangeToSheetEnd.ReleaseComObject();
             xlWorksheet.ReleaseComObject();
             xlTargetRange.ReleaseComObject();
 
@@ -194,7 +194,7 @@ namespace ObroVik.AddIns.XLConsolidate
         // the owner's A1 address.
         case CopyDestination.coNewWorksheet:
           {
-            if (!CheckIsProtectedBook())
+            if (!CheckBookNotProtected())
             {
               Messages.ShowWarning(owner.getIcon(), messages.msgUnableToAddSheetIntoProtectedWorkbook, AddinManager.CurrentMessageCaption);
               return false;
@@ -275,7 +275,7 @@ namespace ObroVik.AddIns.XLConsolidate
       }
     }
 
-    private bool CheckIsProtectedBook()
+    private bool CheckBookNotProtected()
     {
       return LaunchConditions.Check(
         owner.getIcon(),
@@ -287,7 +287,7 @@ namespace ObroVik.AddIns.XLConsolidate
         }, null, LaunchConditions.MessageType.None) == LaunchConditions.CheckResult.Ok;
     }
 
-    private bool CheckIsProtectedSheet(Excel.Range range)
+    private bool CheckSheetNotProtected(Excel.Range range)
     {
       return LaunchConditions.Check(
         owner.getIcon(),
@@ -304,15 +304,15 @@ namespace ObroVik.AddIns.XLConsolidate
     {
       // New-sheet and custom-location output are allowed only for the three modes that write into
       // one sheet.
-      var visibility =
+      var oneSheetMode =
         owner.Options.DataConsolidationMode == ConsolidationMode.ConsolidateToOneSheet
         ||
         owner.Options.DataConsolidationMode == ConsolidationMode.CopyToOneSheet
         ||
         owner.Options.DataConsolidationMode == ConsolidationMode.CombineToOneSheet;
 
-      radioCopyToNewSheet.Enabled = visibility;
-      radioCopyToExistingSheet.Enabled = visibility;
+      radioCopyToNewSheet.Enabled = oneSheetMode;
+      radioCopyToExistingSheet.Enabled = oneSheetMode;
 
       // Clearing the text when the box is disabled keeps a stale address from reaching Validate
       // after the user switches options.
