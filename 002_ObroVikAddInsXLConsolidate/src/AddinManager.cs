@@ -297,19 +297,19 @@ namespace ObroVik.AddIns.XLConsolidate {
 		private void onRibbonButtonCombine_Click(Object sender, IRibbonControl control, Boolean pressed) {
 			this.runWizard(WizardType.Combine);
 		}
-		private void onRubbonButtonCopySeveral_Click(Object sender, IRibbonControl control, Boolean pressed) {
+		private void onRibbonButtonCopySeveral_Click(Object sender, IRibbonControl control, Boolean pressed) {
 			this.runWizard(WizardType.CopySeveral);
 		}
-		private void onRubbonButtonCopy1Several_Click(Object sender, IRibbonControl control, Boolean pressed) {
+		private void onRibbonButtonCopy1Several_Click(Object sender, IRibbonControl control, Boolean pressed) {
 			this.runWizard(WizardType.Copy1Several);
 		}
-		private void onRubbonButtonCopy2Several_Click(Object sender, IRibbonControl control, Boolean pressed) {
+		private void onRibbonButtonCopy2Several_Click(Object sender, IRibbonControl control, Boolean pressed) {
 			this.runWizard(WizardType.Copy2Several);
 		}
-		private void onRubbonButtonCopy3Several_Click(Object sender, IRibbonControl control, Boolean pressed) {
+		private void onRibbonButtonCopy3Several_Click(Object sender, IRibbonControl control, Boolean pressed) {
 			this.runWizard(WizardType.Copy3Several);
 		}
-		private void onRubbonButtonCopy4Several_Click(Object sender, IRibbonControl control, Boolean pressed) {
+		private void onRibbonButtonCopy4Several_Click(Object sender, IRibbonControl control, Boolean pressed) {
 			this.runWizard(WizardType.Copy4Several);
 		}
 		#endregion
@@ -400,7 +400,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 					this.copySeveralRibbonButton.ImageTransparentColor = System.Drawing.Color.Transparent;
 					this.copySeveralRibbonButton.Glyph = AddinImages.copy_worksheets_into_one_all_16_64;
 					this.copySeveralRibbonButton.Ribbons = ADXRibbons.msrExcelWorkbook;
-					this.copySeveralRibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRubbonButtonCopySeveral_Click);
+					this.copySeveralRibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRibbonButtonCopySeveral_Click);
 					this.copySeveralRibbonButton.KeyTip = "VPS";
 					this.consolidateRibbonButton = new ADXRibbonButton(this.Module.GetContainer());
 					group.Controls.Add(this.consolidateRibbonButton);
@@ -473,7 +473,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 						this.copy1RibbonButton.ImageTransparentColor = System.Drawing.Color.Transparent;
 						this.copy1RibbonButton.Ribbons = ADXRibbons.msrExcelWorkbook;
 						this.copy1RibbonButton.Glyph = AddinImages.sheets_in_each_workbook_to_one_sheet_all_16_64;
-						this.copy1RibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRubbonButtonCopy1Several_Click);
+						this.copy1RibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRibbonButtonCopy1Several_Click);
 						this.copy1RibbonButton.KeyTip = "B01";
 						this.copy2RibbonButton = new ADXRibbonButton(this.Module.GetContainer());
 						this.copy2RibbonButton.Caption = ui.ribbonButtonCopy2Caption;
@@ -483,7 +483,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 						this.copy2RibbonButton.ImageTransparentColor = System.Drawing.Color.Transparent;
 						this.copy2RibbonButton.Ribbons = ADXRibbons.msrExcelWorkbook;
 						this.copy2RibbonButton.Glyph = AddinImages.data_from_the_sheets_to_one_sheet_all_16_64;
-						this.copy2RibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRubbonButtonCopy2Several_Click);
+						this.copy2RibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRibbonButtonCopy2Several_Click);
 						this.copy2RibbonButton.KeyTip = "B02";
 						this.copy3RibbonButton = new ADXRibbonButton(this.Module.GetContainer());
 						this.copy3RibbonButton.Caption = ui.ribbonButtonCopy3Caption;
@@ -493,7 +493,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 						this.copy3RibbonButton.ImageTransparentColor = System.Drawing.Color.Transparent;
 						this.copy3RibbonButton.Ribbons = ADXRibbons.msrExcelWorkbook;
 						this.copy3RibbonButton.Glyph = AddinImages.worksheets_to_one_workbook_all_16_64;
-						this.copy3RibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRubbonButtonCopy3Several_Click);
+						this.copy3RibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRibbonButtonCopy3Several_Click);
 						this.copy3RibbonButton.KeyTip = "B03";
 						this.copy4RibbonButton = new ADXRibbonButton(this.Module.GetContainer());
 						this.copy4RibbonButton.Caption = ui.ribbonButtonCopy4Caption;
@@ -503,7 +503,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 						this.copy4RibbonButton.ImageTransparentColor = System.Drawing.Color.Transparent;
 						this.copy4RibbonButton.Ribbons = ADXRibbons.msrExcelWorkbook;
 						this.copy4RibbonButton.Glyph = AddinImages.data_from_the_worksheets_to_one_sheet_all_16_64;
-						this.copy4RibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRubbonButtonCopy4Several_Click);
+						this.copy4RibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRibbonButtonCopy4Several_Click);
 						this.copy4RibbonButton.KeyTip = "B04";
 						this.ribbonMenuSeparator2 = new ADXRibbonMenuSeparator(this.Module.GetContainer());
 						this.ribbonMenuSeparator2.Caption = string.Empty;
@@ -522,7 +522,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 						this.copy5RibbonButton.ImageTransparentColor = System.Drawing.Color.Transparent;
 						this.copy5RibbonButton.Ribbons = ADXRibbons.msrExcelWorkbook;
 						this.copy5RibbonButton.Glyph = AddinImages.copy_worksheets_into_one_all_16_64;
-						this.copy5RibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRubbonButtonCopySeveral_Click);
+						this.copy5RibbonButton.OnClick += new ADXRibbonOnAction_EventHandler(this.onRibbonButtonCopySeveral_Click);
 						this.copy5RibbonButton.KeyTip = "B05";
 						this.ribbonMenu = new ADXRibbonMenu(this.Module.GetContainer());
 						this.ribbonMenu.Controls.Add(this.ribbonMenuSeparator);
@@ -552,7 +552,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 						copySeveralRibbonButtonR2017.ImageTransparentColor = System.Drawing.Color.Transparent;
 						copySeveralRibbonButtonR2017.Glyph = AddinImages.copy_worksheets_into_one_all_16_64;
 						copySeveralRibbonButtonR2017.Ribbons = ADXRibbons.msrExcelWorkbook;
-						copySeveralRibbonButtonR2017.OnClick += new ADXRibbonOnAction_EventHandler(this.onRubbonButtonCopySeveral_Click);
+						copySeveralRibbonButtonR2017.OnClick += new ADXRibbonOnAction_EventHandler(this.onRibbonButtonCopySeveral_Click);
 						copySeveralRibbonButtonR2017.KeyTip = "VPS";
 						this.ribbonCreatedBox2 = true;
 					}
