@@ -221,7 +221,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 			if (LaunchConditions.Check(image, CurrentMessageCaption,
 				LaunchConditions.lcKind.lcExcel2003AndNewerSupported,
 				LaunchConditions.lcKind.lcExcelMinimum,
-				LaunchConditions.lcKind.lcColumnCountIs256NessesaryToImportWorkbook,
+				LaunchConditions.lcKind.lcColumnCountIs256NecessaryToImportWorkbook,
 				LaunchConditions.lcKind.lcExcelCellMaxCountLimitXLS,
 				LaunchConditions.lcKind.lcExcelWorkbookSheetCount) == LaunchConditions.CheckResult.ciFailed) return;
 

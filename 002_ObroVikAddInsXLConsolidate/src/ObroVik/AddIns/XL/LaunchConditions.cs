@@ -16,7 +16,7 @@ namespace ObroVik.AddIns.XL
         {
             lcExcelMinimum,
             lcExcel2003AndNewerSupported,
-            lcColumnCountIs256NessesaryToImportWorkbook,
+            lcColumnCountIs256NecessaryToImportWorkbook,
             lcExcelCellMaxCountLimitXLS,
             lcExcelWorkbookSheetCount,
             NoActiveWorkbook,
@@ -90,7 +90,7 @@ namespace ObroVik.AddIns.XL
                     return app.appVersion == ExcelVersion.exclUnknown ? "This version of Excel is not supported." : null;
                 case lcKind.lcExcel2003AndNewerSupported:
                     return app.appVersion < ExcelVersion.excl2003 ? "Excel 2003 or later is needed." : null;
-                case lcKind.lcColumnCountIs256NessesaryToImportWorkbook:
+                case lcKind.lcColumnCountIs256NecessaryToImportWorkbook:
                     return sheet != null && sheet.Columns.Count < 256 ? "The active sheet has fewer than 256 columns: no workbook can be imported into it." : null;
                 case lcKind.lcExcelCellMaxCountLimitXLS:
                     // An .xls workbook holds 65536 rows and 256 columns.
