@@ -269,7 +269,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 					Logger.AddException("ShowInputBox()", unhandledException);
 				}
 			};
-			string message = wizard.Execute((ADXAddinModule)Module, hWnd);
+			string message = wizard.Execute(Module, hWnd);
 			// Screen updating is switched back on after Execute returns, whatever the wizard did
 			// to it while running.
 			adxExcelUtils.Application.ScreenUpdating = true;
