@@ -16,16 +16,16 @@ namespace ObroVik.AddIns.Common.XL
         public static string[] GetWorksheetNames(string fileName, bool visibleOnly)
         {
             string[] ret = null;
-            Workbooks classicWbs = null;
+            Workbooks workbooks = null;
             Workbook wb = null;
-            bool lastSc = adxExcelUtils.Application.ScreenUpdating;
+            bool screenUpdating = adxExcelUtils.Application.ScreenUpdating;
             adxExcelUtils.Application.ScreenUpdating = false;
             try
             {
-                classicWbs = adxExcelUtils.Application.Workbooks;
+                workbooks = adxExcelUtils.Application.Workbooks;
                 // Arguments are passed positionally in Workbooks.Open parameter order; the
                 // workbook opened here is closed and released once its names are read.
-                wb = (Workbook)adxExcelUtils.InvokeMethod(classicWbs, "Open", fileName, false, true, System.Type.Missing, System.Type.Missing, System.Type.Missing, true, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, false);
+                wb = (Workbook)adxExcelUtils.InvokeMethod(workbooks, "Open", fileName, false, true, System.Type.Missing, System.Type.Missing, System.Type.Missing, true, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, false);
                 ret = WorkbookSheetNamesReader.GetWorksheetNames(wb, visibleOnly);
             }
             finally
@@ -33,9 +33,9 @@ namespace ObroVik.AddIns.Common.XL
                 if (wb != null)
                     wb.Close(false);
                 // Restores the caller's screen-updating setting even when opening the file fails.
-                adxExcelUtils.Application.ScreenUpdating = lastSc;
+                adxExcelUtils.Application.ScreenUpdating = screenUpdating;
                 ObroVik.AddIns.Common.adxUtils.ReleaseComObject(wb);
-                ObroVik.AddIns.Common.adxUtils.ReleaseComObject(classicWbs);
+                ObroVik.AddIns.Common.adxUtils.ReleaseComObject(workbooks);
             }
 
             return ret;
