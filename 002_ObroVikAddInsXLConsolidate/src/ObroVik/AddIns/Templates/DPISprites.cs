@@ -4,8 +4,7 @@ using ObroVik.AddIns.Styles;
 namespace ObroVik.AddIns.Templates
 {
   /// <summary>
-  /// The shared sprites of the common UI. Their art is not part of the repository, so each one is
-  /// a blank (transparent) placeholder of the right size.
+  /// The shared sprites of the common UI, each one a blank (transparent) picture of the right size.
   /// </summary>
   [System.Runtime.InteropServices.ComVisible(false)]
   public static class DPISprites
