@@ -477,7 +477,7 @@ namespace ObroVik.AddIns.XLConsolidate.Forms
         {
           MessageBoxHtml.Show(x.Message, "Consolidate Worksheets Wizard for Microsoft Excel", MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
-        else if (x is EAdxExcelUtilsException && (x as EAdxExcelUtilsException).ErrorCode == EAdxExcelUtilsException.InvalidRangeAddress)
+        else if (x is EAdxExcelUtilsException && (x as EAdxExcelUtilsException).ErrorCode == 3)
         {
           MessageBoxHtml.Show("Please select the valid range.", "Consolidate Worksheets Wizard for Microsoft Excel", MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }

@@ -167,7 +167,7 @@ namespace ObroVik.AddIns.XLConsolidate.UI {
 					if (ex is EAdxExcelAddinWarning) {
 						Messages.ShowWarning(ex.Message, strings.ProductNameShort);
 					}
-					else if ((ex is EAdxExcelUtilsException) && ((ex as EAdxExcelUtilsException).ErrorCode == EAdxExcelUtilsException.InvalidRangeAddress)) {
+					else if ((ex is EAdxExcelUtilsException) && ((ex as EAdxExcelUtilsException).ErrorCode == EAdxExcelUtilsException.eErrorCode.SelectValidRange)) {
 						Messages.ShowWarning(Templates.Localization.messages.WarningSelectValidRange, strings.ProductNameShort);
 					}
 					else

@@ -263,7 +263,7 @@ namespace ObroVik.AddIns.XLConsolidate.UI
                 {
                     if (ex is ObroVik.AddIns.Common.XL.EAdxExcelAddinWarning)
                         ObroVik.AddIns.Common.Messages.ShowWarning(ex.Message, ObroVik.AddIns.XLConsolidate.Localization.strings.ProductNameShort);
-                    else if (ex is ObroVik.AddIns.Common.XL.EAdxExcelUtilsException && (ex as ObroVik.AddIns.Common.XL.EAdxExcelUtilsException).ErrorCode == ObroVik.AddIns.Common.XL.EAdxExcelUtilsException.InvalidRangeAddress)
+                    else if (ex is ObroVik.AddIns.Common.XL.EAdxExcelUtilsException && (ex as ObroVik.AddIns.Common.XL.EAdxExcelUtilsException).ErrorCode == ObroVik.AddIns.Common.XL.EAdxExcelUtilsException.eErrorCode.SelectValidRange)
                         ObroVik.AddIns.Common.Messages.ShowWarning(ObroVik.AddIns.Templates.Localization.messages.WarningSelectValidRange, ObroVik.AddIns.XLConsolidate.Localization.strings.ProductNameShort);
                     else
                         throw;
