@@ -63,7 +63,7 @@ namespace Tests
         internal static CwwWizard Wizard(WizardType type)
         {
             AddinManager.CurrentWizardType = type;
-            AddinManager manager = AddinManager.Getinstance();
+            AddinManager manager = AddinManager.GetInstance();
             switch (type)
             {
                 case WizardType.Consolidate: return new ConsolidateWizard(manager, type);

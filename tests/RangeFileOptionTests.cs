@@ -177,7 +177,7 @@ namespace Tests
         {
             Excel.Application excel = Harness.Excel;
             Excel.Workbook book = Harness.Book(Harness.Rows(new object[] { 1, 2 }));
-            AddinManager manager = AddinManager.Getinstance();
+            AddinManager manager = AddinManager.GetInstance();
             var texts = Harness.Dialogs(() => Harness.Get<ObroVik.MSO.ADXRibbonButton>(manager, "consolidateRibbonButton").RaiseOnClick(null, false));
             Assert.Contains("Your trial period has expired.", Assert.Single(texts));
             Assert.Null(Harness.Get<CwwWizard>(manager, "wizard"));

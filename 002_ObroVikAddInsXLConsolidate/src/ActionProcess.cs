@@ -379,7 +379,7 @@ namespace ObroVik.AddIns.XLConsolidate
 			string activeBookFullName = null;
 			string activeSheetName = string.Empty;
 
-            var excelApp = AddinManager.Getinstance().ExcelApp;
+            var excelApp = AddinManager.GetInstance().ExcelApp;
 
 			ExcelHelper.GetActiveWorkbook(excelApp, workbook =>
 			{

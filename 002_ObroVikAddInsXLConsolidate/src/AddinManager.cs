@@ -79,7 +79,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 		private ADXRibbonTab ribbonTab;
 		#endregion
 		private static AddinManager instance;
-		internal static AddinManager Getinstance(){
+		internal static AddinManager GetInstance(){
 			return instance;
 		}
 		private bool ribbonCreated = false;
@@ -88,7 +88,7 @@ namespace ObroVik.AddIns.XLConsolidate {
 		private ADXExcelAppEvents events;
 		/// <summary>
 		/// The cultures are set before any handlers are registered, so every localized string read
-		/// later uses the add-in culture. The static instance is set here, so Getinstance returns
+		/// later uses the add-in culture. The static instance is set here, so GetInstance returns
 		/// null until this constructor has run.
 		/// </summary>
 		internal AddinManager(IMainModule mainModule){

@@ -367,7 +367,7 @@ namespace ObroVik.AddIns.XLConsolidate
       Excel.Range cell = range.Cells[1, 1] as Excel.Range;
       if (cell != null)
       {
-        textBoxDestRange.Text = ExcelHelper.GetAddressLocal(AddinManager.Getinstance().ExcelApp, cell, true);
+        textBoxDestRange.Text = ExcelHelper.GetAddressLocal(AddinManager.GetInstance().ExcelApp, cell, true);
         owner.SelectRange(range);
         adxUtils.ReleaseComObject(cell);
       }

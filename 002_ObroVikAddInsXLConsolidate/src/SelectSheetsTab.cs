@@ -670,7 +670,7 @@ namespace ObroVik.AddIns.XLConsolidate
 		{
 			string activeBookFullName = string.Empty;
 			string sheetName = string.Empty;
-			ExcelHelper.GetActiveWorkbook(AddinManager.Getinstance().ExcelApp, (workbook) =>
+			ExcelHelper.GetActiveWorkbook(AddinManager.GetInstance().ExcelApp, (workbook) =>
 			{
 				activeBookFullName = workbook.FullName;
 				object activeSheet = workbook.ActiveSheet;
@@ -689,8 +689,8 @@ namespace ObroVik.AddIns.XLConsolidate
 				tree.BeginLoadNodes();
 				// Screen updating is off while every open workbook is enumerated, and the finally
 				// block always turns it back on, even if enumeration throws.
-				AddinManager.Getinstance().ExcelApp.ScreenUpdating = false;
-				ExcelHelper.EnumWorkbooks(AddinManager.Getinstance().ExcelApp, (workbook) =>
+				AddinManager.GetInstance().ExcelApp.ScreenUpdating = false;
+				ExcelHelper.EnumWorkbooks(AddinManager.GetInstance().ExcelApp, (workbook) =>
 				{
 					if (ExcelHelper.IsWorkbookVisible(workbook))
 					{
@@ -735,7 +735,7 @@ namespace ObroVik.AddIns.XLConsolidate
 			}
 			finally
 			{
-				AddinManager.Getinstance().ExcelApp.ScreenUpdating = true;
+				AddinManager.GetInstance().ExcelApp.ScreenUpdating = true;
 				tree.EndLoadNodes();
 				treeUpdating = false;
 			}
@@ -815,7 +815,7 @@ namespace ObroVik.AddIns.XLConsolidate
 					{
 						// The Excel fallback counts toward openedByExcel, which later triggers
 						// re-disabling Excel's main windows.
-						ExcelHelper.GetWorkbooks(AddinManager.Getinstance().ExcelApp, (books) =>
+						ExcelHelper.GetWorkbooks(AddinManager.GetInstance().ExcelApp, (books) =>
 						{
 							openedByExcel++;
 							allOpened++;
@@ -986,7 +986,7 @@ namespace ObroVik.AddIns.XLConsolidate
 
 		void setNewRange(Microsoft.Office.Interop.Excel.Range range)
 		{
-			string newAddress = ExcelHelper.GetAddressLocal(AddinManager.Getinstance().ExcelApp, range, false);
+			string newAddress = ExcelHelper.GetAddressLocal(AddinManager.GetInstance().ExcelApp, range, false);
 			TableNode oldNode = tree.FocusedNode;
 			TableNode sheetNode = null;
 

@@ -103,7 +103,7 @@ namespace ObroVik.AddIns.XLConsolidate
         {
             if (this.Book == null)
             {
-                this.Book = ExcelHelper.OpenWorkbook(AddinManager.Getinstance().ExcelApp, this.FullName);
+                this.Book = ExcelHelper.OpenWorkbook(AddinManager.GetInstance().ExcelApp, this.FullName);
 
                 // Only visible sheets already listed in ProcessSheets get their Worksheet bound.
                 // The callback returns false once a match is bound and true otherwise, and
@@ -669,7 +669,7 @@ namespace ObroVik.AddIns.XLConsolidate
                     else
                     {
                         ActivateWorksheet();
-                        table = ExcelAutoSelect.GetTableRange(AddinManager.Getinstance().ExcelApp);
+                        table = ExcelAutoSelect.GetTableRange(AddinManager.GetInstance().ExcelApp);
                         if (table != null && ExcelHelper.IsSingleCell(table))
                         {
                             adxUtils.ReleaseComObject(table);
@@ -824,7 +824,7 @@ namespace ObroVik.AddIns.XLConsolidate
                 return;
 
             var processed = false;
-            var xlApp = AddinManager.Getinstance().ExcelApp;
+            var xlApp = AddinManager.GetInstance().ExcelApp;
             bool? merged = range.MergeCells as bool?;
 
             if (merged == null || merged.Value == true)
