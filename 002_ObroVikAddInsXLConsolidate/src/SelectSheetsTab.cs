@@ -749,7 +749,7 @@ namespace ObroVik.AddIns.XLConsolidate
 		{
 			// Waits for the progress form's signal before touching the tree, because this runs on
 			// the progress dialog's worker thread.
-			ProgressForm.ee.WaitOne();
+			ProgressForm.DialogShown.WaitOne();
 			List<string> fileNames = e.DataObj as List<string>;
 			e.MaxValue = fileNames.Count;
 			e.Text = ui.ProgBarCaptionAddingFiles;

@@ -51,7 +51,7 @@ namespace ObroVik.AddIns.Templates
         /// <summary>
         /// Set once the dialog is up (at once when no dialog is shown), so a job may wait for it.
         /// </summary>
-        public static readonly ManualResetEvent ee = new ManualResetEvent(false);
+        public static readonly ManualResetEvent DialogShown = new ManualResetEvent(false);
 
         private readonly ProgressValueArgs args;
         private readonly Label label = new Label();
@@ -68,10 +68,10 @@ namespace ObroVik.AddIns.Templates
         public static DialogResult DialogExecuteThread(ProgressMethod method, bool showDialog, object dataObj = null, string caption = null)
         {
             ProgressValueArgs e = new ProgressValueArgs { DataObj = dataObj };
-            ee.Reset();
+            DialogShown.Reset();
             if (!showDialog)
             {
-                ee.Set();
+                DialogShown.Set();
                 method(e);
             }
             else
@@ -89,7 +89,7 @@ namespace ObroVik.AddIns.Templates
                         });
                         worker.IsBackground = true;
                         worker.Start();
-                        ee.Set();
+                        DialogShown.Set();
                     };
                     form.ShowDialog();
                 }
