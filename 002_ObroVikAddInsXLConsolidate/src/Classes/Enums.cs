@@ -10,11 +10,7 @@ namespace ObroVik.AddIns.XLConsolidate.Classes
         CopyToOneSheetPerBook = 3,
         CopyAndGroupSameNameSheet = 4,
         CopySheetsToOneBook = 5,
-        CombineToOneSheet = 6,
-        CopySeveralRows = CopyToOneSheetPerBook,
-        CopySeveralColumns = CopyAndGroupSameNameSheet,
-        CopySeveralRowsColumns = CopySheetsToOneBook,
-        CopySeveralJoinAll = CopyToOneSheet
+        CombineToOneSheet = 6
     }
     public enum CopyDestination
     {
